@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using Xamarin.Forms;
+
+namespace AppSoatVe.Common.Views
+{
+    public partial class ChiTietVe : ContentPage
+    {
+        /// <summary>
+        /// Bindings resolve against each row's BindingContext, which needs ThoiGianSoat, UserName
+        /// and ViTriText.
+        /// </summary>
+        View CreateScanHistoryItem()
+        {
+            var thoiGianSpan = new Span();
+            // Day-first date with 24-hour time and seconds.
+            thoiGianSpan.SetBinding(Span.TextProperty, new Binding("ThoiGianSoat", stringFormat: "{0:dd/MM/yyyy HH:mm:ss}"));
+            var userNameSpan = new Span();
+            userNameSpan.SetBinding(Span.TextProperty, new Binding("UserName"));
+            var viTriSpan = new Span();
+            viTriSpan.SetBinding(Span.TextProperty, new Binding("ViTriText"));
+
+            // Vertical stack, so the separator always sits under the text.
+            return new StackLayout
+            {
+                Children =
+                {
+                    new Label
+                    {
+                        // Values set directly here, including FontFamily, take precedence over the
+                        // same properties in the MedReg style.
+                        HorizontalTextAlignment = TextAlignment.Start,
+                        HorizontalOptions = LayoutOptions.FillAndExpand,
+                        LineBreakMode = LineBreakMode.WordWrap,
+                        FontFamily = (string)FindStaticResource("SanReg"),
+                        Style = (Style)FindStaticResource("MedReg"),
+                        Margin = new Thickness(10, 5),
+                        FormattedText = new FormattedString
+                        {
+                            Spans =
+                            {
+                                thoiGianSpan,
+                                new Span { Text = ", " },
+                                userNameSpan,
+                                new Span { Text = ", " },
+                                viTriSpan
+                            }
+                        }
+                    },
+                    new BoxView
+                    {
+                        HeightRequest = 1,
+                        Color = Color.FromHex("#EFEBEBF0"),
+                        HorizontalOptions = LayoutOptions.FillAndExpand
+                    }
+                }
+            };
+        }
+
+        /// <summary>
+        /// Looks up the page's resources first, then the application's. A missing key throws
+        /// KeyNotFoundException while the row is built.
+        /// </summary>
+        object FindStaticResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value;
+            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
+                return value;
+            throw new KeyNotFoundException($"StaticResource not found for key {key}");
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Infra.Common.Form.Models;
+using System.Threading.Tasks;
+
+namespace AppSoatVe.Initialization.Services
+{
+    public interface IStaffProfileService
+    {
+        Task CapNhatThongTinNhanVien(NhanVienModel input);
+        /// <summary>
+        /// source equal to "Camera" uses the camera, and any other value uses the gallery.
+        /// </summary>
+        Task UpdateAvata(NhanVienModel UserProfile, string source);
+    }
+}

@@ -1,0 +1,17 @@
+using Flurl;
+using Flurl.Http;
+using Newtonsoft.Json;
+
+namespace Infra.Common.Adapter
+{
+    /// <summary>
+    /// Backed by short, so values cast to and from short stay within its range.
+    /// </summary>
+    public enum ResfulApiMethod : short
+    {
+        PostJsonAsync, GetAsync, URLEnclosePost
+    }
+
+
+
+}

@@ -1,0 +1,95 @@
+using System;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Widget;
+using AppSoatVe.Common.ConstantsDefines;
+using AppSoatVe.Common.Dto;
+using AppSoatVe.Common.Models;
+using AppSoatVe.Common.Request;
+using AppSoatVe.Common.Services;
+using AppSoatVe.Common.Utils;
+using Xamarin.Forms;
+
+namespace SoatVe.Droid.Receivers
+{
+
+    [Service]
+    [IntentFilter(new[] { "vn.pelrovio.staffterminal.FetchDataService" })]
+    public class FetchDataService : IntentService, IOnDataReceived
+    {
+        private ICommonDataService _commonDataService;
+        private ICommonService _commonService;
+
+        private BroadcastReceiver receiver;
+
+        private static bool isCanceled;
+        private Handler handler;
+
+        protected override async void OnHandleIntent(Intent intent)
+        {
+
+            var filter = new IntentFilter("vn.pelrovio.action.DATA_CANCEL_DATA_UPDATE");
+            receiver = new InternalReceiver(this);
+            RegisterReceiver(receiver, filter);
+            Broastcast(_commonDataService.GetConfigData().LastFetched, _commonDataService.GetConfigData().FetchingStatus, true);
+
+            await FetchData();
+        }
+
+        private async System.Threading.Tasks.Task FetchData()
+        {
+            await _commonService.NapDuLieusAsync();
+        }
+
+        public void OnReceive(Context context, Intent intent)
+        {
+            isCanceled = true;
+        }
+
+        private void Broastcast(DateTime? fetchDate, DataFetchingStatus status, bool isFetchingData)
+        {
+            var intent = new Intent("vn.pelrovio.action.DATA_UPDATED");
+            _commonDataService.GetConfigData().FetchingStatus = status;
+            _commonDataService.GetConfigData().LastFetched = fetchDate ?? DateTime.Now;
+            _commonDataService.GetConfigData().IsFetching = isFetchingData;
+            SendBroadcast(intent);
+        }
+
+        private void BroastcastYeuCau(int num)
+        {
+            var intent = new Intent("vn.pelrovio.action.YEU_CAU_MOI");
+            _commonDataService.GetConfigData().Yeucaumoi = num;
+            SendBroadcast(intent);
+        }
+        private void ShowToast(int resourceId)
+        {
+            handler = new Handler(Looper.MainLooper);
+            handler.Post(() =>
+            {
+                Android.Widget.Toast.MakeText(this, resourceId, ToastLength.Short).Show();
+            });
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            handler = null;
+        }
+    }
+
+    public class InternalReceiver : BroadcastReceiver
+    {
+        private readonly IOnDataReceived _dataReceived;
+
+        public InternalReceiver(IOnDataReceived dataReceived)
+        {
+            this._dataReceived = dataReceived;
+        }
+
+        public override void OnReceive(Context context, Intent intent)
+        {
+            _dataReceived.OnReceive(context, intent);
+        }
+    }
+}

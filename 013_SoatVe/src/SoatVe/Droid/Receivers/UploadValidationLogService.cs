@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Widget;
+using AppSoatVe.Common.ConstantsDefines;
+using AppSoatVe.Common.Dto;
+using AppSoatVe.Common.Models;
+using AppSoatVe.Common.Services;
+using Xamarin.Forms;
+
+namespace SoatVe.Droid.Receivers
+{
+    [Service]
+    [IntentFilter(new[] { "vn.pelrovio.staffterminal.UploadValidationLogService" })]
+    public class UploadValidationLogService : IntentService
+    {
+        private ICommonDataService _commonDataService;
+        private ICommonService _commonService;
+
+        protected override void OnHandleIntent(Intent intent)
+        {
+            if (_commonDataService.GetConfigData().UploadingStatus  == UploadValidationLogsStatus.Fetching)
+                return;
+            Broastcast(UploadValidationLogsStatus.Fetching);
+            UploadData();
+        }
+
+        private void UploadData()
+        {
+            try
+            {
+                var data = _commonDataService.getListLichSuSoatVeChuaUpload().ToList();
+                if (data.Any())
+                {
+                    _commonService.LogLichSuSoatVeAsync(new UploadValidationLogsInput()
+                    {
+                        Data = data.ToList()
+                    }, true);
+                }
+               Broastcast(UploadValidationLogsStatus.None);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void Broastcast(UploadValidationLogsStatus status)
+        {
+            _commonDataService.GetConfigData().UploadingStatus = status;
+            var intent = new Intent("vn.pelrovio.action.UPLOAD_VALIDATION_LOGS_STATE_CHANGED");
+            SendOrderedBroadcast(intent, null);
+        }
+
+        private void ShowToast(int resourceId)
+        {
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                Toast.MakeText(this, resourceId, ToastLength.Short).Show();
+            });
+        }
+    }
+
+}
