@@ -134,7 +134,7 @@ namespace Infra.Common.Adapter
                             {
                                 ret = await url.WithHeader("request_id", "req:mobi:" + request_id)
                                     .WithTimeout(TimeSpan.FromSeconds(Timeout))
-                                    .SetQueryParams(data, NullValueHandling.Remove)
+                                    .SetQueryParams(data, Flurl.NullValueHandling.Remove)
                                     .GetAsync()
                                     .ReceiveJson<ResponseDetail<T>>();
                             }
@@ -143,7 +143,7 @@ namespace Infra.Common.Adapter
                                 ret = await url.WithHeader("request_id", "req:mobi:" + request_id)
                                                 .WithOAuthBearerToken(access_token)
                                                 .WithTimeout(TimeSpan.FromSeconds(Timeout))
-                                                .SetQueryParams(data, NullValueHandling.Remove)
+                                                .SetQueryParams(data, Flurl.NullValueHandling.Remove)
                                                 .GetAsync()
                                                 .ReceiveJson<ResponseDetail<T>>();
                             }
@@ -378,7 +378,7 @@ namespace Infra.Common.Adapter
                                     user_agent = "RestSharp/1.0.0.5"
                                 }, true)
                                 .WithTimeout(TimeSpan.FromSeconds(Timeout))
-                                .SetQueryParams(data, NullValueHandling.Remove)
+                                .SetQueryParams(data, Flurl.NullValueHandling.Remove)
                                 .GetAsync()
                                )
                                 {
@@ -398,7 +398,7 @@ namespace Infra.Common.Adapter
 
                                 }, true)
                                 .WithTimeout(TimeSpan.FromSeconds(Timeout))
-                                .SetQueryParams(data, NullValueHandling.Remove)
+                                .SetQueryParams(data, Flurl.NullValueHandling.Remove)
                                 .GetAsync()
                                 )
                                 {
@@ -739,7 +739,7 @@ namespace Infra.Common.Adapter
                                     user_agent = "RestSharp/1.0.0.5"
                                 }, true)
                                 .WithTimeout(TimeSpan.FromSeconds(Timeout))
-                                .SetQueryParams(data, NullValueHandling.Remove)
+                                .SetQueryParams(data, Flurl.NullValueHandling.Remove)
                                 .GetAsync()
                                )
                                 {
@@ -759,7 +759,7 @@ namespace Infra.Common.Adapter
 
                                 }, true)
                                 .WithTimeout(TimeSpan.FromSeconds(Timeout))
-                                .SetQueryParams(data, NullValueHandling.Remove)
+                                .SetQueryParams(data, Flurl.NullValueHandling.Remove)
                                 .GetAsync()
                                 )
                                 {

@@ -9,7 +9,9 @@ namespace Infra.Common.Adapter
     /// </summary>
     public enum ResfulApiMethod : short
     {
-        PostJsonAsync, GetAsync, URLEnclosePost
+        PostJsonAsync, GetAsync, URLEnclosePost,
+        // Names the adapters call the same methods by.
+        POST = PostJsonAsync, Post = PostJsonAsync, GET = GetAsync, FORM = URLEnclosePost
     }
 
 

@@ -2,7 +2,6 @@ using Infra.Common.Form.Services;
 using Newtonsoft.Json;
 using System;
 using Xamarin.Forms;
-using PanCardView.Extensions;
 
 namespace Infra.Common.Form.Controls
 {
@@ -21,6 +20,7 @@ namespace Infra.Common.Form.Controls
         Number,
         SignDecimalNumber,
         SignNumber,
+        Numeric,
     }
 
     /// <summary>
@@ -32,5 +32,6 @@ namespace Infra.Common.Form.Controls
         Send,
         Done,
         Go,
+        Next,
     }
 }
