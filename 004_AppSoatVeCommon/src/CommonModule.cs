@@ -1,3 +1,6 @@
+using AppSoatVe.Common.Services;
+using AppSoatVe.Common.ViewModels;
+using AppSoatVe.Common.Views;
 using Prism.Ioc;
 using Prism.Modularity;
 
@@ -10,6 +13,20 @@ namespace AppSoatVe.Common
         /// </summary>
         public void OnInitialized(IContainerProvider containerProvider)
         {
+        }
+
+        /// <summary>
+        /// The services hold the shared cache and subscribe to events, so each is one instance for
+        /// the app. Pages are named as their callers navigate to them.
+        /// </summary>
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<ICommonDataService, CommonDataService>();
+            containerRegistry.RegisterSingleton<ICommonService, CommonService>();
+            containerRegistry.RegisterForNavigation<TimVe, TimVeViewModel>("timve");
+            containerRegistry.RegisterForNavigation<ChiTietVe, ChiTietVeViewModel>("chitietve");
+            containerRegistry.RegisterForNavigation<DetailImage, DetailImageViewModel>("DetailImage");
+            containerRegistry.RegisterForNavigation<VeBoSungPage, VeBoSungPageViewModel>();
         }
     }
 }

@@ -80,7 +80,9 @@ namespace AppSoatVe.Common.Models
     public enum UploadValidationLogsStatus
     {
         Done,
-        InProgress
+        InProgress,
+        Fetching,
+        None
     }
     /// <summary>
     /// Implicit values start at 0 in declared order; append new methods at the end.

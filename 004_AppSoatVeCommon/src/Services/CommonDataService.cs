@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using AppSoatVe.Common.Globals;
 
 using System.Linq;
 using Xamarin.Forms;

@@ -16,7 +16,7 @@ namespace AppSoatVe.Common.Services
         /// The flag selects whether cached data is cleared before initialisation; the result
         /// reports success.
         /// </summary>
-        bool InitCacheData(bool ClearCacheData);
+        bool InitCacheData(bool ClearCacheData = false);
 
         void ClearCache();
 

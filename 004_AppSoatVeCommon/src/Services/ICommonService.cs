@@ -23,7 +23,7 @@ namespace AppSoatVe.Common.Services
         /// <summary>
         /// isList tells whether the input carries several logs or a single one.
         /// </summary>
-        Task LogLichSuSoatVeAsync(UploadValidationLogsInput input, bool isList);
+        Task LogLichSuSoatVeAsync(UploadValidationLogsInput input, bool isList = false);
 
         Task GetSettingsAsync();
 

@@ -18,7 +18,6 @@ using Plugin.Toast;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using AppSoatVe.Common.Events;
-using Infra.CloudStorage.Models;
 using Infra.Common.Config;
 using AppSoatVe.Common.Helpers;
 
@@ -268,7 +267,7 @@ namespace AppSoatVe.Common.ViewModels
         {
             if (_task == null || (_task != null && _task.IsCompleted))
             {
-                _task = _navigationService.NavigateAsync(nameof(SoatVePage));
+                _task = _navigationService.NavigateAsync("SoatVePage");
             }
         }
 
