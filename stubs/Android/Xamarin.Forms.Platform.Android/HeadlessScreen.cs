@@ -1,0 +1,167 @@
+// Stand-in for Xamarin.Forms' Android renderers, written for this app: a screen with nothing drawn. It tells
+// pages when they appear and disappear, keeps the open alerts and action sheets, and runs work on the UI thread.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms.Internals;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    /// <summary>An open alert or action sheet; Answer taps one of its Buttons.</summary>
+    public sealed class HeadlessDialog
+    {
+        private readonly Action<string> _answer;
+
+        internal HeadlessDialog(string title, string message, string accept, string cancel, IEnumerable<string> buttons, Action<string> answer)
+        {
+            Title = title;
+            Message = message;
+            Accept = accept;
+            Cancel = cancel;
+            Buttons = buttons.Where(b => !string.IsNullOrEmpty(b)).ToList();
+            _answer = answer;
+        }
+
+        public string Title { get; }
+        public string Message { get; }
+        /// <summary>The alert's accept button (null on an action sheet or a one-button alert).</summary>
+        public string Accept { get; }
+        public string Cancel { get; }
+        /// <summary>Every button, in the order shown.</summary>
+        public IReadOnlyList<string> Buttons { get; }
+
+        public void Answer(string button)
+        {
+            if (!Buttons.Contains(button)) throw new ArgumentException($"No button '{button}' on '{Title}'", nameof(button));
+            HeadlessScreen.Close(this);
+            UiThread.Instance.Post(_ => _answer(button), null);
+        }
+    }
+
+    public static class HeadlessScreen
+    {
+        private static readonly object Subscriber = new object();
+        private static readonly List<HeadlessDialog> OpenDialogs = new List<HeadlessDialog>();
+        private static readonly ConditionalWeakTable<Page, object> Watched = new ConditionalWeakTable<Page, object>();
+        private static List<Page> _shown = new List<Page>();
+        private static int _refreshPending;
+
+        /// <summary>Receives the addresses the app opens (Device.OpenUri); the host sets it.</summary>
+        public static Action<Uri> OpenUri { get; set; }
+
+        /// <summary>Exceptions nothing caught on the UI thread (they are also written to standard error).</summary>
+        public static event Action<Exception> UnhandledException;
+
+        /// <summary>The open alerts and action sheets, oldest first.</summary>
+        public static IReadOnlyList<HeadlessDialog> Dialogs
+        {
+            get { lock (OpenDialogs) return OpenDialogs.ToList(); }
+        }
+
+        /// <summary>The page on screen: the top modal page or the main page, followed into its containers.</summary>
+        public static Page CurrentPage
+        {
+            get
+            {
+                Page page = Application.Current?.NavigationProxy.ModalStack.LastOrDefault() ?? Application.Current?.MainPage;
+                for (Page inner = page; inner != null; )
+                {
+                    page = inner;
+                    inner = page is NavigationPage n ? n.CurrentPage
+                        : page is FlyoutPage f ? (f.IsPresented ? f.Flyout : f.Detail)
+                        : page is TabbedPage t ? t.CurrentPage : null;
+                }
+                return page;
+            }
+        }
+
+        /// <summary>Answers the newest open dialog with the button of that text.</summary>
+        public static void Answer(string button)
+            => (Dialogs.LastOrDefault() ?? throw new InvalidOperationException("No dialog is open")).Answer(button);
+
+        public static Task RunOnUiAsync(Action action) => RunOnUiAsync(() => { action(); return true; });
+
+        public static Task<T> RunOnUiAsync<T>(Func<T> func)
+        {
+            var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            UiThread.Instance.Post(_ =>
+            {
+                try { done.SetResult(func()); }
+                catch (Exception e) { done.SetException(e); }
+            }, null);
+            return done.Task;
+        }
+
+        /// <summary>Runs func on the UI thread (its awaits come back there) and completes when its task does.</summary>
+        public static Task RunOnUiAsync(Func<Task> func) => RunOnUiAsync<Task>(func).Unwrap();
+        public static Task<T> RunOnUiAsync<T>(Func<Task<T>> func) => RunOnUiAsync<Task<T>>(func).Unwrap();
+
+        internal static void Report(Exception e)
+        {
+            Console.Error.WriteLine("Unhandled exception on the UI thread: " + e);
+            UnhandledException?.Invoke(e);
+        }
+
+        internal static void Close(HeadlessDialog dialog)
+        {
+            lock (OpenDialogs) OpenDialogs.Remove(dialog);
+        }
+
+        private static void Open(HeadlessDialog dialog)
+        {
+            lock (OpenDialogs) OpenDialogs.Add(dialog);
+        }
+
+        internal static void Listen()
+        {
+            MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, a) => Open(new HeadlessDialog(
+                a.Title, a.Message, a.Accept, a.Cancel, new[] { a.Accept, a.Cancel }, b => a.SetResult(b == a.Accept))));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName, (page, a) => Open(new HeadlessDialog(
+                a.Title, null, null, a.Cancel, new[] { a.Destruction }.Concat(a.Buttons).Append(a.Cancel), a.SetResult)));
+        }
+
+        /// <summary>Follows the application's main page and modal stack, as the renderers would.</summary>
+        internal static void Attach(Application app)
+        {
+            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Refresh(); };
+            app.ModalPushed += (s, e) => Refresh();
+            app.ModalPopped += (s, e) => Refresh();
+        }
+
+        /// <summary>After the current work on the UI thread: pages that left the screen disappear, new ones appear.</summary>
+        private static void Refresh()
+        {
+            if (Interlocked.Exchange(ref _refreshPending, 1) == 1) return;
+            UiThread.Instance.Post(_ =>
+            {
+                _refreshPending = 0;
+                var shown = new List<Page>();
+                void Walk(Page page)
+                {
+                    if (page == null || shown.Contains(page)) return;
+                    shown.Add(page);
+                    if (!Watched.TryGetValue(page, out _))
+                    {
+                        Watched.Add(page, null);
+                        page.PropertyChanged += (s, e) => { if (e.PropertyName is "CurrentPage" or "Detail" or "Flyout") Refresh(); };
+                    }
+                    if (page is NavigationPage n) Walk(n.CurrentPage);
+                    else if (page is FlyoutPage f) { Walk(f.Flyout); Walk(f.Detail); }
+                    else if (page is TabbedPage t) Walk(t.CurrentPage);
+                }
+                Application app = Application.Current;
+                Walk(app?.NavigationProxy.ModalStack.LastOrDefault() ?? app?.MainPage);
+                foreach (Page gone in Enumerable.Reverse(_shown).Where(p => !shown.Contains(p))) gone.SendDisappearing();
+                foreach (Page page in shown.Where(p => !_shown.Contains(p)))
+                {
+                    page.IsPlatformEnabled = true;
+                    page.SendAppearing();
+                }
+                _shown = shown;
+            }, null);
+        }
+    }
+}
