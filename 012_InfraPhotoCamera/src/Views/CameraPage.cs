@@ -18,7 +18,7 @@ namespace Infra.PhotoCamera.Views
 
         public CameraPage()
         {
-            SetValue(NavigationPage.HasNavigationBarProperty, false);
+            SetValue(Xamarin.Forms.NavigationPage.HasNavigationBarProperty, false);
             BackgroundColor = Color.Black;
             On<iOS>().SetUseSafeArea(true);
         }
