@@ -8,6 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Linq;
+using System.Text.Json.Serialization.Metadata;
 
 namespace AppSoatVe.Server
 {
@@ -39,7 +40,15 @@ namespace AppSoatVe.Server
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             builder.Services.AddSingleton(ServerState.Load());
             // Property names as the app's classes spell them; enums as numbers, as the app sends them.
-            builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
+            // The models' display colours stay out of the answers.
+            builder.Services.ConfigureHttpJsonOptions(o =>
+            {
+                o.SerializerOptions.PropertyNamingPolicy = null;
+                o.SerializerOptions.TypeInfoResolver = new DefaultJsonTypeInfoResolver
+                {
+                    Modifiers = { t => { foreach (var p in t.Properties.Where(p => p.PropertyType == typeof(Xamarin.Forms.Color)).ToList()) t.Properties.Remove(p); } }
+                };
+            });
 
             var app = builder.Build();
             AuthEndpoints.Map(app);

@@ -1,0 +1,126 @@
+using AppSoatVe.Common.Adapter;
+using AppSoatVe.Common.Dto;
+using AppSoatVe.Common.Events;
+using AppSoatVe.Common.Models;
+using Infra.Common.Events;
+using Infra.Common.Helpers;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace AppSoatVe.Tests
+{
+    public class CommonServiceTests
+    {
+        private static string TrainKey(string macTau) => macTau + "@" + DateTime.Today.ToString("yyyy-MM-dd");
+
+        [Fact]
+        public async Task Search_FindsACachedTicketWithoutTheServer()
+        {
+            using var app = new AppSession();
+            app.Data.getListTicket().Add(new DMTicket { TicketId = 99000001, BookingCode = "LOCAL1", Status = "B" });
+            app.Server.Dispose();
+
+            var found = app.Next<FinishTimKiemVeEvent, BackGrndMsg>();
+            await app.Common.TraTimTicketsAsync(new SearchTicketsInput { Keyword = "local1" });
+
+            var msg = await found;
+            Assert.Equal("SUCCESS", msg.Code);
+            Assert.Equal(99000001, Assert.Single((IEnumerable<DMTicket>)msg.Data).TicketId);
+        }
+
+        [Fact]
+        public async Task Search_AsksTheServerOnACacheMiss_AndDropsReturnedTickets()
+        {
+            using var app = new AppSession();
+            await app.Common.GetListDoiTuongAsync();
+            await app.Common.GetListLoaiChoAsync();
+
+            var found = app.Next<FinishTimKiemVeEvent, BackGrndMsg>();
+            await app.Common.TraTimTicketsAsync(new SearchTicketsInput { Keyword = "p95w77" });
+
+            var ticket = Assert.Single((IEnumerable<DMTicket>)(await found).Data);
+            Assert.Equal(71000107, ticket.TicketId);
+            Assert.Equal("Cán bộ công nhân viên đường sắt", ticket.TenDoiTuong);
+            Assert.Equal("Ngồi mềm điều hòa (toa 56 chỗ)", ticket.TenLoaiCho);
+        }
+
+        [Fact]
+        public async Task NapDuLieu_ForATrain_ReplacesTheCachedTicketsAndLogs()
+        {
+            using var app = new AppSession();
+            var config = app.Data.GetConfigData();
+            config.ChucDanh = ChucDanh.SoatVeTau;
+            config.MacTau = "SE1";
+            config.NgayXP = DateTime.Today;
+            app.Data.getListTicket().Add(new DMTicket { TicketId = 1, MacTau = "SE9", Status = "B" });
+            app.Data.getListLichSuSoatVe().Add(new ValidationLog { TicketId = 1, Uploaded = true });
+
+            var finished = app.Next<FinishNapDuLieuEvent, BackGrndMsg>();
+            await app.Common.NapDuLieusAsync();
+
+            Assert.Equal("SUCCESS", (await finished).Code);
+            var tickets = app.Data.getListTicket();
+            Assert.Equal(18, tickets.Count);
+            Assert.All(tickets, x => Assert.True(x.MacTau == "SE1" && x.NgayXP == DateTime.Today));
+            Assert.Equal(new long[] { 71000101, 71000102, 71000106 }, app.Data.getListLichSuSoatVe().Select(x => x.TicketId).OrderBy(x => x));
+            Assert.Equal(ValidatedMethod.DirectKey, app.Data.getListLichSuSoatVe().Single(x => x.TicketId == 71000102).Method);
+            Assert.Equal(2, config.Yeucaumoi);
+        }
+
+        [Fact]
+        public async Task MarkValidated_QueuesALog_ThatTheUploadSendsOnceAndMovesToTheUploadedList()
+        {
+            using var app = new AppSession();
+            app.Data.GetConfigData().ChucDanh = ChucDanh.SoatVeTau;
+
+            await app.Common.MarkValidated(new DMTicket { TicketId = 71000103 }, null);
+            var log = Assert.Single(app.Data.getListLichSuSoatVeChuaUpload());
+            Assert.Equal(ValidationLocation.Train, log.Location);
+            Assert.False(log.Uploaded);
+
+            var sent = app.Next<FinishLogListLichSuSoatVeEvent, BackGrndMsg>();
+            await app.Common.LogLichSuSoatVeAsync(new UploadValidationLogsInput { Data = app.Data.getListLichSuSoatVeChuaUpload().ToList() }, true);
+
+            Assert.Equal(ResultCode.Success, ((UploadValidationLog)(await sent).Data).Result);
+            Assert.Empty(app.Data.getListLichSuSoatVeChuaUpload());
+            Assert.True(Assert.Single(app.Data.getListLichSuSoatVe()).Uploaded);
+            var onServer = await DatabaseApiAdapter.GetLichSuSoatVeAllAsync(new GetValidationLogsAllInput { ListTicketId = TrainKey("SE1") }, Settings.Current.UserName, Settings.Current.AccessToken);
+            Assert.Single(onServer.Data, x => x.TicketId == 71000103);
+        }
+
+        [Fact]
+        public async Task Upload_ThatFails_LeavesTheLogPending()
+        {
+            using var app = new AppSession();
+            await app.Common.MarkValidated(new DMTicket { TicketId = 71000103 }, null);
+            var log = app.Data.getListLichSuSoatVeChuaUpload().Single();
+            log.Uploaded = true;
+            app.Server.Dispose();
+
+            var sent = app.Next<FinishLogLichSuSoatVeEvent, BackGrndMsg>();
+            await app.Common.LogLichSuSoatVeAsync(new UploadValidationLogsInput { Data = new List<ValidationLog> { log } });
+
+            Assert.Equal("ERROR", (await sent).Code);
+            Assert.Same(log, Assert.Single(app.Data.getListLichSuSoatVeChuaUpload()));
+            Assert.False(log.Uploaded);
+            Assert.Empty(app.Data.getListLichSuSoatVe());
+        }
+
+        [Fact]
+        public async Task UpdateValidationLog_SetsTheResultOfTheNewestPendingLog()
+        {
+            using var app = new AppSession();
+            await app.Common.MarkValidated(new DMTicket { TicketId = 71000103 }, null);
+            await app.Common.MarkValidated(new DMTicket { TicketId = 71000103 }, null);
+
+            await app.Data.UpdateValidationLog(71000103, (int)ResultCode.OK);
+
+            var logs = app.Data.getListLichSuSoatVeChuaUpload();
+            Assert.Equal(ResultCode.InValidated, logs[0].Result);
+            Assert.Equal(ResultCode.OK, logs[1].Result);
+        }
+    }
+}
