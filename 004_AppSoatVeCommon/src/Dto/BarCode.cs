@@ -62,4 +62,16 @@ namespace AppSoatVe.Common.Dto
             }
         }
     }
+
+    /// <summary>
+    /// Upload state of a luggage scan. A scan is saved as New and the upload loop picks UnSent:
+    /// the two are one value.
+    /// </summary>
+    public enum BarCodeStatus
+    {
+        New = 0,
+        UnSent = New,
+        Sending = 1,
+        ErrorSending = 2
+    }
 }

@@ -115,4 +115,18 @@ namespace AppSoatVe.Common.Dto
     public class CheckUpdateInput
     {
     }
+
+    /// <summary>
+    /// The device asking to be registered.
+    /// </summary>
+    public class DeviceInfoInput
+    {
+        public string DeviceKey { get; set; }
+        public string SerialNumber { get; set; }
+        public string IMEI { get; set; }
+        public string Manufacturer { get; set; }
+        public string Model { get; set; }
+        public string Platform { get; set; }
+        public string PlatformVersion { get; set; }
+    }
 }

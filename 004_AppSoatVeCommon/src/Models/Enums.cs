@@ -60,18 +60,6 @@ namespace AppSoatVe.Common.Models
     }
 
     /// <summary>
-    /// Upload state of a luggage scan. A scan is saved as New and the upload loop picks UnSent:
-    /// the two are one value.
-    /// </summary>
-    public enum BarCodeStatus
-    {
-        New = 0,
-        UnSent = New,
-        Sending = 1,
-        ErrorSending = 2
-    }
-
-    /// <summary>
     /// State of the background data load, as the Android fetch service reports it.
     /// </summary>
     public enum DataFetchingStatus
