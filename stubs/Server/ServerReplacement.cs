@@ -31,7 +31,7 @@ namespace AppSoatVe.Server
             var app = Build(new[] { "--urls", url ?? "http://127.0.0.1:0" });
             app.StartAsync().GetAwaiter().GetResult();
             var address = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
-            return new RunningServer(app, address.TrimEnd('/') + "/", app.Services.GetRequiredService<ServerState>());
+            return new RunningServer(app, address.TrimEnd('/') + "/");
         }
 
         public static WebApplication Build(string[] args)
@@ -65,13 +65,11 @@ namespace AppSoatVe.Server
         /// Root address ending in '/', e.g. "http://127.0.0.1:41234/".
         /// </summary>
         public string Url { get; }
-        public ServerState State { get; }
 
-        internal RunningServer(WebApplication app, string url, ServerState state)
+        internal RunningServer(WebApplication app, string url)
         {
             _app = app;
             Url = url;
-            State = state;
         }
 
         public void Dispose()

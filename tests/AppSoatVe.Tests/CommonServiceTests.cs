@@ -113,14 +113,14 @@ namespace AppSoatVe.Tests
         public async Task UpdateValidationLog_SetsTheResultOfTheNewestPendingLog()
         {
             using var app = new AppSession();
-            await app.Common.MarkValidated(new DMTicket { TicketId = 71000103 }, null);
-            await app.Common.MarkValidated(new DMTicket { TicketId = 71000103 }, null);
-
-            await app.Data.UpdateValidationLog(71000103, (int)ResultCode.OK);
-
             var logs = app.Data.getListLichSuSoatVeChuaUpload();
-            Assert.Equal(ResultCode.InValidated, logs[0].Result);
-            Assert.Equal(ResultCode.OK, logs[1].Result);
+            logs.Add(new ValidationLog { TicketId = 71000103, Result = ResultCode.InValidated });
+            logs.Add(new ValidationLog { TicketId = 71000103, Result = ResultCode.InValidated });
+            logs.Add(new ValidationLog { TicketId = 71000104, Result = ResultCode.InValidated });
+
+            await app.Data.UpdateValidationLog(71000103, (int)ResultCode.TicketReturned);
+
+            Assert.Equal(new[] { ResultCode.InValidated, ResultCode.TicketReturned, ResultCode.InValidated }, logs.Select(x => x.Result));
         }
     }
 }

@@ -32,8 +32,8 @@ namespace AppSoatVe.Common.Models
     }
 
     /// <summary>
-    /// Outcome of a check. InValidated (-1) marks a log that waits for its result; such logs are
-    /// not picked by the background upload.
+    /// Outcome of a check. OK, the default, is a check done; InValidated (-1) marks a log that waits
+    /// for its result, which the background upload does not pick.
     /// </summary>
     public enum ResultCode
     {

@@ -3,8 +3,8 @@ using System;
 namespace AppSoatVe.Common.Models
 {
     /// <summary>
-    /// One check of one ticket. A new log waits (Result InValidated) until its result is known;
-    /// Uploaded tells whether the server has it.
+    /// One check of one ticket. Result InValidated marks a log still waiting for its result, which
+    /// the background upload leaves alone; Uploaded tells whether the server has it.
     /// </summary>
     public class ValidationLog
     {
@@ -13,7 +13,7 @@ namespace AppSoatVe.Common.Models
         public string QRCode { get; set; }
         public ValidatedMethod Method { get; set; }
         public CheckType CheckType { get; set; }
-        public ResultCode Result { get; set; } = ResultCode.InValidated;
+        public ResultCode Result { get; set; }
         public DateTime ThoiGianSoat { get; set; }
         public string UserName { get; set; }
         public string DeviceId { get; set; }

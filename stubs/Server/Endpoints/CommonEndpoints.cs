@@ -129,19 +129,23 @@ namespace AppSoatVe.Server.Endpoints
             // MaNV is the member's user name in lower case.
             app.MapPost(Api + "GetDSNhanVienPhanViecByMacTauNgayXP", (GetDSNhanVienPhanViecByMacTauNgayXPInput input, ServerState s) =>
             {
-                var crew = CrewOf(s, input);
-                if (crew == null)
-                    return new GetListPhanCongViecByMacTauNgayXPOutput { Status = 1, data = new List<PhanCongLamViecTrenTau>() };
                 lock (s.Lock)
+                {
+                    var crew = CrewOf(s, input);
+                    if (crew == null)
+                        return new GetListPhanCongViecByMacTauNgayXPOutput { Status = 1, data = new List<PhanCongLamViecTrenTau>() };
                     return new GetListPhanCongViecByMacTauNgayXPOutput { Status = 0, data = crew.Members.Select(x => Assignment(s, x)).ToList() };
+                }
             });
 
             app.MapPost(Api + "GetPhanCongLamViec", (GetDSNhanVienPhanViecByMacTauNgayXPInput input, ServerState s, HttpContext ctx) =>
             {
                 var user = AuthEndpoints.UserOf(s, ctx);
-                var member = CrewOf(s, input)?.Members.FirstOrDefault(x => x.UserName == user.UserName);
                 lock (s.Lock)
+                {
+                    var member = CrewOf(s, input)?.Members.FirstOrDefault(x => x.UserName == user.UserName);
                     return member == null ? Results.Json<PhanCongLamViecTrenTau>(null) : Results.Json(Assignment(s, member));
+                }
             });
 
             // The caller assigns tasks within the crew they belong to (the latest run up to
