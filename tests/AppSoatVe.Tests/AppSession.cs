@@ -58,8 +58,7 @@ namespace AppSoatVe.Tests
         public AppSession(string userName = "soatve01", string password = "SoatVe@123")
         {
             Server = ServerReplacement.Start();
-            Configuration.product_env = false;
-            Configuration.Dev_Web_api = Server.Url + "soatve/";
+            Configuration.Server = Server.Url;
             DBApiAdapterBase.eventAggregator = Events;
             DBApiAdapterBase.RenewTokenTask = null;
 
@@ -98,7 +97,6 @@ namespace AppSoatVe.Tests
         public void Dispose()
         {
             Server.Dispose();
-            Configuration.product_env = true;
         }
     }
 }

@@ -10,9 +10,14 @@ namespace Infra.Common.Config
     /// </summary>
     public static class Configuration
     {
-        public static readonly string Server = Root(Environment.GetEnvironmentVariable("APPSOATVE_SERVER") ?? "http://127.0.0.1:5080/");
+        private static string _server = Slash(Environment.GetEnvironmentVariable("APPSOATVE_SERVER") ?? "http://127.0.0.1:5080/");
+        public static string Server
+        {
+            get => _server;
+            set => _server = Slash(value);
+        }
 
-        private static string Root(string url) => url.EndsWith("/") ? url : url + "/";
+        private static string Slash(string url) => url.EndsWith("/") ? url : url + "/";
 
         public static bool product_env { get; set; } = true;
         /// <summary>
