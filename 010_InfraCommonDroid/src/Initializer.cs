@@ -21,12 +21,13 @@ namespace Infra.Common.Droid
     public static class Initializer
     {
         /// <summary>
-        /// Nothing here assigns this, so it stays null.
+        /// The main activity InitService was given.
         /// </summary>
         public static Activity CurrentContext { get; private set; }
 
         public static void InitService(Activity activity, Bundle bundle)
         {
+            CurrentContext = activity;
             // Essentials and CurrentActivity are initialised first, since the registered services
             // may depend on the current activity.
             Platform.Init(activity,bundle);

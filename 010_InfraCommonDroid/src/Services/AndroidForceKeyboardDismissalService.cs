@@ -4,7 +4,6 @@ using Android.App;
 using Android.Content;
 using Android.Views;
 using Android.Views.InputMethods;
-using Java.Interop;
 using Infra.Common.Helpers;
 using Java.Lang;
 using Plugin.CurrentActivity;

@@ -1,6 +1,8 @@
 // Stand-in for Xamarin.Forms' Android renderers, written for this app: a screen with nothing drawn. It tells
-// pages when they appear and disappear, keeps the open alerts and action sheets, and runs work on the UI thread.
+// pages when they appear and disappear, keeps the open alerts and action sheets, gives focus to the inputs asked
+// for it (the soft keyboard comes with a text input's focus), and runs work on the UI thread.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -46,11 +48,25 @@ namespace Xamarin.Forms.Platform.Android
         private static readonly object Subscriber = new object();
         private static readonly List<HeadlessDialog> OpenDialogs = new List<HeadlessDialog>();
         private static readonly ConditionalWeakTable<Page, object> Watched = new ConditionalWeakTable<Page, object>();
+        private static readonly ConditionalWeakTable<VisualElement, object> Hooked = new ConditionalWeakTable<VisualElement, object>();
         private static List<Page> _shown = new List<Page>();
         private static int _refreshPending;
 
         /// <summary>Receives the addresses the app opens (Device.OpenUri); the host sets it.</summary>
         public static Action<Uri> OpenUri { get; set; }
+
+        /// <summary>What the device shows besides the page (sounds, vibration, permission prompts, started activities), oldest first.</summary>
+        public static ConcurrentQueue<string> Output { get; } = new ConcurrentQueue<string>();
+
+        /// <summary>The camera app, for a photo the host hands in (camera FILE) that no scanner takes; true when it took it.
+        /// Nothing takes photos yet: the camera page's Android side sets this.</summary>
+        public static Func<string, bool> TakePhoto { get; set; }
+
+        /// <summary>The element with the focus (on the UI thread), or null.</summary>
+        internal static VisualElement Focused { get; private set; }
+
+        /// <summary>True while the soft keyboard is up.</summary>
+        internal static bool KeyboardShown { get; private set; }
 
         /// <summary>Exceptions nothing caught on the UI thread (they are also written to standard error).</summary>
         public static event Action<Exception> UnhandledException;
@@ -99,9 +115,47 @@ namespace Xamarin.Forms.Platform.Android
         public static Task RunOnUiAsync(Func<Task> func) => RunOnUiAsync<Task>(func).Unwrap();
         public static Task<T> RunOnUiAsync<T>(Func<Task<T>> func) => RunOnUiAsync<Task<T>>(func).Unwrap();
 
+        /// <summary>Gives the element the focus (taking it from the one that had it) or takes it away; a text input's
+        /// focus brings the keyboard up, losing it puts the keyboard away.</summary>
+        internal static void SetFocus(VisualElement element, bool focus)
+        {
+            if (focus && Focused != element)
+            {
+                if (Focused != null) SetFocus(Focused, false);
+                Focused = element;
+                element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                if (element is InputView || element is SearchBar) ShowKeyboard(true);
+            }
+            else if (!focus && Focused == element)
+            {
+                Focused = null;
+                element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                ShowKeyboard(false);
+            }
+        }
+
+        /// <summary>Brings the keyboard up or puts it away (the window's layout then changes); true when it was up.</summary>
+        internal static bool ShowKeyboard(bool show)
+        {
+            bool was = KeyboardShown;
+            KeyboardShown = show;
+            if (was != show) UiThread.Instance.Post(_ => global::Android.App.AndroidDevice.Activity?.Window.Observer.DispatchOnGlobalLayout(), null);
+            return was;
+        }
+
+        private static void Hook(Element element)
+        {
+            if (element is VisualElement visual && Hooked.TryAdd(visual, null))
+                ((IVisualElementController)visual).FocusChangeRequested += (s, e) =>
+                {
+                    e.Result = true;
+                    SetFocus(visual, e.Focus);
+                };
+        }
+
         internal static void Report(Exception e)
         {
-            Console.Error.WriteLine("Unhandled exception on the UI thread: " + e);
+            Console.Error.WriteLine("Unhandled exception: " + e);
             UnhandledException?.Invoke(e);
         }
 
@@ -147,6 +201,9 @@ namespace Xamarin.Forms.Platform.Android
                     {
                         Watched.Add(page, null);
                         page.PropertyChanged += (s, e) => { if (e.PropertyName is "CurrentPage" or "Detail" or "Flyout") Refresh(); };
+                        Hook(page);
+                        foreach (Element descendant in ((IElementController)page).Descendants()) Hook(descendant);
+                        page.DescendantAdded += (s, e) => Hook(e.Element);
                     }
                     if (page is NavigationPage n) Walk(n.CurrentPage);
                     else if (page is FlyoutPage f) { Walk(f.Flyout); Walk(f.Detail); }
@@ -154,6 +211,9 @@ namespace Xamarin.Forms.Platform.Android
                 }
                 Application app = Application.Current;
                 Walk(app?.NavigationProxy.ModalStack.LastOrDefault() ?? app?.MainPage);
+                Element owner = Focused;
+                while (owner != null && !(owner is Page)) owner = owner.Parent;
+                if (Focused != null && !shown.Contains(owner)) SetFocus(Focused, false);
                 foreach (Page gone in Enumerable.Reverse(_shown).Where(p => !shown.Contains(p))) gone.SendDisappearing();
                 foreach (Page page in shown.Where(p => !_shown.Contains(p)))
                 {
