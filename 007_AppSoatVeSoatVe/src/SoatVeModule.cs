@@ -1,21 +1,9 @@
-using AppSoatVe.Shared.Services;
-using AppSoatVe.SoatVe.Interfaces.Api;
-using AppSoatVe.SoatVe.Interfaces.Db;
-using AppSoatVe.SoatVe.Interfaces.Repositories;
-using AppSoatVe.SoatVe.Repositories;
-using AppSoatVe.SoatVe.Repositories.Api;
-using AppSoatVe.SoatVe.Repositories.Db;
 using AppSoatVe.SoatVe.Services;
+using AppSoatVe.SoatVe.ViewModels;
 using AppSoatVe.SoatVe.Views;
-using AppSoatVe.SoatVe.Views.Constantes;
-using AppSoatVe.SoatVe.Views.ListadoVentas;
-using AppSoatVe.SoatVe.Views.Procesar;
 using Prism.Ioc;
 using Prism.Modularity;
-using Infra.Common.Base.AppExt;
-using AppSoatVe.SoatVe.Core;
 using Prism.Events;
-using AppSoatVe.SoatVe.Mock;
 
 namespace AppSoatVe.SoatVe
 {
@@ -28,6 +16,29 @@ namespace AppSoatVe.SoatVe
         /// </summary>
         public void OnInitialized(IContainerProvider containerProvider)
         {
+        }
+
+        /// <summary>
+        /// The service is one instance for the app. Pages go under the names their callers
+        /// navigate by, which are their class names (the menu uses them too).
+        /// </summary>
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<ISoatVeService, SoatVeService>();
+            containerRegistry.RegisterForNavigation<SoatVePage, SoatVePageViewModel>();
+            containerRegistry.RegisterForNavigation<NapDuLieuPage, NapDuLieuPageViewModel>();
+            containerRegistry.RegisterForNavigation<BarCodeScanPage, BarCodeScanPageViewModel>();
+            containerRegistry.RegisterForNavigation<SoatHanhLyTimGaXuongPage, SoatHanhLyTimGaXuongPageViewModel>();
+            containerRegistry.RegisterForNavigation<SoDoToaPage, SoDoToaPageViewModel>();
+            containerRegistry.RegisterForNavigation<LichSuSoatVePage, LichSuSoatVePageViewModel>();
+            containerRegistry.RegisterForNavigation<PhanCongLamViecPage, PhanCongLamViecPageViewModel>();
+            containerRegistry.RegisterForNavigation<ThietLapPage, ThietLapPageViewModel>();
+            containerRegistry.RegisterForNavigation<GioTauGiaVePage, GioTauGiaVePageViewModel>();
+            containerRegistry.RegisterForNavigation<VeConTauGaPage, VeConTauGaPageViewModel>();
+            containerRegistry.RegisterForNavigation<YeuCauSoatVePage, YeuCauSoatVePageViewModel>();
+            containerRegistry.RegisterForNavigation<SoatHanhLyPage, SoatHanhLyPageViewModel>();
+            containerRegistry.RegisterForNavigation<BarCodeHanhLyPage, BarCodeHanhLyPageViewModel>();
+            containerRegistry.RegisterForNavigation<ThongTinHangLePage, ThongTinHangLePageViewModel>();
         }
     }
 }

@@ -34,7 +34,8 @@ namespace AppSoatVe.Common.Dto
         }
 
         /// <summary>
-        /// FontAwesome glyph of the upload state: clock (waiting), spinner (sending), warning (failed).
+        /// FontAwesome glyph of the upload state: clock (waiting), spinner (sending), warning (failed),
+        /// check (sent).
         /// </summary>
         public string IconStatus
         {
@@ -44,6 +45,7 @@ namespace AppSoatVe.Common.Dto
                 {
                     case BarCodeStatus.Sending: return "\uf110";
                     case BarCodeStatus.ErrorSending: return "\uf071";
+                    case BarCodeStatus.Sent: return "\uf00c";
                     default: return "\uf017";
                 }
             }
@@ -57,6 +59,7 @@ namespace AppSoatVe.Common.Dto
                 {
                     case BarCodeStatus.Sending: return Color.FromHex("#0697DB");
                     case BarCodeStatus.ErrorSending: return Color.Red;
+                    case BarCodeStatus.Sent: return Color.Green;
                     default: return Color.Gray;
                 }
             }
@@ -72,6 +75,7 @@ namespace AppSoatVe.Common.Dto
         New = 0,
         UnSent = New,
         Sending = 1,
-        ErrorSending = 2
+        ErrorSending = 2,
+        Sent = 3
     }
 }

@@ -16,6 +16,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using DependencyService = Xamarin.Forms.DependencyService;
 using ZXing;
 
 namespace AppSoatVe.SoatVe.ViewModels

@@ -1,6 +1,5 @@
 using System;
 using Infra.Common.ViewModels;
-using Infra.Common.ModelValidator;
 using Prism.Navigation;
 using Prism.Commands;
 using System.Linq;

@@ -4,7 +4,6 @@ using AppSoatVe.Common.Models;
 using AppSoatVe.Common.Services;
 using AppSoatVe.SoatVe.Events;
 using AppSoatVe.SoatVe.Services;
-using AppSoatVe.SoatVe.View;
 using Infra.Common.Events;
 using Infra.Common.Helpers;
 using Infra.Common.ViewModels;

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using DependencyService = Xamarin.Forms.DependencyService;
 
 namespace AppSoatVe.SoatVe.ViewModels
 {
@@ -41,8 +42,9 @@ namespace AppSoatVe.SoatVe.ViewModels
             _dsToaXe = new ObservableCollection<DMToaXe>();
             _toaXeHienTai = new DMToaXe();
             _gaHienTai = new HanhTrinh();
-            // The scan page sends each decoded QR code under "qrcode". Empty strings are ignored.
-            MessagingCenter.Subscribe<Views.SoatVePage, string>(this, "qrcode", (sender, qrcode) =>
+            // The camera scan page and the hardware reader send each decoded QR code under
+            // "qrcode", with the sender typed object. Empty strings are ignored.
+            MessagingCenter.Subscribe<object, string>(this, "qrcode", (sender, qrcode) =>
             {
                 if (!string.IsNullOrEmpty(qrcode))
                 {

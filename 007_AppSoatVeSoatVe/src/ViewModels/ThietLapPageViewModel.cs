@@ -18,6 +18,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using DependencyService = Xamarin.Forms.DependencyService;
 
 namespace AppSoatVe.SoatVe.ViewModels
 {

@@ -1,11 +1,10 @@
-using AppSoatVe.Common.Controls.Popups;
 using AppSoatVe.Common.Dto;
 using AppSoatVe.Common.Helpers;
 using AppSoatVe.Common.Models;
 using AppSoatVe.Common.Services;
 using AppSoatVe.SoatVe.Controls.Popups;
 using AppSoatVe.SoatVe.Events;
-using AppSoatVe.SoatVe.Pages;
+using AppSoatVe.SoatVe.Views;
 using AppSoatVe.SoatVe.Services;
 using Infra.Common.Config;
 using Infra.Common.Events;

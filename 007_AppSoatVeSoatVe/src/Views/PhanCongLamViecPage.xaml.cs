@@ -1,5 +1,3 @@
-using Infra.Common.Configuration;
-using Infra.Common.Forms;
 using Infra.Common.Views;
 using Prism;
 using Plugin.Toast;

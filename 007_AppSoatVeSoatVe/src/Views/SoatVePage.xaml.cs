@@ -40,9 +40,9 @@ namespace AppSoatVe.SoatVe.Views
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    // Subscribers must listen for "qrcode" with this page type as sender to
-                    // receive the scanned text.
-                    MessagingCenter.Send(this, "qrcode", result.Text);
+                    // Sent with the sender typed object, as the hardware reader sends its codes, so
+                    // one "qrcode" subscription receives both.
+                    MessagingCenter.Send<object, string>(this, "qrcode", result.Text);
                     Task.Delay(1000);
                     Navigation.PopAsync();
                 });

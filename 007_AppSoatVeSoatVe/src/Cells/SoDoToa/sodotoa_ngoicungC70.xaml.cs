@@ -23,5 +23,31 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
 									propertyChanging: null,
 									coerceValue: null,
 									defaultValueCreator: null);
+
+        public sodotoa_ngoicungC70()
+        {
+            InitializeComponent();
+        }
+
+        public SoDoToaPageViewModel ParentContext
+        {
+            get { return (SoDoToaPageViewModel)GetValue(ParentContextProperty); }
+            set { SetValue(ParentContextProperty, value); }
+        }
+
+        /// <summary>
+        /// The seats bind to ParentContext themselves; nothing else follows it.
+        /// </summary>
+        private static void OnParentContextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+        }
+
+        /// <summary>
+        /// 70 hard seats: 14 rows of 2 + 3.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            View = SoDoToaLayout.Ghe(this, 14, 2, 3);
+        }
 	}
 }

@@ -23,5 +23,30 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
             null,
             null);
 
+        public sodotoa_ngoicungbr124()
+        {
+            InitializeComponent();
+        }
+
+        public SoDoToaPageViewModel ParentContext
+        {
+            get { return (SoDoToaPageViewModel)GetValue(ParentContextProperty); }
+            set { SetValue(ParentContextProperty, value); }
+        }
+
+        /// <summary>
+        /// The seats bind to ParentContext themselves; nothing else follows it.
+        /// </summary>
+        private static void OnParentContextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+        }
+
+        /// <summary>
+        /// 124 hard seats: 31 rows of 2 + 2.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            View = SoDoToaLayout.Ghe(this, 31, 2, 2);
+        }
     }
 }

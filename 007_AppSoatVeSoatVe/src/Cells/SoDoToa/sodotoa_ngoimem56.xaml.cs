@@ -8,8 +8,7 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
     public partial class sodotoa_ngoimem56 : ViewCell
     {
         /// <summary>
-        /// A plain auto-property that never calls GetValue or SetValue, so a binding to
-        /// ParentContextProperty does not store its value here.
+        /// A plain auto-property; OnParentContextPropertyChanged copies the bound value into it.
         /// </summary>
         public SoDoToaPageViewModel ParentContext { get; set; }
 
@@ -20,5 +19,29 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
                                                   typeof(object),
                                                   typeof(object),
                                                   default(object), BindingMode.TwoWay, null, OnParentContextPropertyChanged);        
+
+        public sodotoa_ngoimem56()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// ParentContext is a plain property: the new value is copied into it and announced, so
+        /// the seats bound to it follow.
+        /// </summary>
+        private static void OnParentContextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var cell = (sodotoa_ngoimem56)bindable;
+            cell.ParentContext = newValue as SoDoToaPageViewModel;
+            cell.OnPropertyChanged(nameof(ParentContext));
+        }
+
+        /// <summary>
+        /// 56 soft seats: 14 rows of 2 + 2.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            View = SoDoToaLayout.Ghe(this, 14, 2, 2);
+        }
     }
 }

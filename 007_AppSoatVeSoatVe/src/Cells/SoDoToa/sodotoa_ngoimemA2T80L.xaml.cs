@@ -28,5 +28,24 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// ParentContext is a plain property: the new value is copied into it and announced, so
+        /// the seats bound to it follow.
+        /// </summary>
+        private static void OnParentContextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var cell = (sodotoa_ngoimemA2T80L)bindable;
+            cell.ParentContext = newValue as SoDoToaPageViewModel;
+            cell.OnPropertyChanged(nameof(ParentContext));
+        }
+
+        /// <summary>
+        /// 80 soft seats: 20 rows of 2 + 2.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            View = SoDoToaLayout.Ghe(this, 20, 2, 2);
+        }
     }
 }

@@ -12,5 +12,31 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
         /// </summary>
         public static readonly BindableProperty ParentContextProperty =
             BindableProperty.Create("ParentContext", typeof(object), typeof(object), null, defaultBindingMode: BindingMode.OneWay, propertyChanged: OnParentContextPropertyChanged);
+
+        public sodotoa_ngoimemA2THL()
+        {
+            InitializeComponent();
+        }
+
+        public SoDoToaPageViewModel ParentContext
+        {
+            get { return (SoDoToaPageViewModel)GetValue(ParentContextProperty); }
+            set { SetValue(ParentContextProperty, value); }
+        }
+
+        /// <summary>
+        /// The seats bind to ParentContext themselves; nothing else follows it.
+        /// </summary>
+        private static void OnParentContextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+        }
+
+        /// <summary>
+        /// 60 soft seats: 15 rows of 2 + 2.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            View = SoDoToaLayout.Ghe(this, 15, 2, 2);
+        }
     }
 }

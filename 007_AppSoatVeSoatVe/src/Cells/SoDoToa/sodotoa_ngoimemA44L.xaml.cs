@@ -14,5 +14,23 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
         /// ParentContext through the cell's x:Name reference.
         /// </summary>
         public static readonly BindableProperty ParentContextProperty = BindableProperty.Create(propertyName: "ParentContext", returnType: typeof(object), declaringType: typeof(object), defaultValue: null, propertyChanged: OnParentContextPropertyChanged);
+
+        public sodotoa_ngoimemA44L()
+        {
+            InitializeComponent();
+        }
+
+        public SoDoToaPageViewModel ParentContext
+        {
+            get { return (SoDoToaPageViewModel)GetValue(ParentContextProperty); }
+            set { SetValue(ParentContextProperty, value); }
+        }
+
+        /// <summary>
+        /// The seats bind to ParentContext themselves; nothing else follows it.
+        /// </summary>
+        private static void OnParentContextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+        }
     }
 }

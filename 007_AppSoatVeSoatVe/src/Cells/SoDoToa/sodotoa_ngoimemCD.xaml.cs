@@ -40,5 +40,13 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
 				(bindable as sodotoa_ngoimemCD).ParentContext = (SoDoToaPageViewModel)newValue;
 			}
 		}
+
+        /// <summary>
+        /// 42 soft seats: 14 rows of 2 + 1.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            View = SoDoToaLayout.Ghe(this, 14, 2, 1);
+        }
 	}
 }

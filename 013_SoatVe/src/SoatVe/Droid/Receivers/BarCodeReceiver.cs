@@ -17,7 +17,7 @@ namespace SoatVe.Droid.Receivers
                 try
                 {
                     string barcode = Encoding.UTF8.GetString(barcodearray);
-                    MessagingCenter.Send(this, "qrcode", barcode);
+                    MessagingCenter.Send<object, string>(this, "qrcode", barcode);
                 }
                 catch
                 {
@@ -27,7 +27,7 @@ namespace SoatVe.Droid.Receivers
             string barcodestring = intent.GetStringExtra("EXTRA_BARCODE_DECODING_DATA");
             if (barcodestring != null)
             {
-                MessagingCenter.Send(this, "qrcode", barcodestring);
+                MessagingCenter.Send<object, string>(this, "qrcode", barcodestring);
             }
         }
     }
