@@ -19,6 +19,11 @@ namespace AppSoatVe.Server
         public readonly object Lock = new object();
 
         public DateTime Today { get; private set; }
+        /// <summary>
+        /// When the server started, to the minute; the runs of a train with DepartsInMinutes are
+        /// timed from it.
+        /// </summary>
+        public DateTime Started { get; private set; }
         public SeedData Seed { get; private set; }
         public List<DMTicket> Tickets { get; } = new List<DMTicket>();
         public List<ValidationLog> ValidationLogs { get; } = new List<ValidationLog>();
@@ -38,6 +43,7 @@ namespace AppSoatVe.Server
         {
             Seed = seed;
             Today = today;
+            Started = today.Add(TimeSpan.FromMinutes(Math.Floor(DateTime.Now.TimeOfDay.TotalMinutes)));
             foreach (var t in seed.Tickets)
                 Tickets.Add(MakeTicket(t));
             foreach (var l in seed.ValidationLogs)
@@ -76,6 +82,14 @@ namespace AppSoatVe.Server
             ngayXP.AddDays(stop.Day).Add(TimeSpan.ParseExact(stop.Time, @"hh\:mm", CultureInfo.InvariantCulture));
 
         /// <summary>
+        /// When the run of the train that leaves its origin on day ngayXP is at a stop; a train
+        /// with DepartsInMinutes leaves that long after the server started, on each day.
+        /// </summary>
+        public DateTime StopTime(SeedTrain train, DateTime ngayXP, SeedStop stop) => train.DepartsInMinutes == null ? TimeAt(ngayXP, stop)
+            : Started.AddMinutes(train.DepartsInMinutes.Value).AddDays((ngayXP.Date - Today).Days + stop.Day)
+                .Add(TimeSpan.ParseExact(stop.Time, @"hh\:mm", CultureInfo.InvariantCulture));
+
+        /// <summary>
         /// Parses the train key "MACTAU@yyyy-MM-dd".
         /// </summary>
         public static bool ParseTrainKey(string key, out string macTau, out DateTime ngayXP)
@@ -107,8 +121,8 @@ namespace AppSoatVe.Server
                 CheckSum = CheckSumOf(t.TicketId),
                 MacTau = train.MacTau,
                 NgayXP = ngayXP,
-                NgayGioDi = TimeAt(ngayXP, di),
-                NgayGioDen = TimeAt(ngayXP, den),
+                NgayGioDi = StopTime(train, ngayXP, di),
+                NgayGioDen = StopTime(train, ngayXP, den),
                 MaGaDi = t.MaGaDi,
                 MaGaDen = t.MaGaDen,
                 GaDiKm = di.Km,
@@ -180,6 +194,11 @@ namespace AppSoatVe.Server
     public class SeedTrain
     {
         public string MacTau { get; set; }
+        /// <summary>
+        /// When set, the train leaves its origin this many minutes after the server started, and
+        /// its stops' Day and Time count from that departure.
+        /// </summary>
+        public int? DepartsInMinutes { get; set; }
         public List<SeedStop> Route { get; set; }
         public List<SeedCoach> Coaches { get; set; }
     }

@@ -22,11 +22,11 @@ namespace AppSoatVe.Server.Endpoints
 
         public static void Map(WebApplication app)
         {
-            // Every call but the login must carry "Bearer <userClientId><access_token>" of an
-            // issued, unexpired token.
+            // Every call but the login and the public web pages (/web/...) must carry
+            // "Bearer <userClientId><access_token>" of an issued, unexpired token.
             app.Use(async (ctx, next) =>
             {
-                if (!string.Equals(ctx.Request.Path, LoginPath, StringComparison.OrdinalIgnoreCase))
+                if (!string.Equals(ctx.Request.Path, LoginPath, StringComparison.OrdinalIgnoreCase) && !ctx.Request.Path.StartsWithSegments("/web"))
                 {
                     var state = ctx.RequestServices.GetRequiredService<ServerState>();
                     if (UserOf(state, ctx) == null)
