@@ -54,6 +54,10 @@ namespace AppSoatVe.Tests
         public IEventAggregator Events { get; } = new EventAggregator();
         public ICommonService Common { get; }
         public ICommonDataService Data { get; }
+        /// <summary>
+        /// The container the services were registered in (also an IContainerRegistry).
+        /// </summary>
+        public IContainerProvider Container { get; }
 
         public AppSession(string userName = "soatve01", string password = "SoatVe@123")
         {
@@ -69,6 +73,7 @@ namespace AppSoatVe.Tests
             Settings.Current.DeviceID = CrossDeviceInfo.Current.Id;
 
             var registry = new Registry();
+            Container = registry;
             registry.RegisterInstance(Events);
             new CommonModule().RegisterTypes(registry);
             Data = registry.Resolve<ICommonDataService>();
