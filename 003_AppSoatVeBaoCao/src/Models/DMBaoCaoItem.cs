@@ -1,5 +1,4 @@
 using AppSoatVe.BaoCao.ViewModels;
-using AppSoatVe.Common.Resources;
 using System.Windows.Input;
 
 namespace AppSoatVe.BaoCao.Models

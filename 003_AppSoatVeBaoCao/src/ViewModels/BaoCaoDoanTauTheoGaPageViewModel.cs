@@ -89,9 +89,9 @@ namespace AppSoatVe.BaoCao.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            // The report is rebuilt only when this page is reached by back navigation. Other
-            // navigation modes leave the lists as they are.
-            if (parameters.GetNavigationMode() == NavigationMode.Back)
+            // The report is built when the page is opened. Coming back leaves the lists as they
+            // are.
+            if (parameters.GetNavigationMode() == NavigationMode.New)
             {
                 var hanhTrinhs = _commonDataService.getListHanhTrinh();
                 if (hanhTrinhs != null && hanhTrinhs.Count() > 0)
@@ -109,8 +109,6 @@ namespace AppSoatVe.BaoCao.ViewModels
                                 ga.IsSelected = false;
                             }
 
-                            // The station list is appended to and never cleared here, so each
-                            // back-navigation adds the stations again.
                             _dsHanhTrinh.Add(ga);
                         }
                     }

@@ -46,8 +46,8 @@ namespace AppSoatVe.BaoCao.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            // Figures are recomputed only when the page is returned to.
-            if (parameters.GetNavigationMode() == NavigationMode.Back)
+            // Figures are computed when the page is opened.
+            if (parameters.GetNavigationMode() == NavigationMode.New)
             {
                 Loadticket();
             }

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using AppSoatVe.BaoCao.Models;
 using AppSoatVe.Common.Models;
 using AppSoatVe.Common.Services;
-using AppSoatVe.Common.Utils;
 using Infra.Common.Events;
 using Infra.Common.FormUtils;
 using Infra.Common.Services;

@@ -244,7 +244,7 @@ namespace AppSoatVe.BaoCao.ViewModels
             _data.Clear();
 
             var listTicket = _commonDataService.getListTicket().Where(x => !x.Status.StartsWith("T"));
-            if (_gaHienTai != null && _gaHienTai.MaGa != "Tất cả")
+            if (_gaHienTai != null && _gaHienTai.TenGa != "Tất cả")
             {
                 // The query is rebuilt with both filters rather than narrowing the previous one.
                 // The result is the same set, restricted to tickets spanning the station's Km.
