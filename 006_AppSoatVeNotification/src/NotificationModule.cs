@@ -1,5 +1,3 @@
-using AppSoatVe.Notification.ViewModels;
-using AppSoatVe.Notification.Views;
 using AppSoatVe.Notification.Services;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -20,6 +18,11 @@ namespace AppSoatVe.Notification
             // Resolving the service here constructs it at module load; the returned instance is
             // intentionally discarded.
             containerProvider.Resolve<INotificationService>();
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<INotificationService, NotificationService>();
         }
     }
 }

@@ -25,4 +25,17 @@ namespace AppSoatVe.Authentication.Models
         public string DeviceKey { get; set; }
         public string DeviceSecret { get; set; }
     }
+
+    /// <summary>
+    /// Answer of the account API login.
+    /// </summary>
+    public class LoginData
+    {
+        public string userName { get; set; }
+        public string displayName { get; set; }
+        public string userClientId { get; set; }
+        public string access_token { get; set; }
+        public string refresh_token { get; set; }
+        public string MaCT { get; set; }
+    }
 }

@@ -19,6 +19,7 @@ using AppSoatVe.Common.Services;
 using AppSoatVe.Common.Dto;
 using System.Windows.Input;
 using Xamarin.Forms;
+using DependencyService = Xamarin.Forms.DependencyService;
 
 namespace AppSoatVe.Authentication.ViewModels
 {

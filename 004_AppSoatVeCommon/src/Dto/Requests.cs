@@ -116,6 +116,11 @@ namespace AppSoatVe.Common.Dto
     {
     }
 
+    public class CheckDeviceInput
+    {
+        public string DeviceKey { get; set; }
+    }
+
     /// <summary>
     /// The device asking to be registered.
     /// </summary>

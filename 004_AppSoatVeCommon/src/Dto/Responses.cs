@@ -72,4 +72,13 @@ namespace AppSoatVe.Common.Dto
     public class CheckVersionOutput
     {
     }
+
+    /// <summary>
+    /// State of a device on the server: 0 registered, 1 locked, 2 unknown, 3 waiting for its
+    /// registration.
+    /// </summary>
+    public class DeviceInfo
+    {
+        public int Status { get; set; }
+    }
 }

@@ -1,4 +1,5 @@
 using Infra.Common.Events;
+using Infra.MessageQueue;
 using Prism.Events;
 
 namespace AppSoatVe.Common.Events
@@ -41,4 +42,6 @@ namespace AppSoatVe.Common.Events
     public class LoginErrorEvent : PubSubEvent<string> { }
 
     public class DoLogout : PubSubEvent<bool> { }
+
+    public class MessageEvent : PubSubEvent<MessageRecord> { }
 }

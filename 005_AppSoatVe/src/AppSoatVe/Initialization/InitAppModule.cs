@@ -1,4 +1,5 @@
 using AppSoatVe.Initialization.Services;
+using AppSoatVe.Initialization.Views;
 using Prism.Ioc;
 using Prism.Modularity;
 
@@ -10,6 +11,17 @@ public class InitAppModule : IModule
         {
             // Resolving forces the service to be constructed at launch; the result is discarded.
             containerProvider.Resolve<IInitAppService>();
+        }
+
+        /// <summary>
+        /// InitAppService subscribes weakly to events, so it is one instance held by the container.
+        /// </summary>
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<IDataService, DataService>();
+            containerRegistry.RegisterSingleton<IInitAppService, InitAppService>();
+            containerRegistry.RegisterSingleton<IStaffProfileService, StaffProfileService>();
+            containerRegistry.RegisterForNavigation<AccountDetail>();
         }
     }
 }

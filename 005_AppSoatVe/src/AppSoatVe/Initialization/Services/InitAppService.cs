@@ -1,4 +1,3 @@
-using AppSoatVe.Common.Constants;
 using AppSoatVe.Common.Events;
 using AppSoatVe.Common.Services;
 using Infra.Common.Events;
@@ -11,7 +10,6 @@ using Prism.Services;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using AppSoatVe.Common.Widgets;
 using Plugin.DeviceInfo;
 using Modules.Authentication.Adapter;
 

@@ -1,7 +1,6 @@
 using Infra.Common.Form.Models;
 using System.Collections.Generic;
 using Infra.Common.Helpers;
-using AppSoatVe.Common.Constants;
 using Infra.Common.ViewModels;
 using Prism.Commands;
 using Prism.Events;

@@ -1,0 +1,9 @@
+namespace Infra.MessageQueue
+{
+    /// <summary>
+    /// A chat message passed on through MessageEvent.
+    /// </summary>
+    public class MessageRecord
+    {
+    }
+}
