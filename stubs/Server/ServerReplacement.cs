@@ -53,6 +53,7 @@ namespace AppSoatVe.Server
             var app = builder.Build();
             AuthEndpoints.Map(app);
             CommonEndpoints.Map(app);
+            AccountEndpoints.Map(app);
             return app;
         }
     }

@@ -2,6 +2,7 @@
 // start. Trip dates in data.json are day offsets from the server's today, so the data fits any day.
 using AppSoatVe.Common.Helpers;
 using AppSoatVe.Common.Models;
+using Infra.Common.Form.Models;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,6 +24,15 @@ namespace AppSoatVe.Server
         public List<DMTicket> Tickets { get; } = new List<DMTicket>();
         public List<ValidationLog> ValidationLogs { get; } = new List<ValidationLog>();
         public Dictionary<string, IssuedToken> Tokens { get; } = new Dictionary<string, IssuedToken>();
+        /// <summary>
+        /// Devices that asked to be registered, named by the registration code they were given.
+        /// </summary>
+        public List<SeedDevice> InformedDevices { get; } = new List<SeedDevice>();
+        public Dictionary<string, NhanVienModel> Profiles { get; } = new Dictionary<string, NhanVienModel>();
+        /// <summary>
+        /// Push token of each device ("deviceId@app").
+        /// </summary>
+        public Dictionary<string, string> PushTokens { get; } = new Dictionary<string, string>();
 
         public static ServerState Load()
         {

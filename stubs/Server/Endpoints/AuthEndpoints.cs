@@ -12,6 +12,12 @@ namespace AppSoatVe.Server.Endpoints
     {
         public const string LoginPath = "/soatve/api/Account/Login";
 
+        /// <summary>
+        /// Calls made before there is a session: the sign-in, the device check and registration,
+        /// and the push token.
+        /// </summary>
+        public static readonly string[] Anonymous = { LoginPath, AccountEndpoints.Device + "CheckDevice", AccountEndpoints.Device + "InformNewDevice", AccountEndpoints.NhanVien + "DangKyThietBiFireBase" };
+
         public class LoginInput
         {
             public string UserName { get; set; }
@@ -22,11 +28,11 @@ namespace AppSoatVe.Server.Endpoints
 
         public static void Map(WebApplication app)
         {
-            // Every call but the login must carry "Bearer <userClientId><access_token>" of an
-            // issued, unexpired token.
+            // Every call but the anonymous ones must carry "Bearer <userClientId><access_token>" of
+            // an issued, unexpired token.
             app.Use(async (ctx, next) =>
             {
-                if (!string.Equals(ctx.Request.Path, LoginPath, StringComparison.OrdinalIgnoreCase))
+                if (!Anonymous.Any(x => string.Equals(ctx.Request.Path, x, StringComparison.OrdinalIgnoreCase)))
                 {
                     var state = ctx.RequestServices.GetRequiredService<ServerState>();
                     if (UserOf(state, ctx) == null)
@@ -68,14 +74,27 @@ namespace AppSoatVe.Server.Endpoints
         /// </summary>
         public static SeedUser UserOf(ServerState state, HttpContext ctx)
         {
-            var header = ctx.Request.Headers.Authorization.ToString();
-            if (!header.StartsWith("Bearer ", StringComparison.Ordinal))
+            var key = TokenOf(ctx);
+            if (key == null)
                 return null;
             lock (state.Lock)
             {
                 IssuedToken token;
-                return state.Tokens.TryGetValue(header.Substring(7), out token) && token.Expires > DateTime.Now ? token.User : null;
+                return state.Tokens.TryGetValue(key, out token) && token.Expires > DateTime.Now ? token.User : null;
             }
+        }
+
+        /// <summary>
+        /// "<userClientId><access_token>" from the Authorization header, or null. The app keeps the
+        /// token with its "Bearer " and sends it as is or, through MakeRequest, with a second one.
+        /// </summary>
+        public static string TokenOf(HttpContext ctx)
+        {
+            var header = ctx.Request.Headers.Authorization.ToString();
+            if (!header.StartsWith("Bearer ", StringComparison.Ordinal))
+                return null;
+            header = header.Substring(7);
+            return header.StartsWith("Bearer ", StringComparison.Ordinal) ? header.Substring(7) : header;
         }
 
         private static IResult Refuse(string description) =>
