@@ -3,13 +3,11 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Widget;
-using AppSoatVe.Common.ConstantsDefines;
 using AppSoatVe.Common.Dto;
 using AppSoatVe.Common.Models;
-using AppSoatVe.Common.Request;
 using AppSoatVe.Common.Services;
-using AppSoatVe.Common.Utils;
 using Xamarin.Forms;
+using Prism.Ioc;
 
 namespace SoatVe.Droid.Receivers
 {
@@ -18,8 +16,9 @@ namespace SoatVe.Droid.Receivers
     [IntentFilter(new[] { "vn.pelrovio.staffterminal.FetchDataService" })]
     public class FetchDataService : IntentService, IOnDataReceived
     {
-        private ICommonDataService _commonDataService;
-        private ICommonService _commonService;
+        // Android creates services itself, so they take the app's services from its container.
+        private ICommonDataService _commonDataService = AppSoatVe.App.Current.Container.Resolve<ICommonDataService>();
+        private ICommonService _commonService = AppSoatVe.App.Current.Container.Resolve<ICommonService>();
 
         private BroadcastReceiver receiver;
 

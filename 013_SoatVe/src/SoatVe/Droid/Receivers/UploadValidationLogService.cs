@@ -4,11 +4,11 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Widget;
-using AppSoatVe.Common.ConstantsDefines;
 using AppSoatVe.Common.Dto;
 using AppSoatVe.Common.Models;
 using AppSoatVe.Common.Services;
 using Xamarin.Forms;
+using Prism.Ioc;
 
 namespace SoatVe.Droid.Receivers
 {
@@ -16,8 +16,9 @@ namespace SoatVe.Droid.Receivers
     [IntentFilter(new[] { "vn.pelrovio.staffterminal.UploadValidationLogService" })]
     public class UploadValidationLogService : IntentService
     {
-        private ICommonDataService _commonDataService;
-        private ICommonService _commonService;
+        // Android creates services itself, so they take the app's services from its container.
+        private ICommonDataService _commonDataService = AppSoatVe.App.Current.Container.Resolve<ICommonDataService>();
+        private ICommonService _commonService = AppSoatVe.App.Current.Container.Resolve<ICommonService>();
 
         protected override void OnHandleIntent(Intent intent)
         {

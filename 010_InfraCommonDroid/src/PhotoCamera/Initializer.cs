@@ -1,0 +1,29 @@
+using Android.App;
+using Infra.PhotoCamera.Services;
+using Infra.PhotoCamera.ViewModels;
+using Infra.PhotoCamera.Views;
+using Prism.Ioc;
+
+namespace Infra.PhotoCamera.Droid
+{
+    /// <summary>
+    /// Android start-up of the photo services: the camera page and the gallery work through the
+    /// main activity.
+    /// </summary>
+    public static class Initializer
+    {
+        public static Activity CurrentActivity { get; private set; }
+
+        public static void InitService(Activity activity)
+        {
+            CurrentActivity = activity;
+        }
+
+        public static void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<IMediaService, MediaService>();
+            containerRegistry.RegisterForNavigation<CameraPage, CameraPageViewModel>("CameraPage");
+            containerRegistry.RegisterForNavigation<SelectMediaFile, SelectMediaFileViewModel>("SelectMediaFile");
+        }
+    }
+}
