@@ -54,6 +54,7 @@ namespace AppSoatVe.Server
             AuthEndpoints.Map(app);
             CommonEndpoints.Map(app);
             SoatVeEndpoints.Map(app);
+            AccountEndpoints.Map(app);
             return app;
         }
     }
