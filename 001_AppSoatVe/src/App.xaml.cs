@@ -29,7 +29,6 @@ using Infra.Common.Events;
 using AppSoatVe.Common.Dto;
 using AppSoatVe.Initialization.Services;
 using AppSoatVe.Authentication.Services;
-using AppSoatVe.Common.SqliteService;
 using System.Reflection;
 using System;
 using System.Collections.Generic;

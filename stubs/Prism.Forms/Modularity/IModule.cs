@@ -13,22 +13,17 @@ namespace Prism.Modularity
 
     public interface IModuleCatalog
     {
-        IModuleCatalog AddModule(Type moduleType);
+        IModuleCatalog AddModule<T>() where T : IModule;
     }
 
     internal class ModuleCatalog : IModuleCatalog
     {
         internal readonly List<Type> Modules = new List<Type>();
 
-        public IModuleCatalog AddModule(Type moduleType)
+        public IModuleCatalog AddModule<T>() where T : IModule
         {
-            Modules.Add(moduleType);
+            Modules.Add(typeof(T));
             return this;
         }
-    }
-
-    public static class ModuleCatalogExtensions
-    {
-        public static IModuleCatalog AddModule<T>(this IModuleCatalog catalog) where T : IModule => catalog.AddModule(typeof(T));
     }
 }
