@@ -207,17 +207,26 @@ namespace AppSoatVe.Tests
         public async Task Settings_ReloadCatalogue_AndCheckVersion()
         {
             using var screen = new SoatVeScreen();
+            var before = DependencyService.Get<IAssemblyInfoService>();
             DependencyService.RegisterSingleton<IAssemblyInfoService>(new StoreHasNewerVersion());
-            Settings.Current.UpdateVersionURL = Configuration.Server + "store";
-            var vm = screen.Open<ThietLapPageViewModel>();
+            try
+            {
+                Settings.Current.UpdateVersionURL = Configuration.Server + "store";
+                var vm = screen.Open<ThietLapPageViewModel>();
 
-            SoatVeScreen.Tap(vm.SelectItemCommand, vm.DSDanhMuc.Single(x => x.Type == ThietLapItemType.napdanhmucdoituong));
-            Assert.Equal("Nạp danh mục đối tượng thành công", await screen.Toast());
-            Assert.Equal(9, screen.App.Data.getListDoiTuong().Count);
+                SoatVeScreen.Tap(vm.SelectItemCommand, vm.DSDanhMuc.Single(x => x.Type == ThietLapItemType.napdanhmucdoituong));
+                Assert.Equal("Nạp danh mục đối tượng thành công", await screen.Toast());
+                Assert.Equal(9, screen.App.Data.getListDoiTuong().Count);
 
-            var version = screen.App.Next<UpdateAppVersionEvent, bool>();
-            SoatVeScreen.Tap(vm.SelectItemCommand, vm.DSDanhMuc.Single(x => x.Type == ThietLapItemType.kiemtraphienban));
-            Assert.False(await version);
+                var version = screen.App.Next<UpdateAppVersionEvent, bool>();
+                SoatVeScreen.Tap(vm.SelectItemCommand, vm.DSDanhMuc.Single(x => x.Type == ThietLapItemType.kiemtraphienban));
+                Assert.False(await version);
+            }
+            finally
+            {
+                // Other tests keep the device information they registered.
+                if (before != null) DependencyService.RegisterSingleton(before);
+            }
         }
 
         [Fact]
