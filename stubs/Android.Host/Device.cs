@@ -24,7 +24,7 @@ namespace AndroidHost
     public sealed class Device
     {
         public const string Help = "commands (N: a number on the screen, or the text it shows): type N TEXT | tap N[.M] | pick N [ITEM] | toggle N | answer BUTTON | back | menu | scan CODE"
-            + " | camera FILE | broadcast ACTION | startservice ACTION | firebase-token TOKEN | sleep | resume | wait [MS] | quit";
+            + " | camera FILE | gallery FILE… | broadcast ACTION | startservice ACTION | firebase-token TOKEN | sleep | resume | wait [MS] | quit";
 
         private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
         private static Device _device;
@@ -114,7 +114,8 @@ namespace AndroidHost
                     HeadlessScreen.Answer(rest);
                     break;
                 case "back":
-                    Ui(Activity.OnBackPressed);
+                    // The camera or gallery on top finishes (Canceled), else the activity handles Back.
+                    if (!HeadlessScreen.BackInOtherApp()) Ui(Activity.OnBackPressed);
                     break;
                 case "menu":
                     Ui(() =>
@@ -131,9 +132,16 @@ namespace AndroidHost
                 case "camera":
                     string file = Path.GetFullPath(rest);
                     if (!File.Exists(file)) throw new FileNotFoundException("no such file: " + rest);
-                    // A frame for the scanner on screen, else a photo for the camera app (HeadlessScreen.TakePhoto).
-                    if (!Ui(() => ZXing.Net.Mobile.Forms.DeviceCamera.HandInFrame(file) || HeadlessScreen.TakePhoto?.Invoke(file) == true))
+                    // A frame for the scanner on screen, else a photo for the camera app the app started.
+                    if (!Ui(() => ZXing.Net.Mobile.Forms.DeviceCamera.HandInFrame(file) || HeadlessScreen.TakePhoto(file)))
                         throw new InvalidOperationException("no camera is open");
+                    break;
+                case "gallery":
+                    // The gallery the app started returns the files picked.
+                    string[] files = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(Path.GetFullPath).ToArray();
+                    string missing = files.FirstOrDefault(f => !File.Exists(f));
+                    if (missing != null) throw new FileNotFoundException("no such file: " + missing);
+                    if (!HeadlessScreen.PickFromGallery(files)) throw new InvalidOperationException("no gallery is open");
                     break;
                 case "broadcast":
                     AndroidDevice.SendBroadcast(new Intent(rest));

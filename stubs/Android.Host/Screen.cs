@@ -27,6 +27,8 @@ namespace AndroidHost
         {
             _targets.Clear();
             _text = new StringBuilder();
+            // An activity of another app (the camera, the gallery) is on top of the app.
+            if (HeadlessScreen.OtherApp is string other) return $"== {other} ==\n     (camera FILE | gallery FILE… | back)\n";
             Page page = HeadlessScreen.CurrentPage;
             if (page == null) return "(nothing on screen)\n";
             string menu = Xamarin.Forms.Application.Current.MainPage is FlyoutPage flyout ? (flyout.IsPresented ? "   [menu open]" : "   [menu]") : "";
@@ -103,6 +105,13 @@ namespace AndroidHost
                     return;
                 case Image image:
                     if (Tappable(image)) Add(image, "tap", "image " + Source(image.Source));
+                    else if (image.Source is UriImageSource) _text.AppendLine("     [image] " + Source(image.Source));
+                    return;
+                case CarouselView carousel:
+                    // The pictures of a carousel, by their sources; the one shown is marked.
+                    List<object> pictures = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+                    _text.AppendLine($"     [carousel] {carousel.Position + 1}/{pictures.Count}");
+                    for (int i = 0; i < pictures.Count; i++) _text.AppendLine((i == carousel.Position ? "     > " : "       ") + pictures[i]);
                     return;
             }
             if (element is View view && !inTap && Tappable(view))

@@ -35,9 +35,16 @@ namespace Plugin.Permissions
 
         public static IPermissions Current { get; } = new Permissions();
 
+        /// <summary>The user takes the permissions back in the system settings.</summary>
+        public static void Revoke(params Permission[] permissions)
+        {
+            foreach (var permission in permissions)
+                ((Permissions)Current).granted.TryRemove(permission, out _);
+        }
+
         class Permissions : IPermissions
         {
-            readonly ConcurrentDictionary<Permission, bool> granted = new ConcurrentDictionary<Permission, bool>();
+            internal readonly ConcurrentDictionary<Permission, bool> granted = new ConcurrentDictionary<Permission, bool>();
 
             public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission) =>
                 Task.FromResult(granted.ContainsKey(permission) ? PermissionStatus.Granted : PermissionStatus.Denied);

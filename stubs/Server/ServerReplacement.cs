@@ -55,6 +55,7 @@ namespace AppSoatVe.Server
             CommonEndpoints.Map(app);
             SoatVeEndpoints.Map(app);
             AccountEndpoints.Map(app);
+            FileEndpoints.Map(app);
             return app;
         }
     }

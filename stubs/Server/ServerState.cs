@@ -161,6 +161,10 @@ namespace AppSoatVe.Server
     public class SeedData
     {
         public Dictionary<string, string> Settings { get; set; }
+        /// <summary>
+        /// The file store's accounts: the API key of each account (a company code, MaCT).
+        /// </summary>
+        public Dictionary<string, string> FileAccounts { get; set; }
         public List<SeedUser> Users { get; set; }
         public List<SeedDevice> Devices { get; set; }
         public List<SeedStation> Stations { get; set; }

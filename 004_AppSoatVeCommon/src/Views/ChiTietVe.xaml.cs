@@ -78,7 +78,8 @@ namespace AppSoatVe.Common.Views
         }
 
         /// <summary>
-        /// Looks up the page's resources first, then the application's. A missing key throws
+        /// Looks up the page's resources first, then the application's (whose fonts are OnPlatform
+        /// values, given as this platform's value, as a StaticResource does). A missing key throws
         /// KeyNotFoundException while the row is built.
         /// </summary>
         object FindStaticResource(string key)
@@ -86,7 +87,7 @@ namespace AppSoatVe.Common.Views
             if (Resources != null && Resources.TryGetValue(key, out var value))
                 return value;
             if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
+                return value is OnPlatform<string> platformValue ? (string)platformValue : value;
             throw new KeyNotFoundException($"StaticResource not found for key {key}");
         }
     }

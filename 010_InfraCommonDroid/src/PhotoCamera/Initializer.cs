@@ -3,12 +3,13 @@ using Infra.PhotoCamera.Services;
 using Infra.PhotoCamera.ViewModels;
 using Infra.PhotoCamera.Views;
 using Prism.Ioc;
+using Xamarin.Forms;
 
 namespace Infra.PhotoCamera.Droid
 {
     /// <summary>
     /// Android start-up of the photo services: the camera page and the gallery work through the
-    /// main activity.
+    /// main activity (an ICameraActivity), the photos are shrunk for upload here.
     /// </summary>
     public static class Initializer
     {
@@ -17,10 +18,13 @@ namespace Infra.PhotoCamera.Droid
         public static void InitService(Activity activity)
         {
             CurrentActivity = activity;
+            DependencyService.Register<ImageService>();
+            DependencyService.Register<HEIC2JPEGConverter>();
         }
 
         public static void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            containerRegistry.RegisterSingleton<IMediaPickerService, MediaPickerService>();
             containerRegistry.RegisterSingleton<IMediaService, MediaService>();
             containerRegistry.RegisterForNavigation<CameraPage, CameraPageViewModel>("CameraPage");
             containerRegistry.RegisterForNavigation<SelectMediaFile, SelectMediaFileViewModel>("SelectMediaFile");

@@ -25,6 +25,8 @@ namespace Android.App
 
     public enum Result
     {
+        Canceled = 0,
+        Ok = -1
     }
 
     public class Activity : ContextWrapper
@@ -44,6 +46,9 @@ namespace Android.App
         /// <summary>Shows the permission prompt; the answers come back through OnRequestPermissionsResult.</summary>
         public void RequestPermissions(string[] permissions, int requestCode)
             => UiThread.Instance.Post(_ => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(AndroidDevice.Request).ToArray()), null);
+
+        /// <summary>Starts an activity of another app (the camera, the gallery); its result comes back through OnActivityResult.</summary>
+        public void StartActivityForResult(Intent intent, int requestCode) => AndroidDevice.StartActivityForResult(this, intent, requestCode);
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
@@ -91,6 +96,13 @@ namespace Android.App
             Intent = intent;
             OnCreate(null);
             PerformResume();
+        }
+
+        /// <summary>The activity started for a result finished: the result, then (when this activity was paused) resumed.</summary>
+        internal void DeliverResult(int requestCode, Result resultCode, Intent data, bool resume)
+        {
+            OnActivityResult(requestCode, resultCode, data);
+            if (resume) PerformResume();
         }
 
         internal virtual void PerformResume() => AndroidDevice.Foreground = true;

@@ -130,6 +130,30 @@ namespace Android.App
             UiThread.Instance.Post(_ => service.OnDestroy(), null);
         }
 
+        /// <summary>The activity of another app started for a result (the camera, the gallery), now on top; null when none.</summary>
+        internal static StartedForResult ForResult => _forResult;
+        private static StartedForResult _forResult;
+
+        internal sealed record StartedForResult(Activity Caller, Intent Intent, int RequestCode, bool Paused);
+
+        /// <summary>The other app's activity comes on top of the caller, which pauses when it was on screen.</summary>
+        internal static void StartActivityForResult(Activity caller, Intent intent, int requestCode)
+        {
+            bool paused = caller == Activity && Foreground;
+            _forResult = new StartedForResult(caller, intent.Copy(), requestCode, paused);
+            Print("start " + intent);
+            if (paused) caller.PerformPause();
+        }
+
+        /// <summary>The activity on top finishes: its caller gets the result on the main thread. False when there is none.</summary>
+        internal static bool FinishForResult(Result result, Intent data)
+        {
+            StartedForResult started = System.Threading.Interlocked.Exchange(ref _forResult, null);
+            if (started == null) return false;
+            UiThread.Instance.Post(_ => started.Caller.DeliverResult(started.RequestCode, result, data, started.Paused), null);
+            return true;
+        }
+
         /// <summary>An activity of another app: a VIEW of an address opens it (the host's OpenUri); others are listed.</summary>
         internal static void StartActivity(Intent intent)
         {

@@ -17,6 +17,7 @@ namespace Android.Content
         private static readonly Android.OS.Vibrator Vibrator = new Android.OS.Vibrator();
         private static readonly DownloadManager Downloads = new DownloadManager();
         private static readonly ClipboardManager Clipboard = new ClipboardManager();
+        private static readonly ContentResolver Resolver = new ContentResolver();
 
         public string PackageName => AndroidDevice.PackageName;
 
@@ -25,6 +26,8 @@ namespace Android.Content
         public Context ApplicationContext => Application.Context;
 
         public Resources Resources => DeviceResources;
+
+        public ContentResolver ContentResolver => Resolver;
 
         public void StartActivity(Intent intent) => AndroidDevice.StartActivity(intent);
 

@@ -9,6 +9,7 @@ namespace Android.Content
     public enum ActivityFlags
     {
         GrantReadUriPermission = 0x1,
+        GrantWriteUriPermission = 0x2,
         ClearTop = 0x4000000,
         NewTask = 0x10000000,
         NoHistory = 0x40000000
@@ -18,6 +19,8 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionInstallPackage = "android.intent.action.INSTALL_PACKAGE";
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
+        public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
 
         private readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
 
@@ -36,7 +39,9 @@ namespace Android.Content
         }
 
         internal string Action { get; private set; }
-        internal Android.Net.Uri Data { get; private set; }
+        public Android.Net.Uri Data { get; internal set; }
+        /// <summary>Several items (URIs) an activity returns, e.g. the photos picked in the gallery.</summary>
+        public ClipData ClipData { get; internal set; }
         internal string Type { get; private set; }
         internal ActivityFlags Flags { get; private set; }
 
@@ -66,6 +71,14 @@ namespace Android.Content
             return this;
         }
 
+        /// <summary>Sets the type and clears the data.</summary>
+        public Intent SetType(string type)
+        {
+            Data = null;
+            Type = type;
+            return this;
+        }
+
         public Intent SetDataAndType(Android.Net.Uri data, string type)
         {
             Data = data;
@@ -76,6 +89,12 @@ namespace Android.Content
         public Intent PutExtra(string name, int value) => Put(name, value);
 
         internal Intent PutExtra(string name, byte[] value) => Put(name, value);
+
+        public Intent PutExtra(string name, bool value) => Put(name, value);
+
+        public Intent PutExtra(string name, Android.OS.IParcelable value) => Put(name, value);
+
+        internal object GetExtra(string name) => _extras.GetValueOrDefault(name);
 
         public byte[] GetByteArrayExtra(string name) => _extras.GetValueOrDefault(name) as byte[];
 
@@ -93,7 +112,7 @@ namespace Android.Content
         /// <summary>What a receiver or service gets: the intent as it was when sent.</summary>
         internal Intent Copy()
         {
-            var copy = new Intent(Action) { Data = Data, Type = Type, Flags = Flags };
+            var copy = new Intent(Action) { Data = Data, ClipData = ClipData, Type = Type, Flags = Flags };
             foreach (var extra in _extras) copy._extras[extra.Key] = extra.Value;
             return copy;
         }

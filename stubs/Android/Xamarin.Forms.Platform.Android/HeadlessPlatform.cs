@@ -39,7 +39,8 @@ namespace Xamarin.Forms.Platform.Android
 
         public Ticker CreateTicker() => new HeadlessTicker();
 
-        /// <summary>The loaded assemblies and the app's assemblies they reference (Android loads them all at start).</summary>
+        /// <summary>The loaded assemblies and the app's assemblies they reference (Android loads them all at start). The
+        /// Android libraries (those referencing Mono.Android) come with an installed app: with none (tests) they are left out.</summary>
         public Assembly[] GetAssemblies()
         {
             var found = new Dictionary<string, Assembly>();
@@ -55,7 +56,8 @@ namespace Xamarin.Forms.Platform.Android
                     catch (IOException) { }
                 }
             }
-            return found.Values.ToArray();
+            bool installed = global::Android.App.Application.Context != null;
+            return found.Values.Where(a => installed || !a.GetReferencedAssemblies().Any(r => r.Name == "Mono.Android")).ToArray();
         }
 
         public string GetHash(string input) => GetMD5Hash(input);

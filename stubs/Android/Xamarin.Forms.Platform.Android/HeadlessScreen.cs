@@ -1,13 +1,19 @@
 // Stand-in for Xamarin.Forms' Android renderers, written for this app: a screen with nothing drawn. It tells
 // pages when they appear and disappear, keeps the open alerts and action sheets, gives focus to the inputs asked
-// for it (the soft keyboard comes with a text input's focus), and runs work on the UI thread.
+// for it (the soft keyboard comes with a text input's focus), makes the renderers the app exports for its pages, and
+// runs work on the UI thread. The device's camera and gallery, which the app starts for a result, answer from here.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.Provider;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
@@ -49,6 +55,8 @@ namespace Xamarin.Forms.Platform.Android
         private static readonly List<HeadlessDialog> OpenDialogs = new List<HeadlessDialog>();
         private static readonly ConditionalWeakTable<Page, object> Watched = new ConditionalWeakTable<Page, object>();
         private static readonly ConditionalWeakTable<VisualElement, object> Hooked = new ConditionalWeakTable<VisualElement, object>();
+        private static readonly ConditionalWeakTable<Page, PageRenderer> Renderers = new ConditionalWeakTable<Page, PageRenderer>();
+        private static int _assembliesScanned;
         private static List<Page> _shown = new List<Page>();
         private static int _refreshPending;
 
@@ -58,9 +66,38 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>What the device shows besides the page (sounds, vibration, permission prompts, started activities), oldest first.</summary>
         public static ConcurrentQueue<string> Output { get; } = new ConcurrentQueue<string>();
 
-        /// <summary>The camera app, for a photo the host hands in (camera FILE) that no scanner takes; true when it took it.
-        /// Nothing takes photos yet: the camera page's Android side sets this.</summary>
-        public static Func<string, bool> TakePhoto { get; set; }
+        /// <summary>The activity of another app that the app started for a result (the camera, the gallery) while it is on
+        /// top, else null.</summary>
+        public static string OtherApp => AndroidDevice.ForResult?.Intent.ToString();
+
+        /// <summary>The camera app on top takes the photo: the file is saved where its intent's MediaStore.ExtraOutput
+        /// says, and it finishes with Ok. False when the camera app is not on top.</summary>
+        public static bool TakePhoto(string file)
+        {
+            Intent intent = AndroidDevice.ForResult?.Intent;
+            if (intent?.Action != MediaStore.ActionImageCapture) return false;
+            if (!(intent.GetExtra(MediaStore.ExtraOutput) is global::Android.Net.Uri output)) throw new InvalidOperationException("the camera app was given no output");
+            File.Copy(file, ContentResolver.PathOf(output), true);
+            return AndroidDevice.FinishForResult(Result.Ok, null);
+        }
+
+        /// <summary>The gallery on top returns the files picked: one as the result's data, several (when its intent allows
+        /// them) as its ClipData. False when the gallery is not on top.</summary>
+        public static bool PickFromGallery(params string[] files)
+        {
+            Intent intent = AndroidDevice.ForResult?.Intent;
+            if (intent?.Action != Intent.ActionGetContent) return false;
+            if (files.Length == 0 || files.Length > 1 && !(intent.GetExtra(Intent.ExtraAllowMultiple) is true))
+                throw new ArgumentException(files.Length == 0 ? "no file picked" : "the gallery was asked for one file");
+            var uris = files.Select(f => global::Android.Net.Uri.FromFile(new Java.IO.File(f))).ToList();
+            var data = new Intent();
+            if (uris.Count == 1) data.Data = uris[0];
+            else data.ClipData = new ClipData(uris);
+            return AndroidDevice.FinishForResult(Result.Ok, data);
+        }
+
+        /// <summary>Back in the other app's activity on top: it finishes with Canceled. False when there is none.</summary>
+        public static bool BackInOtherApp() => AndroidDevice.FinishForResult(Result.Canceled, null);
 
         /// <summary>The element with the focus (on the UI thread), or null.</summary>
         internal static VisualElement Focused { get; private set; }
@@ -185,6 +222,23 @@ namespace Xamarin.Forms.Platform.Android
             app.ModalPopped += (s, e) => Refresh();
         }
 
+        /// <summary>The renderer a loaded assembly exports for the page's type, made when the page first comes on screen
+        /// with the launched activity as its context; null for the other pages.</summary>
+        private static PageRenderer RendererOf(Page page)
+        {
+            Assembly[] loaded = AppDomain.CurrentDomain.GetAssemblies();
+            if (loaded.Length != _assembliesScanned)
+            {
+                _assembliesScanned = loaded.Length;
+                Registrar.RegisterRenderers(loaded.Where(a => !a.IsDynamic).SelectMany(a => a.GetCustomAttributes<ExportRendererAttribute>()).ToArray());
+            }
+            if (Renderers.TryGetValue(page, out PageRenderer renderer)) return renderer;
+            Type type = Registrar.Registered.GetHandlerType(page.GetType());
+            renderer = type != null && typeof(PageRenderer).IsAssignableFrom(type) ? (PageRenderer)Activator.CreateInstance(type, global::Android.App.AndroidDevice.Activity) : null;
+            Renderers.AddOrUpdate(page, renderer);
+            return renderer;
+        }
+
         /// <summary>After the current work on the UI thread: pages that left the screen disappear, new ones appear.</summary>
         private static void Refresh()
         {
@@ -214,11 +268,16 @@ namespace Xamarin.Forms.Platform.Android
                 Element owner = Focused;
                 while (owner != null && !(owner is Page)) owner = owner.Parent;
                 if (Focused != null && !shown.Contains(owner)) SetFocus(Focused, false);
-                foreach (Page gone in Enumerable.Reverse(_shown).Where(p => !shown.Contains(p))) gone.SendDisappearing();
+                foreach (Page gone in Enumerable.Reverse(_shown).Where(p => !shown.Contains(p)))
+                {
+                    gone.SendDisappearing();
+                    RendererOf(gone)?.Detach();
+                }
                 foreach (Page page in shown.Where(p => !_shown.Contains(p)))
                 {
                     page.IsPlatformEnabled = true;
                     page.SendAppearing();
+                    RendererOf(page)?.Attach();
                 }
                 _shown = shown;
             }, null);

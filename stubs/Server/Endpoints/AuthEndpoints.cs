@@ -28,11 +28,13 @@ namespace AppSoatVe.Server.Endpoints
 
         public static void Map(WebApplication app)
         {
-            // Every call but the anonymous ones and the public web pages (/web/...) must carry
+            // Every call but the anonymous ones, the public web pages (/web/...) and the file store
+            // (/files/..., which signs its accounts in itself) must carry
             // "Bearer <userClientId><access_token>" of an issued, unexpired token.
             app.Use(async (ctx, next) =>
             {
-                if (!Anonymous.Any(x => string.Equals(ctx.Request.Path, x, StringComparison.OrdinalIgnoreCase)) && !ctx.Request.Path.StartsWithSegments("/web"))
+                if (!Anonymous.Any(x => string.Equals(ctx.Request.Path, x, StringComparison.OrdinalIgnoreCase)) && !ctx.Request.Path.StartsWithSegments("/web")
+                    && !ctx.Request.Path.StartsWithSegments("/files"))
                 {
                     var state = ctx.RequestServices.GetRequiredService<ServerState>();
                     if (UserOf(state, ctx) == null)
