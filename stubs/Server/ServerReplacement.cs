@@ -55,6 +55,7 @@ namespace AppSoatVe.Server
             CommonEndpoints.Map(app);
             SoatVeEndpoints.Map(app);
             AccountEndpoints.Map(app);
+            HanhLyEndpoints.Map(app);
             return app;
         }
     }
@@ -67,6 +68,11 @@ namespace AppSoatVe.Server
         /// Root address ending in '/', e.g. "http://127.0.0.1:41234/".
         /// </summary>
         public string Url { get; }
+
+        /// <summary>
+        /// The data the server holds now.
+        /// </summary>
+        public ServerState State => _app.Services.GetRequiredService<ServerState>();
 
         internal RunningServer(WebApplication app, string url)
         {

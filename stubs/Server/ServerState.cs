@@ -174,6 +174,9 @@ namespace AppSoatVe.Server
         public List<SeedCheckRequest> CheckRequests { get; set; }
         public List<SeedCrew> Crews { get; set; }
         public List<SeedReceipt> Receipts { get; set; }
+        public List<SeedTauHanhLy> TauHanhLy { get; set; }
+        public List<SeedKienHang> KienHang { get; set; }
+        public List<SeedDonHang> DonHang { get; set; }
 
         public int TokenMinutes => int.Parse(Settings["TokenMinutes"], CultureInfo.InvariantCulture);
     }

@@ -541,6 +541,9 @@ namespace AppSoatVe.SoatVe.ViewModels
                 {
                     this.ThanhTienText = data.ThanhTienText;
                     this.TrongLuongText = data.TrongLuongText;
+                    // A search can start before the reply of the previous one is shown, so the
+                    // rows are those of this reply alone.
+                    this.DataBak.Clear();
 
                     // Load danh sách để sử dụng print.
                     foreach (var item in data.PrintItems)
@@ -627,9 +630,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                     RaisePropertyChanged("IsShowDanhSach");
 
                     DataBak.Clear();
-                    // Both lists are emptied before the request because the completion handler
-                    // appends to DataBak. Without this, results from consecutive searches would
-                    // pile up.
+                    // Both lists are emptied before the request, so the old rows go while it runs.
                     _data.Clear();
                     RaisePropertyChanged("Data");
 

@@ -312,6 +312,9 @@ namespace AppSoatVe.SoatVe.ViewModels
                 {
                     ThanhTienText = resultOutput.TongTienThuText;
                     TrongLuongText = resultOutput.TrongLuongText;
+                    // A search can start before the reply of the previous one is shown, so the
+                    // rows are those of this reply alone.
+                    DataBak.Clear();
                     foreach (var item in resultOutput.PrintItems)
                     {
                         if (item.data != null && item.data.Count() > 0)
@@ -387,8 +390,7 @@ namespace AppSoatVe.SoatVe.ViewModels
             if (_task == null || (_task != null && _task.IsCompleted))
             {
                 IsLoading = true;
-                // Both lists must be cleared before a new query, because the load handler appends
-                // to DataBak.
+                // Both lists are cleared before a new query, so the old rows go while it runs.
                 DataBak.Clear();
                 _data.Clear();
                 RaisePropertyChanged(nameof(IsShowDanhSach));
@@ -413,7 +415,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                     Kieu = _loai,
                     NgayXP = _commonDataService.GetConfigData().NgayXP,
                     MacTau = MacTau,
-                    GaID = null,
+                    GaID = _gaXuong.GaID,
                     ApiAuthKey = InitMD5Converter.CreateMD5(Configuration.ApiKeySoatHanhLy)
                 });
             }
