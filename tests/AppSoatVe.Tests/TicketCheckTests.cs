@@ -164,7 +164,7 @@ namespace AppSoatVe.Tests
         /// <summary>
         /// A grey PNG of the QR code of text, as the camera would see it.
         /// </summary>
-        private static string QrPng(string text)
+        internal static string QrPng(string text)
         {
             var image = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = 240, Height = 240 } }.Write(text);
             var raw = new byte[image.Height * (image.Width + 1)];
