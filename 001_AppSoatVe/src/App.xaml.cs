@@ -70,13 +70,14 @@ namespace AppSoatVe
             if (Configuration.product_env)
             {
                 // The version check runs off the UI thread, and only in the product environment.
-                // The result is published only when an update URL is configured.
+                // The result is published only when an update URL is configured, from the UI thread,
+                // so the first page, which this method opens, already listens.
                 Task.Run(() =>
                 {
                     bool isLatestVersion = DependencyService.Get<IAssemblyInfoService>().IsLatestVersion();
                     if (Settings.Current.UpdateVersionURL != null)
                     {
-                        eventAggregator.GetEvent<UpdateAppVersionEvent>().Publish(isLatestVersion);
+                        Device.BeginInvokeOnMainThread(() => eventAggregator.GetEvent<UpdateAppVersionEvent>().Publish(isLatestVersion));
                     }
                 });
             }

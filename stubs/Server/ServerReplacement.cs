@@ -53,6 +53,7 @@ namespace AppSoatVe.Server
             var app = builder.Build();
             AuthEndpoints.Map(app);
             CommonEndpoints.Map(app);
+            StoreEndpoints.Map(app);
             SoatVeEndpoints.Map(app);
             AccountEndpoints.Map(app);
             return app;
@@ -67,6 +68,11 @@ namespace AppSoatVe.Server
         /// Root address ending in '/', e.g. "http://127.0.0.1:41234/".
         /// </summary>
         public string Url { get; }
+
+        /// <summary>
+        /// The server's data, for tests that change what the servers hold.
+        /// </summary>
+        public ServerState State => _app.Services.GetRequiredService<ServerState>();
 
         internal RunningServer(WebApplication app, string url)
         {

@@ -174,6 +174,10 @@ namespace AppSoatVe.Server
         public List<SeedCheckRequest> CheckRequests { get; set; }
         public List<SeedCrew> Crews { get; set; }
         public List<SeedReceipt> Receipts { get; set; }
+        /// <summary>
+        /// Newest version of each app on the app store, by package name.
+        /// </summary>
+        public Dictionary<string, string> StoreVersions { get; set; }
 
         public int TokenMinutes => int.Parse(Settings["TokenMinutes"], CultureInfo.InvariantCulture);
     }

@@ -73,7 +73,7 @@ namespace Infra.Common.Droid.Services
             {
                 using (var client = new System.Net.Http.HttpClient())
                 {
-                    var response = client.GetAsync("https://play.google.com/store/apps/details?hl=en_CA&id=" + GetAppName())
+                    var response = client.GetAsync(Infra.Common.Config.Configuration.Store_url + GetAppName())
                         .GetAwaiter().GetResult();
                     var doc = new HtmlAgilityPack.HtmlDocument();
                     doc.LoadHtml(response.Content.ReadAsStringAsync().GetAwaiter().GetResult());

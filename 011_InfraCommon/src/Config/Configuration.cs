@@ -34,6 +34,10 @@ namespace Infra.Common.Config
         public static string Pro_KeyCloak_Root => Server + "auth/realms/soatve";
         public static string Pro_GioTauGiaVe_api => Server + "web/giotau/";
         public static string Pro_VeCon_url => Server + "web/vecon";
+        /// <summary>
+        /// The app store's page of an app, to be followed by the package name.
+        /// </summary>
+        public static string Store_url => Server + "web/store/apps/details?hl=en_CA&id=";
 
         public static string Dev_Web_api { get; set; } = Pro_Web_api;
         public static string Dev_Mobile_api { get; set; } = Pro_Mobile_api;
