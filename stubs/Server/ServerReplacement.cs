@@ -53,6 +53,7 @@ namespace AppSoatVe.Server
             var app = builder.Build();
             AuthEndpoints.Map(app);
             CommonEndpoints.Map(app);
+            StoreEndpoints.Map(app);
             SoatVeEndpoints.Map(app);
             AccountEndpoints.Map(app);
             HanhLyEndpoints.Map(app);
@@ -70,7 +71,7 @@ namespace AppSoatVe.Server
         public string Url { get; }
 
         /// <summary>
-        /// The data the server holds now.
+        /// The server's data, for tests that change what the servers hold.
         /// </summary>
         public ServerState State => _app.Services.GetRequiredService<ServerState>();
 

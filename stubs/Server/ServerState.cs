@@ -177,6 +177,10 @@ namespace AppSoatVe.Server
         public List<SeedTauHanhLy> TauHanhLy { get; set; }
         public List<SeedKienHang> KienHang { get; set; }
         public List<SeedDonHang> DonHang { get; set; }
+        /// <summary>
+        /// Newest version of each app on the app store, by package name.
+        /// </summary>
+        public Dictionary<string, string> StoreVersions { get; set; }
 
         public int TokenMinutes => int.Parse(Settings["TokenMinutes"], CultureInfo.InvariantCulture);
     }
