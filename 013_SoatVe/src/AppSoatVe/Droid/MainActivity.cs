@@ -199,6 +199,7 @@ namespace AppSoatVe.Droid
             // Register any platform specific implementations
             Infra.PhotoCamera.Droid.Initializer.RegisterTypes(containerRegistry);
             Infra.Common.Droid.Initializer.RegisterTypes(containerRegistry);
+            containerRegistry.RegisterSingleton<AppSoatVe.Common.Services.IMemoryService, Services.AndroidMemoryService>();
         }
     }
 }
