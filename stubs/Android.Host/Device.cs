@@ -28,6 +28,7 @@ namespace AndroidHost
 
         private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
         private static Device _device;
+        private static bool _booted;
         private static int _httpInFlight;
         private readonly Screen _screen = new Screen();
 
@@ -44,15 +45,21 @@ namespace AndroidHost
 
         /// <summary>
         /// Installs the app (its manifest: by default android/APP/AndroidManifest.xml next to the assembly) and launches
-        /// its main activity. One app per process.
+        /// its main activity. One app at a time: Stop ends it. A fresh install starts without the data an earlier
+        /// install of the app left (its file store, its files on the shared storage, the permissions granted).
         /// </summary>
-        public static Device Start(Assembly app, string manifest = null)
+        public static Device Start(Assembly app, string manifest = null, bool freshInstall = false)
         {
             if (_device != null) throw new InvalidOperationException("The device already runs " + AndroidDevice.PackageName);
+            if (freshInstall) Uninstall();
             Install(manifest ?? Path.Combine(Path.GetDirectoryName(app.Location), "android", app.GetName().Name, "AndroidManifest.xml"));
-            CountHttpRequests();
+            if (!_booted)
+            {
+                _booted = true;
+                CountHttpRequests();
+                HeadlessScreen.UnhandledException += e => HeadlessScreen.Output.Enqueue($"crash {e.GetType().Name}: {e.Message}");
+            }
             HeadlessScreen.OpenUri = uri => HeadlessScreen.Output.Enqueue("open " + uri.OriginalString);
-            HeadlessScreen.UnhandledException += e => HeadlessScreen.Output.Enqueue($"crash {e.GetType().Name}: {e.Message}");
             Application.Context = new Application();
 
             Type launcher = null;
@@ -67,6 +74,40 @@ namespace AndroidHost
             var activity = (Activity)Activator.CreateInstance(launcher);
             HeadlessScreen.RunOnUiAsync(() => activity.Launch(new Intent("android.intent.action.MAIN"))).GetAwaiter().GetResult();
             return _device = new Device(activity);
+        }
+
+        /// <summary>
+        /// The app's process ends, as Android ends it once the user has left it: the activity is paused (the app goes
+        /// to sleep), then everything the process held goes: its timers, dialogs, registered receivers, running
+        /// services, messaging subscriptions and its Forms application. What the app stored stays for the next Start.
+        /// </summary>
+        public void Stop()
+        {
+            Settle();
+            if (AndroidDevice.Foreground) Ui(Activity.PerformPause);
+            Settle();
+            Ui(() =>
+            {
+                HeadlessScreen.EndProcess();
+                Xamarin.Forms.Application.Current = null;
+            });
+            AndroidDevice.EndProcess();
+            while (Plugin.Toast.CrossToastPopUp.Toasts.TryDequeue(out _)) { }
+            while (HeadlessScreen.Output.TryDequeue(out _)) { }
+            _device = null;
+            // Nothing of the old process may still answer: its objects go.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
+        /// <summary>Removes what an install of the app left on the device: its file store, its shared storage and the
+        /// permissions it was granted.</summary>
+        private static void Uninstall()
+        {
+            if (!string.IsNullOrEmpty(MonkeyCache.FileStore.Barrel.ApplicationId)) MonkeyCache.FileStore.Barrel.Current.EmptyAll();
+            string storage = AndroidDevice.ExternalStorage;
+            foreach (string file in Directory.GetFiles(storage, "*", SearchOption.AllDirectories)) File.Delete(file);
+            AndroidDevice.RevokePermissions();
         }
 
         /// <summary>Does the command, waits until the app is idle and returns the screen, then what else the device showed.</summary>

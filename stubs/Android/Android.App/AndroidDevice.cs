@@ -62,6 +62,23 @@ namespace Android.App
                     ? Permission.Granted : Permission.Denied;
         }
 
+        /// <summary>An uninstall takes back the permissions granted at the prompt.</summary>
+        internal static void RevokePermissions()
+        {
+            lock (GrantedPermissions) GrantedPermissions.Clear();
+        }
+
+        /// <summary>The app's process ends: its receivers, services, activity and the other app it started go.</summary>
+        internal static void EndProcess()
+        {
+            lock (Receivers) Receivers.Clear();
+            lock (ServiceTypes) ServiceTypes.Clear();
+            lock (RunningServices) RunningServices.Clear();
+            _forResult = null;
+            Activity = null;
+            Foreground = false;
+        }
+
         /// <summary>The permission prompt: a declared permission is granted when the user grants (CrossPermissions.UserGrants).</summary>
         internal static Permission Request(string permission)
         {

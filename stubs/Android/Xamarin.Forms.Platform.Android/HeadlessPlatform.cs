@@ -89,11 +89,22 @@ namespace Xamarin.Forms.Platform.Android
             Timer timer = null;
             timer = new Timer(_ => BeginInvokeOnMainThread(() =>
             {
+                lock (Timers) if (!Timers.Contains(timer)) return;
                 if (callback()) timer.Change(interval, Timeout.InfiniteTimeSpan);
                 else lock (Timers) { Timers.Remove(timer); timer.Dispose(); }
             }));
             lock (Timers) Timers.Add(timer);
             timer.Change(interval, Timeout.InfiniteTimeSpan);
+        }
+
+        /// <summary>The process ends: its timers stop.</summary>
+        internal static void StopTimers()
+        {
+            lock (Timers)
+            {
+                foreach (Timer timer in Timers) timer.Dispose();
+                Timers.Clear();
+            }
         }
 
         public void QuitApplication()

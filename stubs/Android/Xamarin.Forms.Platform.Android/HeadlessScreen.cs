@@ -206,6 +206,20 @@ namespace Xamarin.Forms.Platform.Android
             lock (OpenDialogs) OpenDialogs.Add(dialog);
         }
 
+        /// <summary>The app's process ends (on the UI thread): its timers stop, its dialogs, pages and focus leave the
+        /// screen and every messaging subscription it made goes.</summary>
+        internal static void EndProcess()
+        {
+            HeadlessPlatform.StopTimers();
+            lock (OpenDialogs) OpenDialogs.Clear();
+            _shown = new List<Page>();
+            Focused = null;
+            KeyboardShown = false;
+            // MessagingCenter's own reset of its subscriptions (internal to Xamarin.Forms).
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Listen();
+        }
+
         internal static void Listen()
         {
             MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, a) => Open(new HeadlessDialog(
