@@ -33,6 +33,8 @@ namespace AndroidHost
             if (page == null) return "(nothing on screen)\n";
             string menu = Xamarin.Forms.Application.Current.MainPage is FlyoutPage flyout ? (flyout.IsPresented ? "   [menu open]" : "   [menu]") : "";
             _text.AppendLine($"== {page.Title} =={menu}");
+            if (page is ZXing.Net.Mobile.Forms.ZXingScannerPage scannerPage)
+                _text.AppendLine($"     [camera] {(scannerPage.IsScanning ? "scanning (camera FILE)" : "off")}");
             if (NavigationPage.GetTitleView(page) is View titleView) Walk(titleView, false);
             foreach (Element child in ((IElementController)page).LogicalChildren) Walk(child, false);
             foreach (HeadlessDialog dialog in HeadlessScreen.Dialogs)
@@ -119,8 +121,6 @@ namespace AndroidHost
                 Add(view, "tap", string.Join(" | ", Texts(view)));
                 inTap = true;
             }
-            if (element is ZXing.Net.Mobile.Forms.ZXingScannerPage scannerPage)
-                _text.AppendLine($"     [camera] {(scannerPage.IsScanning ? "scanning (camera FILE)" : "off")}");
             IEnumerable<Element> children = ((IElementController)element).LogicalChildren;
             if (element is Grid) children = children.OrderBy(c => Grid.GetRow(c)).ThenBy(c => Grid.GetColumn(c));
             foreach (Element child in children.ToList()) Walk(child, inTap);
@@ -147,6 +147,16 @@ namespace AndroidHost
         {
             _targets[list + "." + m] = target;
             _text.AppendLine($"{list,5}.{m} {target.Text}");
+            // What a row holds that takes a touch of its own (a tappable view, a button): N.M.K.
+            if (!(target.Cell is ViewCell { View: View row })) return;
+            int k = 0;
+            foreach (VisualElement view in new Element[] { row }.Concat(((IElementController)row).Descendants()).OfType<VisualElement>()
+                .Where(v => v.IsVisible && (v is Button || v is ImageButton || v is View tapped && Tappable(tapped))))
+            {
+                string text = view is Button button ? button.Text : string.Join(" | ", Texts(view));
+                _targets[$"{list}.{m}.{++k}"] = new Target(view, text);
+                _text.AppendLine($"{"",7}{list}.{m}.{k} [tap] {text}");
+            }
         }
 
         private int Number => _targets.Count(t => !t.Key.Contains('.')) + 1;
@@ -174,6 +184,7 @@ namespace AndroidHost
             if (element is VisualElement visual && !visual.IsVisible) yield break;
             if (element is Label label && !string.IsNullOrWhiteSpace(Text(label))) yield return Text(label);
             else if (element is Button button) yield return button.Text;
+            else if (element is Image image && image.Source != null) yield return "image " + Source(image.Source);
             else
             {
                 IEnumerable<Element> children = ((IElementController)element).LogicalChildren;

@@ -1,6 +1,9 @@
 using AppSoatVe.Common.Models;
 using AppSoatVe.Common.Services;
+using AppSoatVe.Server;
+using System;
 using System.Linq;
+using System.Net.Http;
 using Xunit;
 
 namespace AppSoatVe.Tests
@@ -114,6 +117,270 @@ namespace AppSoatVe.Tests
             // "Đăng xuất" logs out and then kills the process, as written: the dialog is left open.
             Assert.Contains("cần phải đăng xuất khỏi ứng dụng", screen);
             Assert.Contains("[Đăng xuất] [Không]", screen);
+        }
+    }
+}
+
+namespace AppSoatVe.Tests
+{
+    public class CheckJobTests
+    {
+        internal static string Qr(long ticketId) => ticketId + "|" + ServerState.CheckSumOf(ticketId);
+
+        /// <summary>A checker logged in with NA1 of today loaded (it leaves five minutes after the server started).</summary>
+        internal static Phone OnNA1()
+        {
+            var phone = new Phone();
+            phone.LoginAs();
+            phone.LoadTrain("NA1");
+            return phone;
+        }
+
+        [Fact]
+        public void LoadTrain_AsTrainStaff_BringsItsTicketsAndRoute()
+        {
+            using var phone = new Phone();
+            phone.LoginAs();
+            phone.LoadTrain("SE1");
+            var screen = phone.Run("menu");
+            Assert.Contains("Tàu SE1 - " + DateTime.Today.ToString("dd/MM/yyyy"), screen);
+            var data = phone.Resolve<ICommonDataService>();
+            Assert.Equal(18, data.getListTicket().Count);
+            Assert.Equal(("HNO", "SGO"), (data.getListHanhTrinh().First().MaGa, data.getListHanhTrinh().Last().MaGa));
+        }
+
+        [Fact]
+        public void LoadStation_AsStationStaff_BringsTheStationsTrains()
+        {
+            using var phone = new Phone();
+            phone.LoginAs("nvga01", "NhanVienGa@123", "NV Ga");
+            phone.Type("Nhập mã hoặc tên ga", "vinh");
+            phone.Tap("Vinh");
+            phone.Tap("[tap] Nạp dữ liệu");
+            phone.Run("answer Tiếp tục");
+            phone.Until("Cập nhật dữ liệu thành công.");
+            Assert.Contains("Ga Vinh", phone.Run("menu"));
+            var data = phone.Resolve<ICommonDataService>();
+            Assert.Equal(new[] { "NA1", "SE1", "SE2" }, data.getListMacTau().Select(x => x.MacTau).OrderBy(x => x));
+            Assert.Equal(71000121, Assert.Single(data.getListTicket()).TicketId);
+        }
+
+        [Fact]
+        public void ScanValidTicket_ShowsItsDetail_AndTheServerGetsTheCheck()
+        {
+            using var phone = OnNA1();
+            phone.Menu("Soát vé");
+            phone.Run("scan " + Qr(71000140));
+            var screen = phone.Until("Vé 71000140");
+            Assert.Contains("Họ và tên: Nông Văn Khải", screen);
+            Assert.Contains("toast: Xác nhận soát vé thành công", phone.Tap("Xác nhận soát vé"));
+            phone.UntilTrue(() => phone.Server.State.ValidationLogs.Any(x => x.TicketId == 71000140), "the check on the server");
+        }
+
+        [Fact]
+        public void ScanTicketOfAnotherTrain_IsWrongInformation_AndNotLogged()
+        {
+            using var phone = OnNA1();
+            phone.Menu("Soát vé");
+            phone.Run("scan " + Qr(71000103));
+            var screen = phone.Until("toast: Vé sai thông tin. Vui lòng kiểm tra lại");
+            Assert.DoesNotContain("Vé 71000103", phone.Run(""));
+            Assert.DoesNotContain(phone.Server.State.ValidationLogs, x => x.TicketId == 71000103);
+        }
+
+        /// <summary>The check page's camera is there for NVCT/NVSXCK/NVSoatVeHanhLy, a role no login sets: it is set
+        /// in the app's data as the data would hold it.</summary>
+        private static Phone CameraOnNA1()
+        {
+            var phone = OnNA1();
+            phone.Resolve<ICommonDataService>().GetConfigData().ChucDanh = ChucDanh.NVCT;
+            phone.Menu("Soát vé");
+            phone.Tap("btn_camera");
+            phone.Until("scanning (camera FILE)");
+            return phone;
+        }
+
+        [Fact]
+        public void CameraFrameOfAValidTicket_ShowsItsDetail()
+        {
+            using var phone = CameraOnNA1();
+            phone.Run("camera " + TicketCheckTests.QrPng(Qr(71000140)));
+            var screen = phone.Until("Vé 71000140");
+            Assert.Contains("Loại chỗ: Ngồi mềm", screen);
+        }
+
+        [Fact]
+        public void CameraFrameOfAnUnknownCode_IsNotFound()
+        {
+            using var phone = CameraOnNA1();
+            phone.Run("camera " + TicketCheckTests.QrPng("71000140|00000000"));
+            phone.Until("toast: Không tìm thấy thông tin vé trong hệ thống, vui lòng kiểm tra lại!!!");
+        }
+
+        [Fact]
+        public void SearchedTicket_OpensItsDetail_WhoseConfirmationReachesTheServer()
+        {
+            using var phone = OnNA1();
+            phone.Menu("Soát vé");
+            phone.Tap("icon_search");
+            phone.Type("Mã đặt chỗ, giấy tờ", "NA1K3P");
+            phone.Run("tap 3");
+            phone.Tap("Nông Văn Khải");
+            phone.Until("Vé 71000140");
+            Assert.Contains("toast: Xác nhận soát vé thành công", phone.Tap("Xác nhận soát vé"));
+            Assert.Contains("soatve01, Trên tàu", phone.Screen);
+            phone.UntilTrue(() => phone.Server.State.ValidationLogs.Any(x => x.TicketId == 71000140 && x.UserName == "soatve01"), "the check on the server");
+        }
+    }
+}
+
+namespace AppSoatVe.Tests
+{
+    public class TrainJobTests
+    {
+        private static Phone Logged(string macTau, string user = "soatve01", string password = "SoatVe@123")
+        {
+            var phone = new Phone();
+            phone.LoginAs(user, password);
+            phone.LoadTrain(macTau);
+            return phone;
+        }
+
+        [Fact]
+        public void PhotoForACheck_IsUploaded_AndKeptInTheConfirmedCheck()
+        {
+            using var phone = CheckJobTests.OnNA1();
+            phone.Menu("Soát vé");
+            phone.Run("scan " + CheckJobTests.Qr(71000140));
+            phone.Until("Vé 71000140");
+            phone.Tap("Chụp ảnh giấy tờ");
+            Assert.Contains("act=android.media.action.IMAGE_CAPTURE", phone.Run("answer Chụp ảnh mới"));
+            phone.Run("camera " + TicketCheckTests.QrPng("giay to"));
+            phone.Until("[tap] image " + phone.Server.Url);
+            phone.Tap("Xác nhận soát vé");
+            phone.UntilTrue(() => phone.Server.State.ValidationLogs.Any(x => x.TicketId == 71000140 && x.PictureUrl != null), "the check with its photo on the server");
+            var link = phone.Server.State.ValidationLogs.Single(x => x.TicketId == 71000140).PictureUrl;
+            Assert.StartsWith(phone.Server.Url, link);
+            phone.Tap("Chụp ảnh giấy tờ");
+            Assert.Contains("[Xem ảnh đã chụp (1 ảnh)]", phone.Screen);
+        }
+
+        [Fact]
+        public void SeatMap_ShowsTheCoachAndItsRidersAtTheStationChosen()
+        {
+            using var phone = CheckJobTests.OnNA1();
+            var screen = phone.Menu("Sơ đồ toa");
+            Assert.Contains("NA1 (SL HK 5/884 - P0) - Toa 1 (SL HK 1/64)", screen);
+            Assert.Contains("11.1 1 | 2 | 3 |", screen);
+            Assert.Contains("NA1 (SL HK 5/884 - P0) - Toa 1 (SL HK 0/64)", phone.Tap("VIN"));
+            phone.Tap("HNO");
+            // Seat 3 of coach 1.
+            phone.Run("tap 11.1.3");
+            Assert.Contains("Chỗ số: 3", phone.Until("Vé 71000140"));
+        }
+
+        [Fact]
+        public void History_SendsAPendingCheck()
+        {
+            using var phone = CheckJobTests.OnNA1();
+            phone.Menu("Soát vé");
+            phone.Run("scan " + CheckJobTests.Qr(71000140));
+            phone.Until("Vé 71000140");
+            // The server can't be reached while the check is confirmed.
+            string server = Infra.Common.Config.Configuration.Server;
+            Infra.Common.Config.Configuration.Server = "http://127.0.0.1:9/";
+            phone.Tap("Xác nhận soát vé");
+            phone.Menu("Lịch sử soát vé");
+            var screen = phone.Until("Không kết nối được với máy chủ");
+            // The app's own upload gives up after its retries.
+            phone.UntilTrue(() => !phone.Resolve<ICommonDataService>().getListLichSuSoatVeChuaUpload().Single().Uploaded, "the failed upload");
+            Assert.Contains("[label] 1", screen);
+            Assert.DoesNotContain(phone.Server.State.ValidationLogs, x => x.TicketId == 71000140);
+            Infra.Common.Config.Configuration.Server = server;
+            screen = phone.Tap("GỬI VỀ MÁY CHỦ");
+            phone.Until("[label] 0");
+            Assert.Single(phone.Server.State.ValidationLogs, x => x.TicketId == 71000140);
+        }
+
+        [Fact]
+        public void CheckRequests_ListsThePendingOnes_AndOneOpensItsTicket()
+        {
+            using var phone = Logged("SE1");
+            // The list loads for SoatVe/SoatVeCua, roles no login sets: set in the app's data as the data would hold it.
+            phone.Resolve<ICommonDataService>().GetConfigData().ChucDanh = ChucDanh.SoatVe;
+            var screen = phone.Menu("Yêu cầu soát vé");
+            Assert.Contains("3. [list] 2 items", screen);
+            Assert.Contains("Yêu cầu soát vé mới: 2", phone.Run("menu"));
+            phone.Run("menu");
+            phone.Tap("Vé số: 71000111");
+            screen = phone.Until("Vé 71000111");
+            Assert.Contains("Họ và tên: Dương Minh Khoa", screen);
+        }
+
+        [Fact]
+        public void CrewAssignment_TheTrainChiefGivesATask()
+        {
+            using var phone = Logged("SE1", "truongtau01", "TruongTau@123");
+            // Only the train chief (TRUONGTAU) assigns, a role no login sets: set in the app's data as the data would hold it.
+            phone.Resolve<ICommonDataService>().GetConfigData().ChucDanh = ChucDanh.TRUONGTAU;
+            // Nothing in the app loads the task catalogue (reported): loaded through the app's own service.
+            phone.Resolve<ICommonService>().GetListCongViecAsync().Wait();
+            phone.Menu("Phân công làm việc");
+            phone.Tap("[tap] Lê Văn Cường");
+            phone.Run("answer Trực toa hàng");
+            phone.Until("Lê Văn Cường | image ic_search_result_plan | Trực toa hàng");
+            phone.Tap("Phân công công việc");
+            Assert.Contains("toast: Phân công công việc cho danh sách nhân viên thành công", phone.Run("answer Có"));
+            var member = phone.Server.State.Seed.Crews.First(x => x.MacTau == "SE1" && x.Day == 0).Members.Single(x => x.UserName == "soatve02");
+            Assert.Equal(((short?)3, "truongtau01"), (member.DMCongViecID, member.NguoiPhanCong));
+        }
+
+        [Fact]
+        public void Settings_SoundAndFetchInterval()
+        {
+            using var phone = Logged("SE1");
+            phone.Menu("Thiết lập");
+            phone.Tap("Bật tiếng soát vé");
+            phone.Tap("Chu kỳ cập nhật dữ liệu");
+            var screen = phone.Run("answer 15 phút");
+            Assert.Contains("Chu kỳ cập nhật dữ liệu | 15 phút", screen);
+            Assert.Contains("Tắt tiếng soát vé", screen);
+            var config = phone.Resolve<ICommonDataService>().GetConfigData();
+            Assert.Equal((15, true), (config.FetchingInterval, config.IsSound));
+        }
+
+        [Fact]
+        public void Timetable_ShowsTheRunsBetweenTheRouteEnds()
+        {
+            using var phone = Logged("SE1");
+            var screen = phone.Menu("Giờ tàu giá vé");
+            var url = phone.Server.Url + "web/giotau/HNO/SGO/" + DateTime.Today.ToString("yyyy-MM-dd");
+            Assert.Contains("[web] " + url, screen);
+            Assert.Contains("<td>SE1</td><td>" + DateTime.Today.ToString("dd/MM") + " 19:25</td>", new HttpClient().GetStringAsync(url).Result);
+        }
+
+        [Fact]
+        public void TicketsByStation_OpensTheSeatsLeftAtTheStation()
+        {
+            using var phone = Logged("SE1");
+            phone.Menu("Vé còn tàu ga");
+            phone.Run("pick 3 Vinh");
+            var url = phone.Server.Url + "web/vecon?ga=VIN&mactau=SE1&ngayxp=" + DateTime.Today.ToString("yyyy-MM-dd");
+            Assert.Contains("device: open " + url, phone.Tap("Xem"));
+            Assert.Contains("<tr><td>1</td><td>NgoiMemA2T80L</td><td>80</td><td>2</td><td>78</td></tr>", new HttpClient().GetStringAsync(url).Result);
+        }
+
+        [Fact]
+        public void SupplementaryReceipt_FoundByItsNumber()
+        {
+            using var phone = Logged("SE1");
+            phone.Menu("Vé bổ sung");
+            phone.Type("Nhập mã biên nhận", "5001");
+            var screen = phone.Tap("icon_search");
+            Assert.Contains("BIÊN LAI THU TIỀN VÉ BỔ SUNG", screen);
+            Assert.Contains("Nguyễn Văn Hùng", screen);
+            Assert.Contains("Một trăm năm mươi nghìn đồng", screen);
+            Assert.Contains("Tàu SE1, ngày " + DateTime.Today.ToString("dd/MM/yyyy") + " 21:10", screen);
         }
     }
 }

@@ -21,8 +21,10 @@ namespace AppSoatVe.Tests
     /// </summary>
     public sealed class Phone : IDisposable
     {
+        private static Phone _current;
         private readonly StringBuilder _seen = new StringBuilder();
         private AndroidHost.Device _device;
+        private bool _disposed;
 
         public RunningServer Server { get; }
         /// <summary>The last screen and what came with it.</summary>
@@ -40,6 +42,9 @@ namespace AppSoatVe.Tests
         /// </summary>
         public Phone(string deviceId = null)
         {
+            // A phone a failed test left running goes first.
+            _current?.Dispose();
+            _current = this;
             Environment.SetEnvironmentVariable("APPSOATVE_DEVICE_ID", deviceId);
             Server = ServerReplacement.Start();
             Configuration.Server = Server.Url;
@@ -87,7 +92,7 @@ namespace AppSoatVe.Tests
         {
             foreach (string line in Screen.Split('\n'))
             {
-                Match m = Regex.Match(line, @"^\s*(\d+(\.\d+)?)[.\s]");
+                Match m = Regex.Match(line, @"^\s*(\d+(\.\d+)*)[.\s]");
                 if (m.Success && line.Contains(text)) return m.Groups[1].Value;
             }
             throw new Xunit.Sdk.XunitException($"No '{text}' on the screen:\n{Screen}");
@@ -99,7 +104,7 @@ namespace AppSoatVe.Tests
         public string Until(Func<string, bool> condition, string what)
         {
             var clock = Stopwatch.StartNew();
-            while (!condition(Run("")))
+            while (!condition(Screen) && !condition(Run("")))
             {
                 if (clock.Elapsed > TimeSpan.FromSeconds(60))
                     throw new Xunit.Sdk.XunitException($"Waited in vain for {what}. Screens seen:\n{_seen}");
@@ -129,7 +134,7 @@ namespace AppSoatVe.Tests
             Type("Mật khẩu", password);
             Tap(role);
             Tap("ĐĂNG NHẬP");
-            return Until("Nhập mác tàu");
+            return Until("Cập nhật lần cuối");
         }
 
         /// <summary>Train staff load a train's run of today on the data-load page.</summary>
@@ -145,7 +150,9 @@ namespace AppSoatVe.Tests
         public string Menu(string item)
         {
             if (!Run("").Contains("[menu open]")) Run("menu");
-            return Tap(item);
+            Match line = Regex.Match(Screen, @"^\s*(\d+\.\d+) " + Regex.Escape(item) + "\r?$", RegexOptions.Multiline);
+            Assert.True(line.Success, "No menu item " + item + " on\n" + Screen);
+            return Run("tap " + line.Groups[1].Value);
         }
 
         /// <summary>A service of the running app, from its container (for what no user can do: see each use).</summary>
@@ -153,9 +160,13 @@ namespace AppSoatVe.Tests
 
         public void Dispose()
         {
+            if (_disposed) return;
+            _disposed = true;
+            if (_current == this) _current = null;
             try
             {
                 _device?.Stop();
+                _device = null;
             }
             finally
             {
