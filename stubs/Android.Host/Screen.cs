@@ -18,7 +18,7 @@ namespace AndroidHost
     internal sealed class Screen
     {
         /// <summary>What a number of the last screen stands for: a view, or an item of a list view.</summary>
-        private sealed record Target(VisualElement View, string Text, int Group = -1, int Index = -1, Cell Cell = null);
+        private sealed record Target(VisualElement View, string Text, int Group = -1, int Index = -1, Cell Cell = null, MenuItem Action = null);
 
         private readonly Dictionary<string, Target> _targets = new Dictionary<string, Target>();
         private StringBuilder _text;
@@ -147,9 +147,15 @@ namespace AndroidHost
         {
             _targets[list + "." + m] = target;
             _text.AppendLine($"{list,5}.{m} {target.Text}");
-            // What a row holds that takes a touch of its own (a tappable view, a button): N.M.K.
-            if (!(target.Cell is ViewCell { View: View row })) return;
+            // The row's context actions (a long press shows them), then what it holds that takes a touch of its own (a
+            // tappable view, a button): N.M.K.
             int k = 0;
+            foreach (MenuItem action in target.Cell?.ContextActions ?? Enumerable.Empty<MenuItem>())
+            {
+                _targets[$"{list}.{m}.{++k}"] = target with { Text = action.Text, Action = action };
+                _text.AppendLine($"{"",7}{list}.{m}.{k} [action] {action.Text}");
+            }
+            if (!(target.Cell is ViewCell { View: View row })) return;
             foreach (VisualElement view in new Element[] { row }.Concat(((IElementController)row).Descendants()).OfType<VisualElement>()
                 .Where(v => v.IsVisible && (v is Button || v is ImageButton || v is View tapped && Tappable(tapped))))
             {
@@ -220,6 +226,9 @@ namespace AndroidHost
             {
                 switch (view)
                 {
+                    case ListView when target.Action != null:
+                        ((IMenuItemController)target.Action).Activate();
+                        break;
                     case ListView list when target.Cell != null:
                         if (target.Group >= 0) list.NotifyRowTapped(target.Group, target.Index, target.Cell);
                         else list.NotifyRowTapped(target.Index, target.Cell);

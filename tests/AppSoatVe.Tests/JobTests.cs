@@ -384,3 +384,160 @@ namespace AppSoatVe.Tests
         }
     }
 }
+
+namespace AppSoatVe.Tests
+{
+    public class CargoJobTests
+    {
+        /// <summary>Each report, opened from the report list over SE1 of today as a checker loads it, shows its figures.</summary>
+        [Theory]
+        [InlineData("Báo cáo đoàn tàu tổng hợp", "Tổng | 14737 | 3 | 16 | 18.75 | 11695000")]
+        [InlineData("Báo cáo đoàn tàu theo ga", "-- Tổng | 12718 | 13 | 10584000 --")]
+        [InlineData("Báo cáo hành khách lên xuống tàu", "Tổng | 13 | 0")]
+        [InlineData("Báo cáo doanh thu đoàn tàu theo ga", "Vinh | 12 | 13809 | 11259000")]
+        [InlineData("Báo cáo đối tượng hành khách trên tàu", "Tổng | 8")]
+        [InlineData("Báo cáo loại chỗ hành khách trên tàu", "AnLT1 | Nằm khoang 4 điều hòa tầng 1 | 2")]
+        public void Report_ShowsItsFigures(string report, string row)
+        {
+            using var phone = new Phone();
+            phone.LoginAs();
+            phone.LoadTrain("SE1");
+            phone.Menu("Báo cáo");
+            Assert.Contains(row, phone.Tap(report));
+        }
+
+        [Fact]
+        public void MealsReport_ForTheCrewAssistant()
+        {
+            using var phone = new Phone();
+            phone.LoginAs();
+            phone.LoadTrain("SE1");
+            // The meals are counted for TroLyDoanTau/Canbohanhtrinh, roles no login sets: set in the app's data as
+            // the data would hold it.
+            phone.Resolve<ICommonDataService>().GetConfigData().ChucDanh = ChucDanh.TroLyDoanTau;
+            phone.Menu("Báo cáo");
+            var screen = phone.Tap("Báo cáo suất ăn trên đoàn tàu");
+            Assert.Contains("Tối " + DateTime.Today.ToString("dd/MM"), screen);
+            Assert.Contains("Tổng | 11", screen);
+        }
+
+        /// <summary>The train chief with SE1 loaded, in a luggage role (TieuTruong) that no login sets: set in the app's
+        /// data as the data would hold it. The luggage pages pick SE1 of yesterday, the first run they list.</summary>
+        private static Phone Cargo()
+        {
+            var phone = new Phone();
+            phone.LoginAs("truongtau01", "TruongTau@123");
+            phone.LoadTrain("SE1");
+            phone.Resolve<ICommonDataService>().GetConfigData().ChucDanh = ChucDanh.TieuTruong;
+            return phone;
+        }
+
+        private static AppSoatVe.Server.SeedKienHang Item(Phone phone, int id) => phone.Server.State.Seed.KienHang.Single(x => x.KienHangID == id);
+
+        [Fact]
+        public void LuggageLabels_CheckedInOntoTheTrain_AndCheckedOut()
+        {
+            using var phone = Cargo();
+            phone.Menu("Kiểm soát hành lý");
+            phone.Tap("CHECKIN");
+            phone.Run("camera " + TicketCheckTests.QrPng("5108"));
+            Assert.Contains("5108 | " + DateTime.Today.ToString("dd/MM/yyyy"), phone.Until("Lên tàu"));
+            phone.UntilTrue(() => Item(phone, 5108).Kieu == (int)LoaiLayDs.TrenTau, "5108 on board");
+            phone.Menu("Kiểm soát hành lý");
+            phone.Tap("CHECKOUT");
+            phone.Run("camera " + TicketCheckTests.QrPng("5104"));
+            phone.UntilTrue(() => Item(phone, 5104).Kieu == (int)LoaiLayDs.DenKeHang, "5104 off the train");
+        }
+
+        [Fact]
+        public void LuggageList_ByDropOffStationWithTotals_AndAnItemRefused()
+        {
+            using var phone = Cargo();
+            phone.Menu("Hành lý trên tàu");
+            var screen = phone.Until(s => !s.Contains("Đang tải dữ liệu"), "the list");
+            Assert.Contains("Cộng Quảng Ngãi | 76 | 490.000", screen);
+            Assert.Contains("84 kg", screen);
+            Assert.Contains("560.000 đ", screen);
+            phone.Run("tap " + phone.Number("Xe đạp điện") + ".1");
+            phone.Type("Nhập ghi chú từ chối", "Bao bì rách");
+            phone.Tap("Xác nhận");
+            phone.Run("answer Có");
+            phone.UntilTrue(() => Item(phone, 5109).TauDaXN == (int)HangHoaTauDaXN.TuChoi, "the refusal on the server");
+            Assert.Equal("Bao bì rách", Item(phone, 5109).GhiChu);
+        }
+
+        [Fact]
+        public void ParcelOrders_ByStationWithTotals_AndAnOrderRefused()
+        {
+            using var phone = Cargo();
+            phone.Menu("Thông tin hàng lẻ");
+            var screen = phone.Until(s => !s.Contains("Đang tải dữ liệu"), "the list");
+            Assert.Contains("7101 - Công ty TNHH Minh Phát", screen);
+            Assert.Contains("Cộng Hà Nội | 30 | 380.000", screen);
+            phone.Run("tap " + phone.Number("7101 - Công ty") + ".1");
+            phone.Type("Nhập ghi chú từ chối", "Khách hủy gửi");
+            phone.Tap("Xác nhận");
+            phone.Run("answer Có");
+            var order = phone.Server.State.Seed.DonHang.Single(x => x.DonHangID == 7101);
+            phone.UntilTrue(() => order.TauDaXN == (int)HangHoaTauDaXN.TuChoi, "the refusal on the server");
+            Assert.Equal("Khách hủy gửi", order.GhiChu);
+        }
+    }
+}
+
+namespace AppSoatVe.Tests
+{
+    public class AppJobTests
+    {
+        /// <summary>The store holds version (the app is 4.6.0) when the app starts.</summary>
+        private static Phone WithStoreVersion(string version)
+        {
+            var phone = new Phone();
+            phone.Server.State.Seed.StoreVersions["vn.appsoatve"] = version;
+            phone.Relaunch();
+            return phone;
+        }
+
+        [Fact]
+        public void VersionCheck_ANewerMinorVersionDemandsTheUpdate()
+        {
+            using var phone = WithStoreVersion("4.7.0");
+            var screen = phone.Until("alert:");
+            // Its only button opens the store and then kills the process, as written: it is left unanswered.
+            Assert.Contains("alert: Thông báo cập nhật ứng dụng - Phiên bản ứng dụng hiện tại 4.6.0 đã hết hạn sử dụng.", screen);
+            Assert.Contains("Vui lòng tải phiên bản mới 4.7.0 từ chợ ứng dụng.", screen);
+            Assert.Contains("[Tải phiên bản mới]", screen);
+        }
+
+        [Fact]
+        public void VersionCheck_ANewerPatchIsOffered_AndCanWait()
+        {
+            using var phone = WithStoreVersion("4.6.1");
+            var screen = phone.Until("alert:");
+            Assert.Contains("Đã có phiên bản 4.6.1 trên chợ ứng dụng (phiên bản hiện tại đang sử dụng: 4.6.0)", screen);
+            screen = phone.Run("answer Để sau");
+            Assert.DoesNotContain("alert:", screen);
+            Assert.Contains("Nhập mác tàu", phone.LoginAs());
+        }
+
+        /// <summary>App's fetch timer (private: nothing on screen shows it, and it ticks only every few minutes).</summary>
+        private static System.Timers.Timer FetchTimer()
+            => (System.Timers.Timer)typeof(App).GetProperty("_timerNapDuLieu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(Xamarin.Forms.Application.Current);
+
+        [Fact]
+        public void BackgroundLoad_StopsWhileAsleep_AndGoesOnAfterResume()
+        {
+            using var phone = CheckJobTests.OnNA1();
+            var timer = FetchTimer();
+            Assert.Equal((true, 5 * 60 * 1000.0), (timer.Enabled, timer.Interval));
+            phone.Run("sleep");
+            Assert.False(timer.Enabled);
+            phone.Run("resume");
+            Assert.True(timer.Enabled);
+            // The load Android starts in the background.
+            phone.Run("startservice vn.pelrovio.staffterminal.FetchDataService");
+            phone.Until("toast: Cập nhật dữ liệu thành công.");
+        }
+    }
+}
