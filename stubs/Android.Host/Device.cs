@@ -108,6 +108,7 @@ namespace AndroidHost
             string storage = AndroidDevice.ExternalStorage;
             foreach (string file in Directory.GetFiles(storage, "*", SearchOption.AllDirectories)) File.Delete(file);
             AndroidDevice.RevokePermissions();
+            Plugin.Permissions.CrossPermissions.Revoke(Enum.GetValues<Plugin.Permissions.Abstractions.Permission>());
         }
 
         /// <summary>Does the command, waits until the app is idle and returns the screen, then what else the device showed.</summary>

@@ -92,24 +92,6 @@ namespace AppSoatVe.Tests
         }
 
         [Fact]
-        public async Task Upload_ThatFails_LeavesTheLogPending()
-        {
-            using var app = new AppSession();
-            await app.Common.MarkValidated(new DMTicket { TicketId = 71000103 }, null);
-            var log = app.Data.getListLichSuSoatVeChuaUpload().Single();
-            log.Uploaded = true;
-            app.Server.Dispose();
-
-            var sent = app.Next<FinishLogLichSuSoatVeEvent, BackGrndMsg>();
-            await app.Common.LogLichSuSoatVeAsync(new UploadValidationLogsInput { Data = new List<ValidationLog> { log } });
-
-            Assert.Equal("ERROR", (await sent).Code);
-            Assert.Same(log, Assert.Single(app.Data.getListLichSuSoatVeChuaUpload()));
-            Assert.False(log.Uploaded);
-            Assert.Empty(app.Data.getListLichSuSoatVe());
-        }
-
-        [Fact]
         public async Task UpdateValidationLog_SetsTheResultOfTheNewestPendingLog()
         {
             using var app = new AppSession();

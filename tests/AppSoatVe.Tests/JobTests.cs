@@ -423,7 +423,7 @@ namespace AppSoatVe.Tests
 
         /// <summary>The train chief with SE1 loaded, in a luggage role (TieuTruong) that no login sets: set in the app's
         /// data as the data would hold it. The luggage pages pick SE1 of yesterday, the first run they list.</summary>
-        private static Phone Cargo()
+        internal static Phone Cargo()
         {
             var phone = new Phone();
             phone.LoginAs("truongtau01", "TruongTau@123");
@@ -442,6 +442,8 @@ namespace AppSoatVe.Tests
             phone.Tap("CHECKIN");
             phone.Run("camera " + TicketCheckTests.QrPng("5108"));
             Assert.Contains("5108 | " + DateTime.Today.ToString("dd/MM/yyyy"), phone.Until("Lên tàu"));
+            // The row's status icon: a tick (Sent).
+            phone.Until(s => s.Split('\n').Any(x => x.Contains("5108 |") && x.Contains("| \uf00c")), "the label sent");
             phone.UntilTrue(() => Item(phone, 5108).Kieu == (int)LoaiLayDs.TrenTau, "5108 on board");
             phone.Menu("Kiểm soát hành lý");
             phone.Tap("CHECKOUT");

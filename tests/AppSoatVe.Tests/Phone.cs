@@ -137,10 +137,11 @@ namespace AppSoatVe.Tests
             return Until("Cập nhật lần cuối");
         }
 
-        /// <summary>Train staff load a train's run of today on the data-load page.</summary>
-        public string LoadTrain(string macTau)
+        /// <summary>Train staff load a train's run (of today, or of day) on the data-load page.</summary>
+        public string LoadTrain(string macTau, DateTime? day = null)
         {
             Type("Nhập mác tàu", macTau);
+            if (day != null) Run($"pick {Number("[date]")} {day:yyyy-MM-dd}");
             Tap("[tap] Nạp dữ liệu");
             Run("answer Tiếp tục");
             return Until("Cập nhật dữ liệu thành công.");

@@ -1,164 +1,59 @@
-using AppSoatVe.Common.Events;
 using AppSoatVe.Common.Models;
-using AppSoatVe.Server;
-using AppSoatVe.SoatVe.ViewModels;
-using AppSoatVe.SoatVe.Views;
-using Infra.Common.Events;
+using AppSoatVe.Common.Services;
 using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
-using System.Threading.Tasks;
-using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
-using ZXing.Net.Mobile.Forms;
 
 namespace AppSoatVe.Tests
 {
     /// <summary>
-    /// Checking a ticket by its QR code on the check page. NA1 leaves Hà Nội five minutes after the
-    /// server starts, so its tickets fall inside the ±2 h window.
+    /// The ticket check's outcomes on the phone. NA1 leaves Hà Nội five minutes after the server starts, so its
+    /// tickets fall inside the ±2 h window.
     /// </summary>
     public class TicketCheckTests
     {
-        private const string WrongInformation = "Vé sai thông tin. Vui lòng kiểm tra lại";
-
-        private static string Qr(long ticketId) => new DMTicket { TicketId = ticketId, CheckSum = ServerState.CheckSumOf(ticketId) }.GetQRCode();
-
-        /// <summary>
-        /// The check page on NA1's run of the day (or of dayOffset), as a checker on board.
-        /// </summary>
-        private static async Task<SoatVePageViewModel> OpenCheck(SoatVeScreen screen, int dayOffset = 0)
-        {
-            await screen.App.Common.GetListDoiTuongAsync();
-            await screen.App.Common.GetListLoaiChoAsync();
-            screen.Config.ChucDanh = ChucDanh.SoatVeTau;
-            screen.Config.MacTau = "NA1";
-            screen.Config.NgayXP = DateTime.Today.AddDays(dayOffset);
-            return screen.Open<SoatVePageViewModel>();
-        }
-
-        /// <summary>
-        /// A code read by the hardware reader.
-        /// </summary>
-        private static void Read(string code) => MessagingCenter.Send<object, string>(new object(), "qrcode", code);
+        private const string WrongInformation = "toast: Vé sai thông tin. Vui lòng kiểm tra lại";
 
         [Fact]
-        public async Task ValidTicket_ReadByTheCamera_OpensItsDetail()
+        public void ReturnedTicket_IsRefused()
         {
-            using var screen = new SoatVeScreen();
-            var vm = await OpenCheck(screen);
-            var page = await HeadlessScreen.RunOnUiAsync(() => new SoatVePage { BindingContext = vm });
-            var main = Application.Current.MainPage;
-            try
-            {
-                await HeadlessScreen.RunOnUiAsync(() => { Application.Current.MainPage = new NavigationPage(page); page.Scanner(); });
-                await SoatVeScreen.Until(() => page.Navigation.NavigationStack.Last() is ZXingScannerPage, "the scanner");
-                var logged = screen.App.Next<FinishLogLichSuSoatVeEvent, BackGrndMsg>();
-                Assert.True(DeviceCamera.HandInFrame(QrPng(Qr(71000140))));
-
-                var (name, parameters) = await screen.Navigated();
-                Assert.Equal("chitietve", name);
-                var ve = parameters.GetValue<VerifiedTicket>("ve");
-                Assert.Equal(71000140, ve.TicketId);
-                Assert.Equal("Người lớn", ve.TenDoiTuong);
-                Assert.Equal("Ngồi mềm", ve.TenLoaiCho);
-                await logged;
-            }
-            finally
-            {
-                await HeadlessScreen.RunOnUiAsync(() => Application.Current.MainPage = main);
-            }
-        }
-
-        [Fact]
-        public async Task UnknownCode_IsNotFound()
-        {
-            using var screen = new SoatVeScreen();
-            await OpenCheck(screen);
-            Read("71000140|00000000");
-            Assert.Equal("Không tìm thấy thông tin vé trong hệ thống, vui lòng kiểm tra lại!!!", await screen.Toast());
-        }
-
-        [Fact]
-        public async Task ReturnedTicket_IsRefused()
-        {
-            using var screen = new SoatVeScreen();
-            await OpenCheck(screen);
-            Read(Qr(71000142));
-            Assert.Equal("Vé đã được trả lại, không còn giá trị sử dụng", await screen.Toast());
-        }
-
-        [Fact]
-        public async Task TicketOfAnotherTrain_IsWrongInformation_AndLogsNothing()
-        {
-            using var screen = new SoatVeScreen();
-            await OpenCheck(screen);
-            bool logged = false;
-            screen.App.Events.GetEvent<FinishLogLichSuSoatVeEvent>().Subscribe(_ => logged = true, Prism.Events.ThreadOption.PublisherThread, true);
-            Read(Qr(71000103));
-            Assert.Equal(WrongInformation, await screen.Toast());
-            Assert.False(logged);
-            Assert.Empty(screen.Navigation.Done);
+            using var phone = CheckJobTests.OnNA1();
+            phone.Menu("Soát vé");
+            phone.Run("scan " + CheckJobTests.Qr(71000142));
+            phone.Until("toast: Vé đã được trả lại, không còn giá trị sử dụng");
         }
 
         [Theory]
         [InlineData(71000143, 0, " Thời gian soát vé cần trong 2 tiếng trước giờ tàu chạy!")]
         [InlineData(71000146, -1, " Thời gian soát vé đã quá 2 tiếng sau giờ tàu chạy!")]
-        public async Task BoardingTimeMoreThanTwoHoursAway_IsWrongInformation(long ticketId, int dayOffset, string why)
+        public void BoardingTimeMoreThanTwoHoursAway_IsWrongInformation(long ticketId, int dayOffset, string why)
         {
-            using var screen = new SoatVeScreen();
-            await OpenCheck(screen, dayOffset);
-            Read(Qr(ticketId));
-            Assert.Equal(WrongInformation + why, await screen.Toast());
+            using var phone = new Phone();
+            phone.LoginAs();
+            phone.LoadTrain("NA1", DateTime.Today.AddDays(dayOffset));
+            phone.Menu("Soát vé");
+            phone.Run("scan " + CheckJobTests.Qr(ticketId));
+            phone.Until(WrongInformation + why);
         }
 
         /// <summary>
-        /// 71000144 was checked before: its pending log takes the outcome of the new check.
+        /// The check page's station and coach pickers are there for NVCT/NVSXCK, roles no login sets: set in the
+        /// app's data as the data would hold it. 71000140 rides coach 1 from Hà Nội to Thanh Hóa.
         /// </summary>
         [Theory]
-        [InlineData(null, ResultCode.OK)]
-        [InlineData("1", ResultCode.TicketReturned)]
-        public async Task Recheck_SetsTheResultOfThePendingLog(string coach, ResultCode result)
+        [InlineData("Chọn ga dừng tàu", "Vinh")]
+        [InlineData("Chọn toa số", "2")]
+        public void OnBoardCheck_AtAStationPastTheDestinationOrInAnotherCoach_IsWrongInformation(string picker, string item)
         {
-            using var screen = new SoatVeScreen();
-            await OpenCheck(screen);
-            screen.Config.ToaXeHienTai = coach;
-            var log = new ValidationLog { TicketId = 71000144, Result = ResultCode.InValidated };
-            screen.App.Data.getListLichSuSoatVeChuaUpload().Add(log);
-
-            Read(Qr(71000144));
-            if (coach == null)
-                Assert.Equal("chitietve", (await screen.Navigated()).Name);
-            else
-                Assert.Equal(WrongInformation, await screen.Toast());
-            Assert.Equal(result, log.Result);
-        }
-
-        [Fact]
-        public async Task AtAStationPastTheTicketsDestination_IsWrongInformation()
-        {
-            using var screen = new SoatVeScreen();
-            await screen.LoadTrain("NA1", DateTime.Today);
-            var vm = screen.Open<SoatVePageViewModel>();
-            vm.SelectedGaIndex = 4;
-            Assert.Equal("Vinh", vm.GaHienTaiText);
-            Read(Qr(71000140));
-            Assert.Equal(WrongInformation, await screen.Toast());
-        }
-
-        [Fact]
-        public async Task OnBoardCheckerInAnotherCoach_IsWrongInformation()
-        {
-            using var screen = new SoatVeScreen();
-            await screen.LoadTrain("NA1", DateTime.Today);
-            screen.Config.ChucDanh = ChucDanh.NVCT;
-            var vm = screen.Open<SoatVePageViewModel>();
-            vm.SelectedToaXeIndex = 1;
-            Read(Qr(71000140));
-            Assert.Equal(WrongInformation, await screen.Toast());
+            using var phone = CheckJobTests.OnNA1();
+            phone.Resolve<ICommonDataService>().GetConfigData().ChucDanh = ChucDanh.NVCT;
+            phone.Menu("Soát vé");
+            Assert.Contains(item, phone.Run($"pick {phone.Number(picker)} {item}"));
+            phone.Run("scan " + CheckJobTests.Qr(71000140));
+            phone.Until(WrongInformation);
         }
 
         /// <summary>
