@@ -23,7 +23,7 @@ namespace AndroidHost
 {
     public sealed class Device
     {
-        public const string Help = "commands (N: a number on the screen, or the text it shows): type N TEXT | tap N[.M] | pick N [ITEM] | toggle N | answer BUTTON | back | menu | scan CODE"
+        public const string Help = "commands (N: a number on the screen, or the text it shows): type N TEXT | tap N[.M[.K]] | pick N [ITEM] | toggle N | answer BUTTON | back | menu | scan CODE"
             + " | camera FILE | gallery FILE… | broadcast ACTION | startservice ACTION | firebase-token TOKEN | sleep | resume | wait [MS] | quit";
 
         private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";

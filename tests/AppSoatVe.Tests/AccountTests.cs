@@ -20,12 +20,14 @@ namespace AppSoatVe.Tests
             phone.Tap("Đổi mật khẩu");
             phone.Type("(Mật khẩu mới)", "abc123");
             phone.Type("Nhập lại mật khẩu mới", "abc124");
-            Assert.Contains("Xác nhận mật khẩu chưa chính xác. Kiểm tra lại", phone.Tap("ĐỒNG Ý"));
-            phone.Run("answer Đồng ý");
+            phone.Tap("ĐỒNG Ý");
+            phone.Until("Xác nhận mật khẩu chưa chính xác. Kiểm tra lại");
+            phone.Answer("Đồng ý");
             // The new password's two inputs (shown masked).
             phone.Run("type 2 abc12");
             phone.Run("type 3 abc12");
-            Assert.Contains("Mật khẩu phải có 6 ký tự trở lên. Kiểm tra lại", phone.Tap("ĐỒNG Ý"));
+            phone.Tap("ĐỒNG Ý");
+            phone.Until("Mật khẩu phải có 6 ký tự trở lên. Kiểm tra lại");
         }
 
         [Fact]
@@ -35,8 +37,9 @@ namespace AppSoatVe.Tests
             phone.LoginAs();
             phone.Menu("Tài khoản");
             phone.Type("Số điện thoại", "12345");
-            Assert.Contains("Bạn nhập số điện thoại chưa đúng định dạng! Nhập lại.", phone.Tap("LƯU"));
-            Assert.False(phone.Server.State.Profiles.ContainsKey("soatve01"));
+            phone.Tap("LƯU");
+            phone.Until("Bạn nhập số điện thoại chưa đúng định dạng! Nhập lại.");
+            Assert.False(phone.OnServer(s => s.Profiles.ContainsKey("soatve01")));
         }
 
         [Fact]
@@ -48,11 +51,11 @@ namespace AppSoatVe.Tests
             phone.Menu("Thiết lập");
             phone.Tap("Nạp danh mục đối tượng");
             phone.Until("Phiên đăng nhập đã hết hạn. Vui lòng đăng nhập lại");
-            phone.Run("answer Đóng thông báo");
+            phone.Answer("Đóng thông báo");
             phone.Type("Mật khẩu", "SoatVe@123");
             phone.Tap("ĐĂNG NHẬP");
             phone.Until("toast: Nạp danh mục đối tượng thành công");
-            Assert.Single(phone.Server.State.Tokens);
+            Assert.Single(phone.OnServer(s => s.Tokens.ToList()));
         }
 
         /// <summary>
@@ -65,7 +68,7 @@ namespace AppSoatVe.Tests
             using var phone = new Phone();
             phone.LoginAs();
             phone.Resolve<IEventAggregator>().GetEvent<DoLogout>().Publish(false);
-            phone.UntilTrue(() => phone.Server.State.Tokens.Count == 0, "the logout on the server");
+            phone.UntilTrue(() => phone.OnServer(s => s.Tokens.Count) == 0, "the logout on the server");
             phone.UntilTrue(() => phone.Resolve<AppSoatVe.Authentication.Services.IDataService>().GetSettings().AccessToken == null, "the stored session to go");
             phone.Relaunch();
             phone.Until("ĐĂNG NHẬP");

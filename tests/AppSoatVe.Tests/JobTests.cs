@@ -32,7 +32,7 @@ namespace AppSoatVe.Tests
             phone.Type("Mật khẩu", "sai-mat-khau");
             phone.Tap("ĐĂNG NHẬP");
             phone.Until("Thông tin đăng nhập không chính xác");
-            Assert.Empty(phone.Server.State.Tokens);
+            Assert.Empty(phone.OnServer(s => s.Tokens.ToList()));
         }
 
         [Fact]
@@ -45,7 +45,7 @@ namespace AppSoatVe.Tests
             phone.Tap("ĐĂNG NHẬP");
             var screen = phone.Until("DK0001");
             Assert.Contains("cung cấp mã đăng ký thiết bị", screen);
-            Assert.Equal("DK0001", phone.Server.State.InformedDevices.Single(x => x.DeviceKey == "SV-DEVICE-MOI").DeviceName);
+            Assert.Equal("DK0001", phone.OnServer(s => s.InformedDevices.Single(x => x.DeviceKey == "SV-DEVICE-MOI").DeviceName));
         }
 
         [Fact]
@@ -54,7 +54,7 @@ namespace AppSoatVe.Tests
             using var phone = new Phone();
             var screen = phone.LoginAs();
             Assert.Contains("Ngày xuất phát", screen);
-            Assert.Equal("soatve01", phone.Server.State.Tokens.Values.Single().User.UserName);
+            Assert.Equal("soatve01", phone.OnServer(s => s.Tokens.Values.Single().User.UserName));
             Assert.Equal(ChucDanh.SoatVeTau, phone.Resolve<ICommonDataService>().GetConfigData().ChucDanh);
         }
 
@@ -66,7 +66,7 @@ namespace AppSoatVe.Tests
             phone.Relaunch();
             var screen = phone.Until("Nhập mác tàu");
             Assert.DoesNotContain("ĐĂNG NHẬP", screen);
-            Assert.Single(phone.Server.State.Tokens);
+            Assert.Single(phone.OnServer(s => s.Tokens.ToList()));
             // App sets LAI_TAU on a restored session, as written.
             Assert.Equal(ChucDanh.LAI_TAU, phone.Resolve<ICommonDataService>().GetConfigData().ChucDanh);
         }
@@ -82,9 +82,9 @@ namespace AppSoatVe.Tests
             phone.Type("(Mật khẩu mới)", "MatKhau@456");
             phone.Type("Nhập lại mật khẩu mới", "MatKhau@456");
             phone.Tap("ĐỒNG Ý");
-            phone.Run("answer Tiếp tục");
-            Assert.Contains("Thay đổi mât khẩu thành công", phone.Until("alert:"));
-            Assert.Equal("MatKhau@456", phone.Server.State.Seed.Users.Single(x => x.UserName == "soatve01").Password);
+            phone.Answer("Tiếp tục");
+            phone.Until("Thay đổi mât khẩu thành công");
+            Assert.Equal("MatKhau@456", phone.OnServer(s => s.Seed.Users.Single(x => x.UserName == "soatve01").Password));
         }
 
         [Fact]
@@ -96,8 +96,9 @@ namespace AppSoatVe.Tests
             phone.Type("Trần Thị Bình", "Trần Bình");
             phone.Type("Số điện thoại", "0912 345 678");
             phone.Tap("LƯU");
-            Assert.Contains("Cập nhật thông tin tài khoản thành công.", phone.Run("answer Đồng ý"));
-            var profile = phone.Server.State.Profiles["soatve01"];
+            phone.Answer("Đồng ý");
+            phone.Until("Cập nhật thông tin tài khoản thành công.");
+            var profile = phone.OnServer(s => s.Profiles["soatve01"]);
             Assert.Equal(("Trần Bình", "0912 345 678"), (profile.TenNV, profile.DienThoai));
         }
 
@@ -110,19 +111,17 @@ namespace AppSoatVe.Tests
             phone.Menu("Thiết lập");
             phone.Tap("Nạp danh mục đối tượng");
             phone.Until("Phiên đăng nhập đã hết hạn");
-            phone.Run("answer Đóng thông báo");
+            phone.Answer("Đóng thông báo");
             phone.Type("soatve01", "soatve02");
             phone.Type("Mật khẩu", "SoatVe@123");
-            var screen = phone.Tap("ĐĂNG NHẬP");
+            phone.Tap("ĐĂNG NHẬP");
+            var screen = phone.Until("alert:");
             // "Đăng xuất" logs out and then kills the process, as written: the dialog is left open.
             Assert.Contains("cần phải đăng xuất khỏi ứng dụng", screen);
             Assert.Contains("[Đăng xuất] [Không]", screen);
         }
     }
-}
 
-namespace AppSoatVe.Tests
-{
     public class CheckJobTests
     {
         internal static string Qr(long ticketId) => ticketId + "|" + ServerState.CheckSumOf(ticketId);
@@ -157,7 +156,7 @@ namespace AppSoatVe.Tests
             phone.Type("Nhập mã hoặc tên ga", "vinh");
             phone.Tap("Vinh");
             phone.Tap("[tap] Nạp dữ liệu");
-            phone.Run("answer Tiếp tục");
+            phone.Answer("Tiếp tục");
             phone.Until("Cập nhật dữ liệu thành công.");
             Assert.Contains("Ga Vinh", phone.Run("menu"));
             var data = phone.Resolve<ICommonDataService>();
@@ -173,8 +172,9 @@ namespace AppSoatVe.Tests
             phone.Run("scan " + Qr(71000140));
             var screen = phone.Until("Vé 71000140");
             Assert.Contains("Họ và tên: Nông Văn Khải", screen);
-            Assert.Contains("toast: Xác nhận soát vé thành công", phone.Tap("Xác nhận soát vé"));
-            phone.UntilTrue(() => phone.Server.State.ValidationLogs.Any(x => x.TicketId == 71000140), "the check on the server");
+            phone.Tap("Xác nhận soát vé");
+            phone.Until("toast: Xác nhận soát vé thành công");
+            phone.UntilTrue(() => phone.OnServer(s => s.ValidationLogs.Any(x => x.TicketId == 71000140)), "the check on the server");
         }
 
         [Fact]
@@ -185,7 +185,7 @@ namespace AppSoatVe.Tests
             phone.Run("scan " + Qr(71000103));
             var screen = phone.Until("toast: Vé sai thông tin. Vui lòng kiểm tra lại");
             Assert.DoesNotContain("Vé 71000103", phone.Run(""));
-            Assert.DoesNotContain(phone.Server.State.ValidationLogs, x => x.TicketId == 71000103);
+            Assert.DoesNotContain(phone.OnServer(s => s.ValidationLogs.ToList()), x => x.TicketId == 71000103);
         }
 
         /// <summary>The check page's camera is there for NVCT/NVSXCK/NVSoatVeHanhLy, a role no login sets: it is set
@@ -225,17 +225,16 @@ namespace AppSoatVe.Tests
             phone.Tap("icon_search");
             phone.Type("Mã đặt chỗ, giấy tờ", "NA1K3P");
             phone.Run("tap 3");
+            phone.Until("Nông Văn Khải");
             phone.Tap("Nông Văn Khải");
             phone.Until("Vé 71000140");
-            Assert.Contains("toast: Xác nhận soát vé thành công", phone.Tap("Xác nhận soát vé"));
-            Assert.Contains("soatve01, Trên tàu", phone.Screen);
-            phone.UntilTrue(() => phone.Server.State.ValidationLogs.Any(x => x.TicketId == 71000140 && x.UserName == "soatve01"), "the check on the server");
+            phone.Tap("Xác nhận soát vé");
+            phone.Until("toast: Xác nhận soát vé thành công");
+            phone.Until("soatve01, Trên tàu");
+            phone.UntilTrue(() => phone.OnServer(s => s.ValidationLogs.Any(x => x.TicketId == 71000140 && x.UserName == "soatve01")), "the check on the server");
         }
     }
-}
 
-namespace AppSoatVe.Tests
-{
     public class TrainJobTests
     {
         private static Phone Logged(string macTau, string user = "soatve01", string password = "SoatVe@123")
@@ -254,23 +253,24 @@ namespace AppSoatVe.Tests
             phone.Run("scan " + CheckJobTests.Qr(71000140));
             phone.Until("Vé 71000140");
             phone.Tap("Chụp ảnh giấy tờ");
-            Assert.Contains("act=android.media.action.IMAGE_CAPTURE", phone.Run("answer Chụp ảnh mới"));
+            phone.Answer("Chụp ảnh mới");
+            phone.Until("act=android.media.action.IMAGE_CAPTURE");
             phone.Run("camera " + TicketCheckTests.QrPng("giay to"));
             phone.Until("[tap] image " + phone.Server.Url);
             phone.Tap("Xác nhận soát vé");
-            phone.UntilTrue(() => phone.Server.State.ValidationLogs.Any(x => x.TicketId == 71000140 && x.PictureUrl != null), "the check with its photo on the server");
-            var link = phone.Server.State.ValidationLogs.Single(x => x.TicketId == 71000140).PictureUrl;
+            phone.UntilTrue(() => phone.OnServer(s => s.ValidationLogs.Any(x => x.TicketId == 71000140 && x.PictureUrl != null)), "the check with its photo on the server");
+            var link = phone.OnServer(s => s.ValidationLogs.Single(x => x.TicketId == 71000140).PictureUrl);
             Assert.StartsWith(phone.Server.Url, link);
             phone.Tap("Chụp ảnh giấy tờ");
-            Assert.Contains("[Xem ảnh đã chụp (1 ảnh)]", phone.Screen);
+            phone.Until("[Xem ảnh đã chụp (1 ảnh)]");
         }
 
         [Fact]
         public void SeatMap_ShowsTheCoachAndItsRidersAtTheStationChosen()
         {
             using var phone = CheckJobTests.OnNA1();
-            var screen = phone.Menu("Sơ đồ toa");
-            Assert.Contains("NA1 (SL HK 5/884 - P0) - Toa 1 (SL HK 1/64)", screen);
+            phone.Menu("Sơ đồ toa");
+            var screen = phone.Until("NA1 (SL HK 5/884 - P0) - Toa 1 (SL HK 1/64)");
             Assert.Contains("11.1 1 | 2 | 3 |", screen);
             Assert.Contains("NA1 (SL HK 5/884 - P0) - Toa 1 (SL HK 0/64)", phone.Tap("VIN"));
             phone.Tap("HNO");
@@ -295,11 +295,11 @@ namespace AppSoatVe.Tests
             // The app's own upload gives up after its retries.
             phone.UntilTrue(() => !phone.Resolve<ICommonDataService>().getListLichSuSoatVeChuaUpload().Single().Uploaded, "the failed upload");
             Assert.Contains("[label] 1", screen);
-            Assert.DoesNotContain(phone.Server.State.ValidationLogs, x => x.TicketId == 71000140);
+            Assert.DoesNotContain(phone.OnServer(s => s.ValidationLogs.ToList()), x => x.TicketId == 71000140);
             Infra.Common.Config.Configuration.Server = server;
             screen = phone.Tap("GỬI VỀ MÁY CHỦ");
             phone.Until("[label] 0");
-            Assert.Single(phone.Server.State.ValidationLogs, x => x.TicketId == 71000140);
+            Assert.Single(phone.OnServer(s => s.ValidationLogs.ToList()), x => x.TicketId == 71000140);
         }
 
         [Fact]
@@ -308,12 +308,12 @@ namespace AppSoatVe.Tests
             using var phone = Logged("SE1");
             // The list loads for SoatVe/SoatVeCua, roles no login sets: set in the app's data as the data would hold it.
             phone.Resolve<ICommonDataService>().GetConfigData().ChucDanh = ChucDanh.SoatVe;
-            var screen = phone.Menu("Yêu cầu soát vé");
-            Assert.Contains("3. [list] 2 items", screen);
+            phone.Menu("Yêu cầu soát vé");
+            phone.Until("[list] 2 items");
             Assert.Contains("Yêu cầu soát vé mới: 2", phone.Run("menu"));
             phone.Run("menu");
             phone.Tap("Vé số: 71000111");
-            screen = phone.Until("Vé 71000111");
+            var screen = phone.Until("Vé 71000111");
             Assert.Contains("Họ và tên: Dương Minh Khoa", screen);
         }
 
@@ -326,12 +326,14 @@ namespace AppSoatVe.Tests
             // Nothing in the app loads the task catalogue (reported): loaded through the app's own service.
             phone.Resolve<ICommonService>().GetListCongViecAsync().Wait();
             phone.Menu("Phân công làm việc");
+            phone.Until("[tap] Lê Văn Cường");
             phone.Tap("[tap] Lê Văn Cường");
-            phone.Run("answer Trực toa hàng");
+            phone.Answer("Trực toa hàng");
             phone.Until("Lê Văn Cường | image ic_search_result_plan | Trực toa hàng");
             phone.Tap("Phân công công việc");
-            Assert.Contains("toast: Phân công công việc cho danh sách nhân viên thành công", phone.Run("answer Có"));
-            var member = phone.Server.State.Seed.Crews.First(x => x.MacTau == "SE1" && x.Day == 0).Members.Single(x => x.UserName == "soatve02");
+            phone.Answer("Có");
+            phone.Until("toast: Phân công công việc cho danh sách nhân viên thành công");
+            var member = phone.OnServer(s => s.Seed.Crews.First(x => x.MacTau == "SE1" && x.Day == 0).Members.Single(x => x.UserName == "soatve02"));
             Assert.Equal(((short?)3, "truongtau01"), (member.DMCongViecID, member.NguoiPhanCong));
         }
 
@@ -342,8 +344,8 @@ namespace AppSoatVe.Tests
             phone.Menu("Thiết lập");
             phone.Tap("Bật tiếng soát vé");
             phone.Tap("Chu kỳ cập nhật dữ liệu");
-            var screen = phone.Run("answer 15 phút");
-            Assert.Contains("Chu kỳ cập nhật dữ liệu | 15 phút", screen);
+            phone.Answer("15 phút");
+            var screen = phone.Until("Chu kỳ cập nhật dữ liệu | 15 phút");
             Assert.Contains("Tắt tiếng soát vé", screen);
             var config = phone.Resolve<ICommonDataService>().GetConfigData();
             Assert.Equal((15, true), (config.FetchingInterval, config.IsSound));
@@ -353,9 +355,9 @@ namespace AppSoatVe.Tests
         public void Timetable_ShowsTheRunsBetweenTheRouteEnds()
         {
             using var phone = Logged("SE1");
-            var screen = phone.Menu("Giờ tàu giá vé");
+            phone.Menu("Giờ tàu giá vé");
             var url = phone.Server.Url + "web/giotau/HNO/SGO/" + DateTime.Today.ToString("yyyy-MM-dd");
-            Assert.Contains("[web] " + url, screen);
+            phone.Until("[web] " + url);
             Assert.Contains("<td>SE1</td><td>" + DateTime.Today.ToString("dd/MM") + " 19:25</td>", new HttpClient().GetStringAsync(url).Result);
         }
 
@@ -366,7 +368,8 @@ namespace AppSoatVe.Tests
             phone.Menu("Vé còn tàu ga");
             phone.Run("pick 3 Vinh");
             var url = phone.Server.Url + "web/vecon?ga=VIN&mactau=SE1&ngayxp=" + DateTime.Today.ToString("yyyy-MM-dd");
-            Assert.Contains("device: open " + url, phone.Tap("Xem"));
+            phone.Tap("Xem");
+            phone.Until("device: open " + url);
             Assert.Contains("<tr><td>1</td><td>NgoiMemA2T80L</td><td>80</td><td>2</td><td>78</td></tr>", new HttpClient().GetStringAsync(url).Result);
         }
 
@@ -376,17 +379,14 @@ namespace AppSoatVe.Tests
             using var phone = Logged("SE1");
             phone.Menu("Vé bổ sung");
             phone.Type("Nhập mã biên nhận", "5001");
-            var screen = phone.Tap("icon_search");
-            Assert.Contains("BIÊN LAI THU TIỀN VÉ BỔ SUNG", screen);
+            phone.Tap("icon_search");
+            var screen = phone.Until("BIÊN LAI THU TIỀN VÉ BỔ SUNG");
             Assert.Contains("Nguyễn Văn Hùng", screen);
             Assert.Contains("Một trăm năm mươi nghìn đồng", screen);
             Assert.Contains("Tàu SE1, ngày " + DateTime.Today.ToString("dd/MM/yyyy") + " 21:10", screen);
         }
     }
-}
 
-namespace AppSoatVe.Tests
-{
     public class CargoJobTests
     {
         /// <summary>Each report, opened from the report list over SE1 of today as a checker loads it, shows its figures.</summary>
@@ -403,7 +403,8 @@ namespace AppSoatVe.Tests
             phone.LoginAs();
             phone.LoadTrain("SE1");
             phone.Menu("Báo cáo");
-            Assert.Contains(row, phone.Tap(report));
+            phone.Tap(report);
+            phone.Until(row);
         }
 
         [Fact]
@@ -416,7 +417,8 @@ namespace AppSoatVe.Tests
             // the data would hold it.
             phone.Resolve<ICommonDataService>().GetConfigData().ChucDanh = ChucDanh.TroLyDoanTau;
             phone.Menu("Báo cáo");
-            var screen = phone.Tap("Báo cáo suất ăn trên đoàn tàu");
+            phone.Tap("Báo cáo suất ăn trên đoàn tàu");
+            var screen = phone.Until("Tổng | 11");
             Assert.Contains("Tối " + DateTime.Today.ToString("dd/MM"), screen);
             Assert.Contains("Tổng | 11", screen);
         }
@@ -432,7 +434,7 @@ namespace AppSoatVe.Tests
             return phone;
         }
 
-        private static AppSoatVe.Server.SeedKienHang Item(Phone phone, int id) => phone.Server.State.Seed.KienHang.Single(x => x.KienHangID == id);
+        private static AppSoatVe.Server.SeedKienHang Item(Phone phone, int id) => phone.OnServer(s => s.Seed.KienHang.Single(x => x.KienHangID == id));
 
         [Fact]
         public void LuggageLabels_CheckedInOntoTheTrain_AndCheckedOut()
@@ -456,14 +458,13 @@ namespace AppSoatVe.Tests
         {
             using var phone = Cargo();
             phone.Menu("Hành lý trên tàu");
-            var screen = phone.Until(s => !s.Contains("Đang tải dữ liệu"), "the list");
-            Assert.Contains("Cộng Quảng Ngãi | 76 | 490.000", screen);
+            var screen = phone.Until("Cộng Quảng Ngãi | 76 | 490.000");
             Assert.Contains("84 kg", screen);
             Assert.Contains("560.000 đ", screen);
             phone.Run("tap " + phone.Number("Xe đạp điện") + ".1");
             phone.Type("Nhập ghi chú từ chối", "Bao bì rách");
             phone.Tap("Xác nhận");
-            phone.Run("answer Có");
+            phone.Answer("Có");
             phone.UntilTrue(() => Item(phone, 5109).TauDaXN == (int)HangHoaTauDaXN.TuChoi, "the refusal on the server");
             Assert.Equal("Bao bì rách", Item(phone, 5109).GhiChu);
         }
@@ -473,22 +474,18 @@ namespace AppSoatVe.Tests
         {
             using var phone = Cargo();
             phone.Menu("Thông tin hàng lẻ");
-            var screen = phone.Until(s => !s.Contains("Đang tải dữ liệu"), "the list");
-            Assert.Contains("7101 - Công ty TNHH Minh Phát", screen);
+            var screen = phone.Until("7101 - Công ty TNHH Minh Phát");
             Assert.Contains("Cộng Hà Nội | 30 | 380.000", screen);
             phone.Run("tap " + phone.Number("7101 - Công ty") + ".1");
             phone.Type("Nhập ghi chú từ chối", "Khách hủy gửi");
             phone.Tap("Xác nhận");
-            phone.Run("answer Có");
-            var order = phone.Server.State.Seed.DonHang.Single(x => x.DonHangID == 7101);
+            phone.Answer("Có");
+            var order = phone.OnServer(s => s.Seed.DonHang.Single(x => x.DonHangID == 7101));
             phone.UntilTrue(() => order.TauDaXN == (int)HangHoaTauDaXN.TuChoi, "the refusal on the server");
             Assert.Equal("Khách hủy gửi", order.GhiChu);
         }
     }
-}
 
-namespace AppSoatVe.Tests
-{
     public class AppJobTests
     {
         /// <summary>The store holds version (the app is 4.6.0) when the app starts.</summary>
@@ -517,7 +514,7 @@ namespace AppSoatVe.Tests
             using var phone = WithStoreVersion("4.6.1");
             var screen = phone.Until("alert:");
             Assert.Contains("Đã có phiên bản 4.6.1 trên chợ ứng dụng (phiên bản hiện tại đang sử dụng: 4.6.0)", screen);
-            screen = phone.Run("answer Để sau");
+            screen = phone.Answer("Để sau");
             Assert.DoesNotContain("alert:", screen);
             Assert.Contains("Nhập mác tàu", phone.LoginAs());
         }

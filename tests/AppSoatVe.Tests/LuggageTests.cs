@@ -21,7 +21,7 @@ namespace AppSoatVe.Tests
             // The row's status icon: a warning (ErrorSending).
             phone.Until("5104 | " + DateTime.Today.ToString("dd/MM/yyyy"));
             phone.Until(s => s.Split('\n').Any(x => x.Contains("5104 |") && x.Contains("| \uf071")), "the refusal");
-            Assert.Equal((int)LoaiLayDs.TrenTau, phone.Server.State.Seed.KienHang.Single(x => x.KienHangID == 5104).Kieu);
+            Assert.Equal((int)LoaiLayDs.TrenTau, phone.OnServer(s => s.Seed.KienHang.Single(x => x.KienHangID == 5104).Kieu));
         }
 
         [Fact]
@@ -29,13 +29,13 @@ namespace AppSoatVe.Tests
         {
             using var phone = CargoJobTests.Cargo();
             phone.Menu("Hành lý trên tàu");
-            phone.Until(s => !s.Contains("Đang tải dữ liệu"), "the list");
-            var screen = phone.Run("pick 3 Trên tàu");
-            phone.Until(s => !s.Contains("Đang tải dữ liệu"), "the list");
+            phone.Until("Cộng Quảng Ngãi");
+            phone.Run("pick 3 Trên tàu");
+            phone.Until("Cộng Nha Trang | 45 | 380.000");
             phone.Run("tap 6");
             phone.Type("Nhập thông tin ga", "sai");
             phone.Tap("Sài Gòn");
-            screen = phone.Until("Cộng Sài Gòn | 49.5 | 470.000");
+            var screen = phone.Until("Cộng Sài Gòn | 49.5 | 470.000");
             Assert.DoesNotContain("Cộng Nha Trang", screen);
             Assert.Contains("49.5 kg", screen);
         }
@@ -45,7 +45,7 @@ namespace AppSoatVe.Tests
         {
             using var phone = CargoJobTests.Cargo();
             phone.Menu("Thông tin hàng lẻ");
-            phone.Until(s => !s.Contains("Đang tải dữ liệu"), "the list");
+            phone.Until("7101 - Công ty");
             phone.Run("tap 5");
             phone.Type("Tất cả ga", "vinh");
             phone.Tap("Vinh");

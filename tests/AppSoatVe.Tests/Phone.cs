@@ -72,13 +72,27 @@ namespace AppSoatVe.Tests
             return Screen;
         }
 
+        /// <summary>Reads the server's data under its lock (the server changes it while the app calls).</summary>
+        public T OnServer<T>(Func<ServerState, T> read)
+        {
+            lock (Server.State.Lock) return read(Server.State);
+        }
+
         /// <summary>Does what the user types and returns the screen once the app is idle.</summary>
         public string Run(string command)
         {
             Screen = _device.Run(command);
             _seen.Append("> ").AppendLine(command).Append(Screen);
             Assert.DoesNotContain("crash ", Screen);
+            Assert.False(Screen.Contains("\n? ") || Screen.StartsWith("? "), $"'{command}' was refused:\n{Screen}");
             return Screen;
+        }
+
+        /// <summary>Answers the alert or action sheet with that button, once it is open.</summary>
+        public string Answer(string button)
+        {
+            Until(s => s.Split('\n').Any(x => (x.StartsWith("alert: ") || x.StartsWith("sheet: ")) && x.Contains("[" + button + "]")), "a dialog with " + button);
+            return Run("answer " + button);
         }
 
         /// <summary>Taps the first thing on screen whose line holds the text.</summary>
@@ -143,7 +157,7 @@ namespace AppSoatVe.Tests
             Type("Nhập mác tàu", macTau);
             if (day != null) Run($"pick {Number("[date]")} {day:yyyy-MM-dd}");
             Tap("[tap] Nạp dữ liệu");
-            Run("answer Tiếp tục");
+            Answer("Tiếp tục");
             return Until("Cập nhật dữ liệu thành công.");
         }
 

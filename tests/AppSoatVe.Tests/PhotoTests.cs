@@ -47,7 +47,8 @@ namespace AppSoatVe.Tests
         {
             using var phone = OnTheDetail();
             var png = Png();
-            Assert.Contains("act=android.intent.action.GET_CONTENT", phone.Run("answer Chọn ảnh đã chụp"));
+            phone.Answer("Chọn ảnh đã chụp");
+            phone.Until("act=android.intent.action.GET_CONTENT");
             phone.Run("gallery " + png);
             var link = Uploaded(phone);
             Assert.Equal(File.ReadAllBytes(png), new HttpClient().GetByteArrayAsync(link).Result);
@@ -57,7 +58,8 @@ namespace AppSoatVe.Tests
         public void LargePhoto_IsShrunkToFitForUpload()
         {
             using var phone = OnTheDetail();
-            phone.Run("answer Chụp ảnh mới");
+            phone.Answer("Chụp ảnh mới");
+            phone.Until("act=android.media.action.IMAGE_CAPTURE");
             phone.Run("camera " + Png(2000, 1000));
             var link = Uploaded(phone);
             var uploaded = new MagickImageInfo(new HttpClient().GetByteArrayAsync(link).Result);
@@ -72,7 +74,7 @@ namespace AppSoatVe.Tests
             CrossPermissions.UserGrants = false;
             try
             {
-                var screen = phone.Run("answer Chọn ảnh đã chụp");
+                var screen = phone.Answer("Chọn ảnh đã chụp");
                 Assert.DoesNotContain("act=android.intent.action.GET_CONTENT", screen);
                 Assert.Contains("Vé 71000140", screen);
             }
@@ -86,8 +88,9 @@ namespace AppSoatVe.Tests
         public void LeavingTheCameraWithoutAPhoto_ComesBackToTheDetail()
         {
             using var phone = OnTheDetail();
-            phone.Run("answer Chụp ảnh mới");
-            var screen = phone.Run("back");
+            phone.Answer("Chụp ảnh mới");
+            phone.Until("act=android.media.action.IMAGE_CAPTURE");
+            phone.Run("back");
             Assert.Contains("Vé 71000140", phone.Until("Vé 71000140"));
             Assert.DoesNotContain("[tap] image http", phone.Screen);
         }
