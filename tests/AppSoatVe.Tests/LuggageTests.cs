@@ -33,7 +33,9 @@ namespace AppSoatVe.Tests
             phone.Run("pick 3 Trên tàu");
             phone.Until("Cộng Nha Trang | 45 | 380.000");
             phone.Run("tap 6");
-            phone.Type("Nhập thông tin ga", "sai");
+            phone.Until("Tìm kiếm ga");
+            phone.Run("type 1 sai");
+            phone.Until("Sài Gòn");
             phone.Tap("Sài Gòn");
             var screen = phone.Until("Cộng Sài Gòn | 49.5 | 470.000");
             Assert.DoesNotContain("Cộng Nha Trang", screen);
@@ -47,7 +49,9 @@ namespace AppSoatVe.Tests
             phone.Menu("Thông tin hàng lẻ");
             phone.Until("7101 - Công ty");
             phone.Run("tap 5");
-            phone.Type("Tất cả ga", "vinh");
+            phone.Until("Tìm kiếm ga");
+            phone.Run("type 1 vinh");
+            phone.Until("Vinh");
             phone.Tap("Vinh");
             // SE1's only order of today boards at Hà Nội.
             phone.Until("Không có dữ liệu thông tin hàng lẻ.");
