@@ -62,6 +62,7 @@ namespace AppSoatVe.Tests
             Configuration.isStopServiceGuiDuLieu = false;
             _device = AndroidHost.Device.Start(typeof(AppSoatVe.Droid.MainActivity).Assembly, freshInstall: freshInstall);
             Run("");
+            Until(s => !s.StartsWith("(nothing on screen)"), "the app's first page");
         }
 
         /// <summary>The app's process ends and the user starts the app again.</summary>
@@ -121,7 +122,11 @@ namespace AppSoatVe.Tests
             while (!condition(Screen) && !condition(Run("")))
             {
                 if (clock.Elapsed > TimeSpan.FromSeconds(60))
-                    throw new Xunit.Sdk.XunitException($"Waited in vain for {what}. Screens seen:\n{_seen}");
+                {
+                    var app = Xamarin.Forms.Application.Current;
+                    throw new Xunit.Sdk.XunitException($"Waited in vain for {what} (app {app?.GetType().Name}, main page {app?.MainPage?.GetType().Name}, "
+                        + $"{app?.NavigationProxy.ModalStack.Count} modal). Screens seen:\n{_seen}");
+                }
                 Thread.Sleep(100);
             }
             return Screen;
