@@ -489,13 +489,7 @@ namespace AppSoatVe.Tests
     public class AppJobTests
     {
         /// <summary>The store holds version (the app is 4.6.0) when the app starts.</summary>
-        private static Phone WithStoreVersion(string version)
-        {
-            var phone = new Phone();
-            phone.Server.State.Seed.StoreVersions["vn.appsoatve"] = version;
-            phone.Relaunch();
-            return phone;
-        }
+        private static Phone WithStoreVersion(string version) => new Phone(serverSetup: s => s.Seed.StoreVersions["vn.appsoatve"] = version);
 
         [Fact]
         public void VersionCheck_ANewerMinorVersionDemandsTheUpdate()

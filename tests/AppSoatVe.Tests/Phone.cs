@@ -38,15 +38,16 @@ namespace AppSoatVe.Tests
 
         /// <summary>
         /// The app freshly installed on a phone whose device id is deviceId (default SV-DEVICE-0001), against a new
-        /// server, and launched.
+        /// server (set up first by serverSetup, if given), and launched.
         /// </summary>
-        public Phone(string deviceId = null)
+        public Phone(string deviceId = null, Action<ServerState> serverSetup = null)
         {
             // A phone a failed test left running goes first.
             _current?.Dispose();
             _current = this;
             Environment.SetEnvironmentVariable("APPSOATVE_DEVICE_ID", deviceId);
             Server = ServerReplacement.Start();
+            serverSetup?.Invoke(Server.State);
             Configuration.Server = Server.Url;
             Launch(true);
         }
