@@ -47,6 +47,9 @@ namespace AppSoatVe.Tests
         static AppSession()
         {
             Environment.SetEnvironmentVariable("APPSOATVE_DATA", Path.Combine(Path.GetTempPath(), "appsoatve-tests-" + Guid.NewGuid().ToString("N")));
+            // The app's process: its Android context exists before Forms starts, so Forms' DependencyService (which looks
+            // for implementations once) finds the Android libraries' ones, as it does when a test launches the app.
+            Android.App.Application.Context = new Android.App.Application();
             Xamarin.Forms.Forms.Init(null, null);
         }
 
