@@ -45,13 +45,7 @@ namespace AppSoatVe.Tests
         [Fact]
         public void ExpiredSession_BringsLoginBack_AndTheSameUsersLoginResumesTheWaitingCall()
         {
-            using var phone = new Phone();
-            phone.LoginAs();
-            lock (phone.Server.State.Lock) phone.Server.State.Tokens.Clear();
-            phone.Menu("Thiết lập");
-            phone.Tap("Nạp danh mục đối tượng");
-            phone.Until("Phiên đăng nhập đã hết hạn. Vui lòng đăng nhập lại");
-            phone.Answer("Đóng thông báo");
+            using var phone = AccountJobTests.ExpiredDuringACall();
             phone.Type("Mật khẩu", "SoatVe@123");
             phone.Tap("ĐĂNG NHẬP");
             phone.Until("toast: Nạp danh mục đối tượng thành công");

@@ -102,16 +102,24 @@ namespace AppSoatVe.Tests
             Assert.Equal(("Trần Bình", "0912 345 678"), (profile.TenNV, profile.DienThoai));
         }
 
-        [Fact]
-        public void Logout_OnAnExpiredSession_AsAnotherUser_AsksToLogOut()
+        /// <summary>soatve01's session ends on the server; a catalogue load in the settings then brings the Login page
+        /// back, its notice closed.</summary>
+        internal static Phone ExpiredDuringACall()
         {
-            using var phone = new Phone();
+            var phone = new Phone();
             phone.LoginAs();
             lock (phone.Server.State.Lock) phone.Server.State.Tokens.Clear();
             phone.Menu("Thiết lập");
             phone.Tap("Nạp danh mục đối tượng");
-            phone.Until("Phiên đăng nhập đã hết hạn");
+            phone.Until("Phiên đăng nhập đã hết hạn. Vui lòng đăng nhập lại");
             phone.Answer("Đóng thông báo");
+            return phone;
+        }
+
+        [Fact]
+        public void Logout_OnAnExpiredSession_AsAnotherUser_AsksToLogOut()
+        {
+            using var phone = ExpiredDuringACall();
             phone.Type("soatve01", "soatve02");
             phone.Type("Mật khẩu", "SoatVe@123");
             phone.Tap("ĐĂNG NHẬP");
