@@ -442,21 +442,28 @@ namespace AppSoatVe.Tests
             return phone;
         }
 
+        /// <summary>Opens the luggage check and taps CHECKIN or CHECKOUT once the page has its train list (the list
+        /// comes from the server after the page opens; before it, the page asks for a train).</summary>
+        internal static void LuggageCheck(Phone phone, string direction)
+        {
+            phone.Menu("Kiểm soát hành lý");
+            phone.Until("Chọn thông tin tàu: SE1");
+            phone.Tap(direction);
+        }
+
         private static AppSoatVe.Server.SeedKienHang Item(Phone phone, int id) => phone.OnServer(s => s.Seed.KienHang.Single(x => x.KienHangID == id));
 
         [Fact]
         public void LuggageLabels_CheckedInOntoTheTrain_AndCheckedOut()
         {
             using var phone = Cargo();
-            phone.Menu("Kiểm soát hành lý");
-            phone.Tap("CHECKIN");
+            LuggageCheck(phone, "CHECKIN");
             phone.Run("camera " + TicketCheckTests.QrPng("5108"));
             Assert.Contains("5108 | " + DateTime.Today.ToString("dd/MM/yyyy"), phone.Until("Lên tàu"));
             // The row's status icon: a tick (Sent).
             phone.Until(s => s.Split('\n').Any(x => x.Contains("5108 |") && x.Contains("| \uf00c")), "the label sent");
             phone.UntilTrue(() => Item(phone, 5108).Kieu == (int)LoaiLayDs.TrenTau, "5108 on board");
-            phone.Menu("Kiểm soát hành lý");
-            phone.Tap("CHECKOUT");
+            LuggageCheck(phone, "CHECKOUT");
             phone.Run("camera " + TicketCheckTests.QrPng("5104"));
             phone.UntilTrue(() => Item(phone, 5104).Kieu == (int)LoaiLayDs.DenKeHang, "5104 off the train");
         }

@@ -15,8 +15,7 @@ namespace AppSoatVe.Tests
         public void CheckInOfAnItemAlreadyOnBoard_IsRefused_AndLeftAsItWas()
         {
             using var phone = CargoJobTests.Cargo();
-            phone.Menu("Kiểm soát hành lý");
-            phone.Tap("CHECKIN");
+            CargoJobTests.LuggageCheck(phone, "CHECKIN");
             phone.Run("camera " + TicketCheckTests.QrPng("5104"));
             // The row's status icon: a warning (ErrorSending).
             phone.Until("5104 | " + DateTime.Today.ToString("dd/MM/yyyy"));

@@ -34,6 +34,7 @@ namespace AppSoatVe.Tests
         {
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("APPSOATVE_DATA")))
                 Environment.SetEnvironmentVariable("APPSOATVE_DATA", Path.Combine(Path.GetTempPath(), "appsoatve-tests-" + Guid.NewGuid().ToString("N")));
+            System.Threading.Tasks.TaskScheduler.UnobservedTaskException += (s, e) => Unobserved.Enqueue(e.Exception.InnerException?.ToString() ?? e.Exception.ToString());
         }
 
         /// <summary>
@@ -45,6 +46,7 @@ namespace AppSoatVe.Tests
             // A phone a failed test left running goes first.
             _current?.Dispose();
             _current = this;
+            Unobserved.Clear();
             Environment.SetEnvironmentVariable("APPSOATVE_DEVICE_ID", deviceId);
             Server = ServerReplacement.Start();
             serverSetup?.Invoke(Server.State);
@@ -123,15 +125,31 @@ namespace AppSoatVe.Tests
             while (!condition(Screen) && !condition(Run("")))
             {
                 if (clock.Elapsed > TimeSpan.FromSeconds(60))
-                {
-                    var app = Xamarin.Forms.Application.Current;
-                    throw new Xunit.Sdk.XunitException($"Waited in vain for {what} (app {app?.GetType().Name}, main page {app?.MainPage?.GetType().Name}, "
-                        + $"{app?.NavigationProxy.ModalStack.Count} modal). Screens seen:\n{_seen}");
-                }
+                    throw new Xunit.Sdk.XunitException($"Waited in vain for {what}. Screens seen:\n{_seen}\n{Pages()}");
                 Thread.Sleep(100);
             }
             return Screen;
         }
+
+        /// <summary>What the app holds, for a failed wait's message: its pages (each navigation stack, the modal
+        /// pages) and the failures of its tasks that nothing awaited.</summary>
+        private static string Pages()
+        {
+            string Describe(Xamarin.Forms.Page page) => page switch
+            {
+                null => "-",
+                Xamarin.Forms.NavigationPage n => "Navigation[" + string.Join(", ", n.Navigation.NavigationStack.Select(Describe)) + "]",
+                Xamarin.Forms.FlyoutPage f => $"Flyout({Describe(f.Detail)})",
+                _ => page.GetType().Name
+            };
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            var app = Xamarin.Forms.Application.Current;
+            return $"App {app?.GetType().Name}: {Describe(app?.MainPage)}, modal [{string.Join(", ", app?.NavigationProxy.ModalStack.Select(Describe) ?? new string[0])}]"
+                + string.Concat(Unobserved.Select(e => "\nUnobserved: " + e));
+        }
+
+        private static readonly System.Collections.Concurrent.ConcurrentQueue<string> Unobserved = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
         /// <summary>Waits (60 s at most) until the server's data (or anything else) satisfies the condition.</summary>
         public void UntilTrue(Func<bool> condition, string what)
@@ -140,7 +158,7 @@ namespace AppSoatVe.Tests
             while (!condition())
             {
                 if (clock.Elapsed > TimeSpan.FromSeconds(60))
-                    throw new Xunit.Sdk.XunitException($"Waited in vain for {what}. Screens seen:\n{_seen}");
+                    throw new Xunit.Sdk.XunitException($"Waited in vain for {what}. Screens seen:\n{_seen}\n{Pages()}");
                 Thread.Sleep(100);
             }
         }
