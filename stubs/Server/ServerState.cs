@@ -100,14 +100,15 @@ namespace AppSoatVe.Server
                 .Add(TimeSpan.ParseExact(stop.Time, @"hh\:mm", CultureInfo.InvariantCulture));
 
         /// <summary>
-        /// Parses the train key "MACTAU@yyyy-MM-dd".
+        /// Parses the train key "MACTAU@yyyy-MM-dd". The train part may be empty (station staff hold no train): it
+        /// names no train.
         /// </summary>
         public static bool ParseTrainKey(string key, out string macTau, out DateTime ngayXP)
         {
-            macTau = null;
-            ngayXP = default(DateTime);
             var parts = (key ?? "").Split('@');
-            return parts.Length == 2 && (macTau = parts[0]).Length > 0
+            macTau = parts[0];
+            ngayXP = default(DateTime);
+            return parts.Length == 2
                 && DateTime.TryParseExact(parts[1], "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out ngayXP);
         }
 

@@ -102,6 +102,20 @@ namespace AppSoatVe.Tests
             Assert.Equal(("Trần Bình", "0912 345 678"), (profile.TenNV, profile.DienThoai));
         }
 
+        [Fact]
+        public void AccountPhoto_PickedInTheGallery_IsUploadedAndShown()
+        {
+            using var phone = new Phone();
+            phone.LoginAs();
+            phone.Menu("Tài khoản");
+            var png = PhotoTests.Png();
+            phone.Tap("[tap] image");
+            phone.Answer("Thư viện");
+            phone.Until("act=android.intent.action.GET_CONTENT");
+            phone.Run("gallery " + png);
+            Assert.Equal(System.IO.File.ReadAllBytes(png), new HttpClient().GetByteArrayAsync(PhotoTests.Uploaded(phone)).Result);
+        }
+
         /// <summary>soatve01's session ends on the server; a catalogue load in the settings then brings the Login page
         /// back, its notice closed.</summary>
         internal static Phone ExpiredDuringACall()
@@ -165,7 +179,7 @@ namespace AppSoatVe.Tests
             phone.Tap("Vinh");
             phone.Tap("[tap] Nạp dữ liệu");
             phone.Answer("Tiếp tục");
-            phone.Until("Cập nhật dữ liệu thành công.");
+            Assert.DoesNotContain("Lỗi hệ thống", phone.Until("Cập nhật dữ liệu thành công."));
             Assert.Contains("Ga Vinh", phone.Run("menu"));
             var data = phone.Resolve<ICommonDataService>();
             Assert.Equal(new[] { "NA1", "SE1", "SE2" }, data.getListMacTau().Select(x => x.MacTau).OrderBy(x => x));

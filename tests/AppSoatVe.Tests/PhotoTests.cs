@@ -35,8 +35,8 @@ namespace AppSoatVe.Tests
             return phone;
         }
 
-        /// <summary>The link of the uploaded photo, once the detail shows it.</summary>
-        private static string Uploaded(Phone phone)
+        /// <summary>The link of the uploaded photo, once the page shows it.</summary>
+        internal static string Uploaded(Phone phone)
         {
             string line = phone.Until("[tap] image " + phone.Server.Url).Split('\n').First(x => x.Contains("[tap] image " + phone.Server.Url));
             return line.Substring(line.IndexOf(phone.Server.Url)).Split(' ')[0];

@@ -289,7 +289,9 @@ namespace AppSoatVe.Authentication.ViewModels
                 if(Settings.Current.UserName != settings?.UserProfile?.UserName)
                 {
                     _commonDataService.ClearData();
-                    Settings.Current.UserProfile = new NhanVienModel() { UserName = Settings.Current.UserName, TenNV = Settings.Current.UserFullName } ;
+                    // The staff profile on the server (with its MaCT and file store key) when it answers.
+                    var profile = await Modules.Authentication.Adapter.DatabaseApiAdapter.GetNhanVienByUserNameAsync(Settings.Current.UserName, Settings.Current.AccessToken);
+                    Settings.Current.UserProfile = profile.StatusCode == 0 && profile.Data != null ? profile.Data : new NhanVienModel() { UserName = Settings.Current.UserName, TenNV = Settings.Current.UserFullName } ;
                 }
 
                 _dataService.SaveSettings();

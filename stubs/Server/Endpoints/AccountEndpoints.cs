@@ -1,5 +1,5 @@
 // Stand-in for the railway's account and staff servers: sign-out, password change, the device
-// check and registration, and the staff profile and push token.
+// check and registration, and the staff profile (read and saved) and push token.
 using AppSoatVe.Authentication.Models;
 using AppSoatVe.Common.Dto;
 using AppSoatVe.Common.Models;
@@ -16,6 +16,7 @@ namespace AppSoatVe.Server.Endpoints
         private const string Account = "/soatve/api/Account/";
         public const string Device = "/soatve/api/Device/";
         public const string NhanVien = "/mobile/api/NhanVien/";
+        private const string DanhMucNhanVien = "/danhmuc/api/NhanVien/";
 
         public static void Map(WebApplication app)
         {
@@ -78,6 +79,23 @@ namespace AppSoatVe.Server.Endpoints
                     s.Profiles[user.UserName] = input;
                 }
                 return new ResponseDetail<int> { Data = 1 };
+            });
+
+            // The staff member named by Code: the seed's, with the file store's key of their MaCT and the phone and
+            // photo last saved; no data for a name the seed lacks.
+            app.MapGet(DanhMucNhanVien + "GetNhanVienByUserName", (string Code, ServerState s) =>
+            {
+                lock (s.Lock)
+                {
+                    var user = s.Seed.Users.FirstOrDefault(x => x.UserName == Code);
+                    if (user == null)
+                        return new ResponseDetail<NhanVienModel>();
+                    NhanVienModel saved;
+                    string key;
+                    s.Profiles.TryGetValue(user.UserName, out saved);
+                    s.Seed.FileAccounts.TryGetValue(user.MaCT, out key);
+                    return new ResponseDetail<NhanVienModel> { Data = new NhanVienModel { UserName = user.UserName, TenNV = user.DisplayName, MaCT = user.MaCT, FileAPIKey = key, DienThoai = saved?.DienThoai, Avarta = saved?.Avarta } };
+                }
             });
 
             app.MapPost(NhanVien + "DangKyThietBiFireBase", (ThietBiFireBaseModel input, ServerState s) =>
