@@ -243,6 +243,18 @@ namespace AppSoatVe.Tests
             vm.GioDen = new TimeSpan(23, 0, 0);
             Assert.Equal(Expected(DateTime.Today.AddHours(23)), vm.Data.Select(x => (x.ToaSo, x.SoLuong, x.ListChos)));
             Assert.True(vm.Data.Last().SoLuong > Expected(slot.NgayGioAnDen).Last().Item2);
+
+            // Back on the edited slot after another one, the report is that of the window the pickers show.
+            var edited = vm.DSMenuSuatAn[0];
+            Tap(vm.SelectHanhTrinhCommand, vm.DSMenuSuatAn[1]);
+            Tap(vm.SelectHanhTrinhCommand, edited);
+            Assert.Equal(new TimeSpan(23, 0, 0), vm.GioDen);
+            Assert.Equal(Expected(DateTime.Today.AddHours(23)), vm.Data.Select(x => (x.ToaSo, x.SoLuong, x.ListChos)));
+
+            // A malformed exclusion list is reported.
+            slot.LoaiTruGaDiKM = "175;319";
+            r.Open<BaoCaoSuatAnTrenTauPageViewModel>();
+            Assert.Contains(r.Alerts, a => a.Contains("175;319"));
         }
 
         [Fact]

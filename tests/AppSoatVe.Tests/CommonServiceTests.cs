@@ -1,7 +1,10 @@
 using AppSoatVe.Common.Adapter;
 using AppSoatVe.Common.Dto;
 using AppSoatVe.Common.Events;
+using AppSoatVe.Common.Helpers;
 using AppSoatVe.Common.Models;
+using AppSoatVe.Common.Services;
+using Infra.Common.Config;
 using Infra.Common.Events;
 using Infra.Common.Helpers;
 using System;
@@ -89,6 +92,33 @@ namespace AppSoatVe.Tests
             Assert.True(Assert.Single(app.Data.getListLichSuSoatVe()).Uploaded);
             var onServer = await DatabaseApiAdapter.GetLichSuSoatVeAllAsync(new GetValidationLogsAllInput { ListTicketId = TrainKey("SE1") }, Settings.Current.UserName, Settings.Current.AccessToken);
             Assert.Single(onServer.Data, x => x.TicketId == 71000103);
+        }
+
+        [Fact]
+        public async Task StationList_LoadedAgain_HoldsEachStationOnce()
+        {
+            using var app = new AppSession();
+            var input = new KienHangTheoTauInput { TauID = 0, ApiAuthKey = InitMD5Converter.CreateMD5(Configuration.ApiKeySoatHanhLy) };
+            await app.Common.LoadHanhLy_ListGaAllAsync(input);
+            int count = app.Data.getListGaHangHoa().Count;
+            await app.Common.LoadHanhLy_ListGaAllAsync(input);
+            Assert.True(count > 0);
+            Assert.Equal(count, app.Data.getListGaHangHoa().Count);
+        }
+
+        [Fact]
+        public async Task ChangesMadeBeforeAListIsRead_AreSaved()
+        {
+            using var app = new AppSession();
+            var data = new CommonDataService();
+            data.UpdateTicketCheckItem(new TicketCheckItem { TicketId = 71000103 });
+            await data.UpdateValidationLog(71000103, (int)ResultCode.OK);
+            data.getListLichSuSoatVeChuaUpload().Add(new ValidationLog { TicketId = 71000111 });
+            await data.SaveCache();
+
+            var stored = new CommonDataService();
+            Assert.Equal(71000103, Assert.Single(stored.getListTicketCheck()).TicketId);
+            Assert.Equal(71000111, Assert.Single(stored.getListLichSuSoatVeChuaUpload()).TicketId);
         }
 
         [Fact]

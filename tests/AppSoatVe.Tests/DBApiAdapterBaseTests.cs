@@ -70,6 +70,18 @@ namespace AppSoatVe.Tests
         }
 
         [Fact]
+        public async Task LoginOnARefusedConnection_GivesUpWith1100()
+        {
+            string root;
+            using (var closed = new LoopbackServer(r => (200, ""))) root = closed.Root;
+
+            var ret1 = await DBApiAdapterBase.MakeRequest1<Item>(ResfulApiMethod.POST, root, "api/Account/Login", new { }, null, "nv1", "1");
+            var ret2 = await DBApiAdapterBase.MakeRequest2<Item>(ResfulApiMethod.POST, root, "api/Account/Login", new { }, null, "nv1", "1");
+
+            Assert.Equal((1100, 1100), (ret1.StatusCode, ret2.StatusCode));
+        }
+
+        [Fact]
         public async Task MakeRequest1_ServerErrorIsRetriedThenGivesUp()
         {
             using var server = new LoopbackServer(r => (500, ""));

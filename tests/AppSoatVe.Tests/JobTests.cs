@@ -110,6 +110,9 @@ namespace AppSoatVe.Tests
             phone.Menu("Tài khoản");
             var png = PhotoTests.Png();
             phone.Tap("[tap] image");
+            phone.Answer("Thoát");
+            Assert.DoesNotContain("GET_CONTENT", phone.Run("wait 500"));
+            phone.Tap("[tap] image");
             phone.Answer("Thư viện");
             phone.Until("act=android.intent.action.GET_CONTENT");
             phone.Run("gallery " + png);
@@ -278,13 +281,20 @@ namespace AppSoatVe.Tests
             phone.Answer("Chụp ảnh mới");
             phone.Until("act=android.media.action.IMAGE_CAPTURE");
             phone.Run("camera " + TicketCheckTests.QrPng("giay to"));
-            phone.Until("[tap] image " + phone.Server.Url);
+            string first = PhotoTests.Uploaded(phone);
+            // A second photo before the check is confirmed: both go with it.
+            phone.Tap("Chụp ảnh giấy tờ");
+            phone.Answer("Chụp ảnh mới");
+            phone.Until("act=android.media.action.IMAGE_CAPTURE");
+            phone.Run("camera " + TicketCheckTests.QrPng("giay to 2"));
+            phone.Until(s => s.Contains("[tap] image " + phone.Server.Url) && !s.Contains(first), "the second photo");
             phone.Tap("Xác nhận soát vé");
             phone.UntilTrue(() => phone.OnServer(s => s.ValidationLogs.Any(x => x.TicketId == 71000140 && x.PictureUrl != null)), "the check with its photo on the server");
-            var link = phone.OnServer(s => s.ValidationLogs.Single(x => x.TicketId == 71000140).PictureUrl);
-            Assert.StartsWith(phone.Server.Url, link);
+            var links = phone.OnServer(s => s.ValidationLogs.Single(x => x.TicketId == 71000140).PictureUrl).Split(';');
+            Assert.Equal(2, links.Length);
+            Assert.All(links, link => Assert.StartsWith(phone.Server.Url, link));
             phone.Tap("Chụp ảnh giấy tờ");
-            phone.Until("[Xem ảnh đã chụp (1 ảnh)]");
+            phone.Until("[Xem ảnh đã chụp (2 ảnh)]");
         }
 
         [Fact]
@@ -324,6 +334,7 @@ namespace AppSoatVe.Tests
             Assert.Single(phone.OnServer(s => s.ValidationLogs.ToList()), x => x.TicketId == 71000140);
         }
 
+
         [Fact]
         public void CheckRequests_ListsThePendingOnes_AndOneOpensItsTicket()
         {
@@ -337,6 +348,11 @@ namespace AppSoatVe.Tests
             phone.Tap("Vé số: 71000111");
             var screen = phone.Until("Vé 71000111");
             Assert.Contains("Họ và tên: Dương Minh Khoa", screen);
+            // Both are answered meanwhile; back on the list (the device's Back), none is left.
+            phone.OnServer(s => { s.Seed.CheckRequests.ForEach(x => x.TrangThai = 1); return 0; });
+            phone.Run("back");
+            screen = phone.Until("Hiện không có yêu cầu soát vé nào");
+            Assert.Contains("[list] 0 items", screen);
         }
 
         [Fact]
@@ -381,6 +397,11 @@ namespace AppSoatVe.Tests
             var url = phone.Server.Url + "web/giotau/HNO/SGO/" + DateTime.Today.ToString("yyyy-MM-dd");
             phone.Until("[web] " + url);
             Assert.Contains("<td>SE1</td><td>" + DateTime.Today.ToString("dd/MM") + " 19:25</td>", new HttpClient().GetStringAsync(url).Result);
+            // A route of its two ends alone.
+            var route = phone.Resolve<ICommonDataService>().getListHanhTrinh();
+            foreach (var stop in route.Where(x => x.MaGa != "HNO" && x.MaGa != "VIN").ToList()) route.Remove(stop);
+            phone.Menu("Giờ tàu giá vé");
+            phone.Until("[web] " + phone.Server.Url + "web/giotau/HNO/VIN/" + DateTime.Today.ToString("yyyy-MM-dd"));
         }
 
         [Fact]
@@ -560,6 +581,52 @@ namespace AppSoatVe.Tests
             // The load Android starts in the background.
             phone.Run("startservice vn.pelrovio.staffterminal.FetchDataService");
             phone.Until("toast: Cập nhật dữ liệu thành công.");
+            phone.UntilTrue(() => !phone.Resolve<ICommonDataService>().GetConfigData().IsFetching, "the load's end");
+        }
+
+        [Fact]
+        public void UploadService_SendsAPendingCheckOnce()
+        {
+            using var phone = CheckJobTests.OnNA1();
+            phone.Menu("Soát vé");
+            phone.Run("scan " + CheckJobTests.Qr(71000140));
+            phone.Until("Vé 71000140");
+            // The server can't be reached while the check is confirmed: the app's own upload gives up.
+            string server = Infra.Common.Config.Configuration.Server;
+            Infra.Common.Config.Configuration.Server = "http://127.0.0.1:9/";
+            phone.Tap("Xác nhận soát vé");
+            var pending = phone.Resolve<ICommonDataService>().getListLichSuSoatVeChuaUpload();
+            phone.UntilTrue(() => pending.Count == 1 && pending[0].Uploaded, "the upload");
+            phone.UntilTrue(() => !pending[0].Uploaded, "the failed upload");
+            Infra.Common.Config.Configuration.Server = server;
+            // Android starts the upload service twice in a row.
+            phone.Run("startservice vn.pelrovio.staffterminal.UploadValidationLogService");
+            phone.Run("startservice vn.pelrovio.staffterminal.UploadValidationLogService");
+            phone.UntilTrue(() => pending.Count == 0, "the upload by the service");
+            phone.Run("wait 1000");
+            Assert.Single(phone.OnServer(s => s.ValidationLogs.ToList()), x => x.TicketId == 71000140);
+        }
+
+        /// <summary>What the adapter publishes when a call finds the server down, then when one gets through.</summary>
+        [Fact]
+        public void ServerBackAfterItWasDown_IsShownOnTheStatusBar()
+        {
+            using var phone = new Phone();
+            phone.LoginAs();
+            var appEvent = phone.Resolve<Prism.Events.IEventAggregator>().GetEvent<Infra.Common.Events.AppEvent>();
+            appEvent.Publish(new Infra.Common.Events.AppEventData { Action = (int)Infra.Common.Api.ResponseErrorType.ServerError, Message = "Connection end by server" });
+            phone.Until("Không kết nối được với máy chủ");
+            appEvent.Publish(new Infra.Common.Events.AppEventData { Action = (int)Infra.Common.Api.ResponseErrorType.NoMoreError, Message = "No more error" });
+            phone.Until("Đã kết nối máy chủ thành công");
+        }
+
+        [Fact]
+        public void BackTwiceOnTheFirstPage_LeavesTheApp()
+        {
+            using var phone = new Phone();
+            phone.LoginAs();
+            Assert.Contains("toast: Ấn lần nữa để thoát", phone.Run("back"));
+            Assert.Contains("activity finished", phone.Run("back"));
         }
     }
 }

@@ -27,6 +27,7 @@ namespace AppSoatVe.Tests
         public void LuggageList_OnBoard_FilteredByDropOffStation()
         {
             using var phone = CargoJobTests.Cargo();
+            phone.OnServer(s => s.Seed.KienHang.Single(x => x.KienHangID == 5001).Kieu = (int)LoaiLayDs.TrenTau);
             phone.Menu("Hành lý trên tàu");
             phone.Until("Cộng Quảng Ngãi");
             phone.Run("pick 3 Trên tàu");
@@ -39,6 +40,9 @@ namespace AppSoatVe.Tests
             var screen = phone.Until("Cộng Sài Gòn | 49.5 | 470.000");
             Assert.DoesNotContain("Cộng Nha Trang", screen);
             Assert.Contains("49.5 kg", screen);
+            // Another train: its list is not filtered by the station picked on the first.
+            phone.Run("pick 2 SE1 - " + DateTime.Today.ToString("dd/MM/yyyy"));
+            phone.Until("Cộng Vinh | 95 | 420.000");
         }
 
         [Fact]

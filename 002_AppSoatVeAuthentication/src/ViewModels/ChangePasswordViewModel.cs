@@ -94,9 +94,9 @@ namespace AppSoatVe.Authentication.ViewModels
             {
                 string isThue = await _pageDialogService.DisplayActionSheetAsync("Thông báo", "Không", "Tiếp tục", "Bạn có chắc chắn muốn thay đổi mật khẩu không?");
 
-                // The cancel button of the action sheet returns its own label, so comparing with
-                // it aborts before any request is sent.
-                if (isThue == "Không")
+                // Only "Tiếp tục" sends the request; "Không", the question's text or a sheet closed
+                // without a choice aborts before any request is sent.
+                if (isThue != "Tiếp tục")
                 {
                     return;
                 }

@@ -106,6 +106,7 @@ namespace AppSoatVe.Authentication.ViewModels
         public override void Destroy()
         {
             _eventAggregator.GetEvent<LoginErrorEvent>().Unsubscribe(onLoginErrorEvent);
+            _eventAggregator.GetEvent<UpdateAppVersionEvent>().Unsubscribe(OnUpdateVersion);
         }
         #endregion
         #region Properties

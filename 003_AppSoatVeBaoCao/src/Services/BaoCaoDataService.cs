@@ -132,7 +132,7 @@ namespace AppSoatVe.BaoCao.Services
         public void ClearCache()
         {
             // Empties every key of this Barrel, search history included.
-            Barrel.Current.Empty();
+            Barrel.Current.EmptyAll();
         }
 
 

@@ -163,7 +163,7 @@ namespace AppSoatVe.BaoCao.ViewModels
                 {
                     NavigationParameters nav = new NavigationParameters();
                         nav.Add("ga", item.Ga);
-                        _navigationService.NavigateAsync("danhsachvetheoga", nav);
+                        _task = _navigationService.NavigateAsync("danhsachvetheoga", nav);
                 }
             }
         }

@@ -230,7 +230,7 @@ namespace AppSoatVe.BaoCao.ViewModels
                             { "mota", mota },
                             { "list", ldata }
                         };
-                        await _navigationService.NavigateAsync("danhsachvetheotoa", navPrams);
+                        await (_task = _navigationService.NavigateAsync("danhsachvetheotoa", navPrams));
                     }
                 }
             }

@@ -206,7 +206,7 @@ namespace AppSoatVe.BaoCao.ViewModels
                         NavigationParameters param = new NavigationParameters();
                         param.Add("mota", toa);
                         param.Add("list", data);
-                        await _navigationService.NavigateAsync("danhsachvetheotoa", param);
+                        await (_task = _navigationService.NavigateAsync("danhsachvetheotoa", param));
                     }
                 }               
             }

@@ -204,8 +204,8 @@ namespace AppSoatVe.BaoCao.ViewModels
             if (_task == null || (_task != null && _task.IsCompleted))
             {
                 // The "Tổng" total row has no detail report, so it and rows with no seat type are
-                // ignored. This also checks the same _task guard but does not assign it, so this
-                // navigation does not block the others.
+                // ignored. The navigation is kept in the same _task guard, so a second tap waits
+                // for it.
                 if (item != null && !string.IsNullOrEmpty(item.LoaiCho) && item.LoaiCho != "Tổng") // Báo cáo
                 {
                     NavigationParameters parameters = new NavigationParameters
@@ -214,7 +214,7 @@ namespace AppSoatVe.BaoCao.ViewModels
                         ,{"nhomchohientai",_nhomChoHienTai }
                     };
 
-                    await _navigationService.NavigateAsync("baocaoloaichohanhkhachtrentau", parameters);
+                    await (_task = _navigationService.NavigateAsync("baocaoloaichohanhkhachtrentau", parameters));
                 }
             }
         }

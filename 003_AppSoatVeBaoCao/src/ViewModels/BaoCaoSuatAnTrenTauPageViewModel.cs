@@ -191,8 +191,8 @@ namespace AppSoatVe.BaoCao.ViewModels
 				_gioDen = _menuHienTai.NgayGioAnDen.TimeOfDay;
                 RaisePropertyChanged("GioTu");
                 RaisePropertyChanged("GioDen");
-				// Passes false so the report uses the configured times of the newly chosen slot.
-				Loadticket(false);
+				// Passes true so the report uses the slot's window as the pickers now show it.
+				Loadticket(true);
 				IsLoadData = true;
 			}
             
@@ -296,9 +296,9 @@ namespace AppSoatVe.BaoCao.ViewModels
 					IsLoadData = true;
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-
+				await _pageDialogService.DisplayAlertAsync("Thông báo lỗi", ex.Message, "Đóng thông báo");
 			}
         }
 
@@ -403,7 +403,7 @@ namespace AppSoatVe.BaoCao.ViewModels
 							}
 							baocao.Add(new BaoCaoSuatAnItem()
 							{
-								ThoiGian = temp.NgayGioAnTu.Hour.ToString() + "h" + temp.NgayGioAnTu.Minute.ToString() + " - " + temp.NgayGioAnDen.Hour.ToString() + "h" + temp.NgayGioAnDen.Minute.ToString(),
+								ThoiGian = temp.NgayGioAnTu.Hour.ToString() + "h" + temp.NgayGioAnTu.Minute.ToString("00") + " - " + temp.NgayGioAnDen.Hour.ToString() + "h" + temp.NgayGioAnDen.Minute.ToString("00"),
 								MaGa = "",
 								ToaSo = it.Key,
 								SoLuong = count,

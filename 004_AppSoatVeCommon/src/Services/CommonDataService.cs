@@ -168,86 +168,86 @@ namespace AppSoatVe.Common.Services
                     // A list is written only if its CollectionChanged handler raised the flag
                     // since the last pass. Adding, removing or replacing items sets the flag;
                     // editing a property of an item already in the list does not. The flag is
-                    // cleared after the write whether or not TrySetCache succeeded, because
-                    // TrySetCache reports nothing.
+                    // cleared before the write, so a change made while the list is written is
+                    // written on the next pass.
                     if (LoaiChoUpdate)
                     {
+                        LoaiChoUpdate = false;
                         // Every entry is stored with a ten-day expiry (new TimeSpan(10, 0, 0, 0)
                         // is 10 days, 0 hours, 0 minutes, 0 seconds).
                         TrySetCache(_keyLoaiCho, _listLoaiCho, new TimeSpan(10, 0, 0, 0));
-                        LoaiChoUpdate = false;
                     }
 
                     if (DoiTuongUpdate)
                     {
-                        TrySetCache(_keyDoiTuong, _listDoiTuong, new TimeSpan(10, 0, 0, 0));
                         DoiTuongUpdate = false;
+                        TrySetCache(_keyDoiTuong, _listDoiTuong, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (TicketUpdate)
                     {
-                        TrySetCache(_keyTicket, _listTicket, new TimeSpan(10, 0, 0, 0));
                         TicketUpdate = false;
+                        TrySetCache(_keyTicket, _listTicket, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (TicketCheckUpdate)
                     {
-                        TrySetCache(_keyTicketCheck, _listTicketCheck, new TimeSpan(10, 0, 0, 0));
                         TicketCheckUpdate = false;
+                        TrySetCache(_keyTicketCheck, _listTicketCheck, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (ToaXeUpdate)
                     {
-                        TrySetCache(_keyToaXe, _listToaXe, new TimeSpan(10, 0, 0, 0));
                         ToaXeUpdate = false;
+                        TrySetCache(_keyToaXe, _listToaXe, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (HanhTrinhUpdate)
                     {
-                        TrySetCache(_keyHanhTrinh, _listHanhTrinh, new TimeSpan(10, 0, 0, 0));
                         HanhTrinhUpdate = false;
+                        TrySetCache(_keyHanhTrinh, _listHanhTrinh, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (LichSuSoatVeChuaUploadUpdate)
                     {
-                        TrySetCache(_keyLichSuSoatVeChuaUpload, _listLichSuSoatVeChuaUpload, new TimeSpan(10, 0, 0, 0));
                         LichSuSoatVeChuaUploadUpdate = false;
+                        TrySetCache(_keyLichSuSoatVeChuaUpload, _listLichSuSoatVeChuaUpload, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (LichSuSoatVeUpdate)
                     {
-                        TrySetCache(_keyLichSuSoatVe, _listLichSuSoatVe, new TimeSpan(10, 0, 0, 0));
                         LichSuSoatVeUpdate = false;
+                        TrySetCache(_keyLichSuSoatVe, _listLichSuSoatVe, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (CauHinhSuatAnUpdate)
                     {
-                        TrySetCache(_keyCauHinhSuatAn, _listCauHinhSuatAn, new TimeSpan(10, 0, 0, 0));
                         CauHinhSuatAnUpdate = false;
+                        TrySetCache(_keyCauHinhSuatAn, _listCauHinhSuatAn, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (MacTauUpdate)
                     {
-                        TrySetCache(_keyMacTau, _listMacTau, new TimeSpan(10, 0, 0, 0));
                         MacTauUpdate = false;
+                        TrySetCache(_keyMacTau, _listMacTau, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (CheckHanhLyUpdate)
                     {
-                        TrySetCache(_keyCheckHanhLy, _listCheckHanhLy, new TimeSpan(10, 0, 0, 0));
                         CheckHanhLyUpdate = false;
+                        TrySetCache(_keyCheckHanhLy, _listCheckHanhLy, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (CongViecUpdate)
                     {
-                        TrySetCache(_keyCongViec, _listCongViec, new TimeSpan(10, 0, 0, 0));
                         CongViecUpdate = false;
+                        TrySetCache(_keyCongViec, _listCongViec, new TimeSpan(10, 0, 0, 0));
                     }
 
                     if (GaHangHoaUpdate)
                     {
-                        TrySetCache(_keyGaHangHoa, _listGaHangHoa, new TimeSpan(10, 0, 0, 0));
                         GaHangHoaUpdate = false;
+                        TrySetCache(_keyGaHangHoa, _listGaHangHoa, new TimeSpan(10, 0, 0, 0));
                     }
                 }
 
@@ -442,17 +442,16 @@ namespace AppSoatVe.Common.Services
                 _listTicket =
                   TryGetCache<ObservableCollection<DMTicket>>(_keyTicket)
                      ?? new ObservableCollection<DMTicket>();
+                _listTicket.CollectionChanged += (s, e) =>
+                {
+                    TicketUpdate = true;
+                };
             }
 
             IEnumerable<DMTicket> items;
 
             if (_listTicket != null)
             {
-                _listTicket.CollectionChanged += (s, e) =>
-                {
-                    TicketUpdate = true;
-                };
-
                 // The format ends with a literal "T", giving the date part of an ISO date-time
                 // followed by the time separator.
                 var departureDateText = input.NgayXP.ToString("yyyy-MM-ddT");
@@ -464,7 +463,7 @@ namespace AppSoatVe.Common.Services
                 }
                 else if (!string.IsNullOrWhiteSpace(input.MacTau))
                 {
-                    items = _listTicket.Where(x => x.MacTau == input.MacTau && departureDateText.StartsWith(departureDateText) && !x.Status.StartsWith("T"));
+                    items = _listTicket.Where(x => x.MacTau == input.MacTau && x.NgayXP.ToString("s").StartsWith(departureDateText) && !x.Status.StartsWith("T"));
                 }
                 else if (!string.IsNullOrWhiteSpace(input.Keyword))
                 {
@@ -535,8 +534,7 @@ namespace AppSoatVe.Common.Services
         {
             if (_listTicketCheck == null)
             {
-                _listTicketCheck = TryGetCache<ObservableCollection<TicketCheckItem>>(_keyTicketCheck) ??
-                  new ObservableCollection<TicketCheckItem>();
+                getListTicketCheck();
             }
 
             if (_listTicketCheck != null)
@@ -707,8 +705,7 @@ namespace AppSoatVe.Common.Services
             {
                 if (_listLichSuSoatVeChuaUpload == null)
                 {
-                    _listLichSuSoatVeChuaUpload = TryGetCache<ObservableCollection<ValidationLog>>(_keyLichSuSoatVeChuaUpload) ??
-                      new ObservableCollection<ValidationLog>();
+                    getListLichSuSoatVeChuaUpload();
                 }
 
                 var item = _listLichSuSoatVeChuaUpload.Where(x => x.TicketId == ticketId

@@ -104,7 +104,7 @@ namespace AppSoatVe.Common.Services
                 var response = await DatabaseApiAdapter.LoadHanhLy_ListAllGaAsync(input, Settings.Current.UserName, Settings.Current.AccessToken).ConfigureAwait(false);
 
                 // An empty or failed response leaves the cached station list untouched and
-                // publishes no event.
+                // publishes no event. The list is rebuilt only when the station count changed.
                 if (response.StatusCode == 0 && response.Data != null && response.Data.data != null && response.Data.data.Count() > 0)
                 {
                     var data = _commonDataService.getListGaHangHoa();
@@ -112,17 +112,17 @@ namespace AppSoatVe.Common.Services
                     if(data.Count != response.Data.data.Count())
                     {
                         data.Clear();
-                    }
-                    foreach (var item in response.Data.data)
-                    {
-                        // A null GaID is stored as Id 0.
-                        data.Add(new HanhTrinh()
+                        foreach (var item in response.Data.data)
                         {
-                            Id = item.GaID ?? 0,
-                            MaGa = item.MaGa,
-                            Keyword = item.KeyWord,
-                            TenGa = item.TenGa
-                        });
+                            // A null GaID is stored as Id 0.
+                            data.Add(new HanhTrinh()
+                            {
+                                Id = item.GaID ?? 0,
+                                MaGa = item.MaGa,
+                                Keyword = item.KeyWord,
+                                TenGa = item.TenGa
+                            });
+                        }
                     }
                 }
             });

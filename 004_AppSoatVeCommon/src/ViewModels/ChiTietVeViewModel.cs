@@ -370,12 +370,12 @@ namespace AppSoatVe.Common.ViewModels
                                 await _pageDialogService.DisplayAlertAsync("Thông báo", "Có lỗi trong quá trình upload ảnh chụp lên máy chủ, vui lòng kiểm tra lại kết nối. Xin cảm ơn!", "Đóng thông báo");
                             }
                         }
-                        // _pictureUrl holds the URLs of the latest batch joined by ';', for
-                        // example "a;b" for two files. If every upload fails, the previous value
-                        // is kept.
+                        // _pictureUrl holds the URLs uploaded since the last confirmation joined by
+                        // ';', for example "a;b" for two files. If every upload fails, the previous
+                        // value is kept.
                         if (_dsPictureUrl.Count > 0)
                         {
-                            _pictureUrl = String.Join(";", _dsPictureUrl);
+                            _pictureUrl = String.IsNullOrEmpty(_pictureUrl) ? String.Join(";", _dsPictureUrl) : _pictureUrl + ";" + String.Join(";", _dsPictureUrl);
                         }
                         
                         // The short pause before clearing the uploading flag lets the preview swap
@@ -454,6 +454,9 @@ namespace AppSoatVe.Common.ViewModels
             }
             else
             {
+                _isLoading = false;
+                RaisePropertyChanged("IsLoading");
+                RaisePropertyChanged("IsLoaded");
                 if (!String.IsNullOrEmpty(msg.Message))
                 {
                     CrossToastPopUp.Current.ShowToastMessage(msg.Message, Plugin.Toast.Abstractions.ToastLength.Short);

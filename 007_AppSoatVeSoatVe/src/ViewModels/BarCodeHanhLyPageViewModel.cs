@@ -239,10 +239,11 @@ namespace AppSoatVe.SoatVe.ViewModels
                 if(listdata != null && listdata.Count() > 0)
                 {
                     // Writes the backing fields directly and raises DSTau before IndexTau, so the
-                    // picker has its items before index 0 is selected. _tau is assigned only in
-                    // the IndexTau setter, so this handler does not set it itself.
+                    // picker has its items before index 0 is selected. The first train is the
+                    // selected one, as the picker shows.
                     _dsTau = new ObservableCollection<ThongTinTauItem>(listdata.ToList());
                     _indexTau = 0;
+                    _tau = _dsTau[0];
                     RaisePropertyChanged("DSTau");
                     RaisePropertyChanged("IndexTau");
                 }

@@ -170,15 +170,18 @@ namespace AppSoatVe.SoatVe.ViewModels
                         return;
                     pre_barcode = Result.Text;
                     ret_time = DateTime.Now;
+                    // Each queued action keeps its own code, so a second scan before it runs does
+                    // not replace it.
+                    var barcode = pre_barcode;
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (!string.IsNullOrEmpty(pre_barcode))
+                        if (!string.IsNullOrEmpty(barcode))
                         {
                             int id = 0;
                             // Only text that parses as int is recorded; anything else is dropped
                             // with no sound. "00123" is stored as 123.
-                            if (int.TryParse(pre_barcode, out id))
+                            if (int.TryParse(barcode, out id))
                             {
                                 // Inserted at index 0 so the newest scan comes first. A null gaid
                                 // is stored as 0.

@@ -38,10 +38,10 @@ namespace AppSoatVe.SoatVe.ViewModels
             if (parameters.GetNavigationMode() == NavigationMode.New)
             {
                 _dsHanhTrinh = _commonDataService.getListHanhTrinh();
-                // Needs more than two stops; otherwise Url stays null. The first and last MaGa are
+                // Needs at least two stops; otherwise Url stays null. The first and last MaGa are
                 // the route ends, followed by today's date as yyyy-MM-dd, giving base + "A/B/" +
                 // date.
-                if (_dsHanhTrinh.Count > 2)
+                if (_dsHanhTrinh.Count >= 2)
                 {
                     _url = Configuration.Pro_GioTauGiaVe_api + _dsHanhTrinh[0].MaGa + "/" + _dsHanhTrinh[_dsHanhTrinh.Count - 1].MaGa + "/" + DateTime.Now.ToString("yyyy-MM-dd");
                     // _url is written directly, so the notification is raised by hand.

@@ -124,6 +124,7 @@ namespace AppSoatVe.SoatVe.ViewModels
 
         public override void Destroy()
         {
+            MessagingCenter.Unsubscribe<CommonService, string>(this, "napdulieustart");
             _eventAggregator.GetEvent<FinishNapDuLieuEvent>().Unsubscribe(onFinishNapDuLieuEvent);
             _eventAggregator.GetEvent<FinishLoadHanhTrinhEvent>().Unsubscribe(onFinishLoadHanhTrinhEvent);
             _eventAggregator.GetEvent<FinishLoadToaXeByTrainEvent>().Unsubscribe(onFinishLoadToaXeByTrainEvent);

@@ -44,6 +44,8 @@ namespace AppSoatVe.SoatVe.ViewModels
         private int _indexTau;
 
         private int _loai;
+        // The kind of the last search sent.
+        private int _loaiTimKiem;
 
         private ThongTinTauItem _tau;
         private bool _isLoading;
@@ -235,10 +237,13 @@ namespace AppSoatVe.SoatVe.ViewModels
                 }, nameof(IndexTau));
 
                 // Picking a train reloads its stations and cars and then searches. Those two loads
-                // are not awaited, so the search runs with the current car and station choice.
+                // are not awaited, so the search runs with no car or station filter, as the
+                // pickers show until the new lists come.
                 if (_dsTau != null && _dsTau.Count > 0)
                 {
                     _tau = _dsTau[_indexTau];
+                    _xe = new ListXeByTauMobileItem();
+                    _gaXuong = new ListGaXuongByTauMobileItem();
 
                     // The station and car lists come back through the events subscribed in the
                     // constructor, not from these calls.
@@ -534,13 +539,13 @@ namespace AppSoatVe.SoatVe.ViewModels
         {
             if (msg.Data is KienHangTheoTauOutput data)
             {
+                this.ThanhTienText = data.ThanhTienText;
+                this.TrongLuongText = data.TrongLuongText;
                 // Each print group becomes its numbered parcel rows followed by one total row. For
                 // example, groups of 3 and 2 parcels give 3 + 1 + 2 + 1 = 7 rows, numbered 1-3 and
                 // 1-2.
                 if (data.PrintItems != null)
                 {
-                    this.ThanhTienText = data.ThanhTienText;
-                    this.TrongLuongText = data.TrongLuongText;
                     // A search can start before the reply of the previous one is shown, so the
                     // rows are those of this reply alone.
                     this.DataBak.Clear();
@@ -556,7 +561,8 @@ namespace AppSoatVe.SoatVe.ViewModels
                             {
                                 // The stage is read at the time the reply arrives, not when the
                                 // request was sent. Changing Loai during a load therefore styles
-                                // the rows by the new stage.
+                                // the rows by the new stage, until that stage's own search,
+                                // started once this reply is shown, replaces them.
                                 if (_loai == (int)LoaiLayDs.LenTau)
                                 {
                                     hangHoa.IndexIconKhoDaXN = (int)TrangThaiXacNhanHangHoa.DaXN;
@@ -618,6 +624,8 @@ namespace AppSoatVe.SoatVe.ViewModels
 
             RaisePropertyChanged("IsShowDanhSach");
             RaisePropertyChanged("Data");
+            // A stage picked while this search ran is searched now.
+            if (_loaiTimKiem != _loai) TimKiem();
         }
 
         private void TimKiem()
@@ -655,6 +663,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                     // Non-blank values in the car number and drop-off station fields become
                     // filters. An empty item leaves both unset, so the server returns every parcel
                     // of the train for the chosen stage.
+                    _loaiTimKiem = _loai;
                     _task = _soatVeService.LoadHanhLy_KienHangTheoTauAsync(new KienHangTheoTauInput { Kieu = _loai, TauID = _tau.TauID, SoHieuXe = _xe.SoHieuXe, GaXuongID = _gaXuong.GaID, ApiAuthKey = InitMD5Converter.CreateMD5(Configuration.ApiKeySoatHanhLy) });
                 }
             }

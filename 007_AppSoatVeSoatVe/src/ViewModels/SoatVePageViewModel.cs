@@ -77,6 +77,8 @@ namespace AppSoatVe.SoatVe.ViewModels
                     {
                         _gaHienTai = gaXP;
                     }
+                    RaisePropertyChanged("DSHanhTrinh");
+                    RaisePropertyChanged("GaHienTaiText");
                     RaisePropertyChanged("DSMacTau");
                 }
                 
@@ -85,6 +87,8 @@ namespace AppSoatVe.SoatVe.ViewModels
 
         public override void Destroy()
         {
+            MessagingCenter.Unsubscribe<object, string>(this, "qrcode");
+            base.Destroy();
         }
 
         public bool IsNhanVienGa
@@ -282,7 +286,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                         //Kiểm tra thông tin tàu chạy, toa số, bến lên nếu là soát vé hành lý
                         if (_commonDataService.GetConfigData().ChucDanh == ChucDanh.NVSoatVeHanhLy && _tauHienTai != null)
                         {
-                            ticket.TrainExpected = _commonDataService.GetConfigData().MacTau == ticket.MacTau;
+                            ticket.TrainExpected = _tauHienTai.MacTau == ticket.MacTau;
                             ticket.DepartureDateExpected = _commonDataService.GetConfigData().NgayXP.ToShortDateString() == ticket.NgayXP.ToShortDateString();
                             isValid = !isValid ? isValid : ticket.DepartureDateExpected;
                         }
@@ -405,9 +409,9 @@ namespace AppSoatVe.SoatVe.ViewModels
                 // Reached after the valid, locally invalid and unknown-QR outcomes.
                 _eventAggregator.GetEvent<Common.Events.FinishLogLichSuSoatVeEvent>().Publish(new BackGrndMsg("SUCCESS"));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await _pageDialogService.DisplayAlertAsync("Thông báo lỗi", ex.Message, "Đóng thông báo");
             }
             finally
             {

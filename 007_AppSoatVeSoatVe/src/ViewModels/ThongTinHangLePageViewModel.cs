@@ -42,6 +42,8 @@ namespace AppSoatVe.SoatVe.ViewModels
         private string _macTau;
         private DateTime _ngayXP;
         private int _loai;
+        // The kind of the last search sent.
+        private int _loaiTimKiem;
         private bool _isLoading;
         private string _trongLuongText;
         private string _thanhTienText;
@@ -151,7 +153,7 @@ namespace AppSoatVe.SoatVe.ViewModels
             {
                 SetProperty(ref _loai, value);
                 // Any change of kind reruns the search. The search is skipped if an earlier call
-                // in _task is still running.
+                // in _task is still running; that call's reply then starts it.
                 RaisePropertyChanged(nameof(IsShowFillter));
                 TimKiem();
             }
@@ -308,10 +310,10 @@ namespace AppSoatVe.SoatVe.ViewModels
             // but loading still ends below.
             if (msg.Data is DonHangTheoTauOutput resultOutput)
             {
+                ThanhTienText = resultOutput.TongTienThuText;
+                TrongLuongText = resultOutput.TrongLuongText;
                 if (resultOutput.PrintItems != null && resultOutput.PrintItems.Count > 0)
                 {
-                    ThanhTienText = resultOutput.TongTienThuText;
-                    TrongLuongText = resultOutput.TrongLuongText;
                     // A search can start before the reply of the previous one is shown, so the
                     // rows are those of this reply alone.
                     DataBak.Clear();
@@ -382,6 +384,8 @@ namespace AppSoatVe.SoatVe.ViewModels
             RaisePropertyChanged(nameof(IsKhongCoDuLieu));
             RaisePropertyChanged(nameof(IsShowDanhSach));
             RaisePropertyChanged(nameof(Data));
+            // A kind picked while this search ran is searched now.
+            if (_loaiTimKiem != _loai) TimKiem();
         }
         #endregion
 
@@ -390,6 +394,7 @@ namespace AppSoatVe.SoatVe.ViewModels
             if (_task == null || (_task != null && _task.IsCompleted))
             {
                 IsLoading = true;
+                RaisePropertyChanged(nameof(IsKhongCoDuLieu));
                 // Both lists are cleared before a new query, so the old rows go while it runs.
                 DataBak.Clear();
                 _data.Clear();
@@ -410,6 +415,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                     _gaXuong = new ListGaXuongByTauMobileItem();
                 }
 
+                _loaiTimKiem = _loai;
                 _task = _soatVeService.LoadHangLe_DonHangTheoTauAsync(new DonHangTheoTauInput
                 {
                     Kieu = _loai,

@@ -43,8 +43,8 @@ namespace AppSoatVe.SoatVe.ViewModels
                 _dsHanhTrinh = new ObservableCollection<HanhTrinh>(_commonDataService.getListHanhTrinh());
                 if (_dsHanhTrinh.Count() > 0)
                 {
-                    // Assigns the backing field, so the setter's station lookup does not run here.
-                    _selectedGaIndex = 0;
+                    // The setter also takes the first station as the current one.
+                    SelectedGaIndex = 0;
                 }
                     
 

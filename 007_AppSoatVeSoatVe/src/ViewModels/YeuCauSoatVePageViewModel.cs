@@ -217,6 +217,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                 }
                 else
                 {
+                    Items = new ObservableCollection<TicketCheckItem>();
                     _DialogMessage = "Hiện không có yêu cầu soát vé nào";
                     _isShowMoTa = true;
                 }
@@ -230,8 +231,9 @@ namespace AppSoatVe.SoatVe.ViewModels
                 // Tells other views to refresh their new-request count text.
                 _eventAggregator.GetEvent<UpdateSoYeuCauMoiTextEvent>().Publish();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await _pageDialogService.DisplayAlertAsync("Thông báo lỗi", ex.Message, "Đóng thông báo");
             }
 
         }

@@ -11,13 +11,12 @@ namespace AppSoatVe.SoatVe.Views
         {
             InitializeComponent();
            
-            // Device.StartTimer runs the callback on the UI thread every 2 seconds; returning true
-            // keeps it repeating for as long as the app runs, so autofocus is re-triggered
-            // continuously, even after the page is left.
+            // Device.StartTimer runs the callback on the UI thread every 2 seconds; it keeps
+            // repeating while the page is shown, and stops once the page has been left.
             Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(2), () =>
             {
                 ZXingScannerView1.AutoFocus();
-                return true;
+                return Parent != null;
             });
 
             // The XAML already sets IsTorchOn="True"; toggling here flips whatever state the view

@@ -61,9 +61,10 @@ namespace Infra.Common.Droid.Services
         {
             var folder = Environment.GetExternalStoragePublicDirectory(Environment.DirectoryDcim)
                              .AbsolutePath + "/kiemsoat";
-            var filename = "img_" + DateTime.Now.ToString("ddMMyyyhhmmss") + ".jpg";
+            var filename = "img_" + DateTime.Now.ToString("ddMMyyyHHmmss") + ".jpg";
             try
             {
+                Directory.CreateDirectory(folder);
                 var webClient = new WebClient();
                 var pathToNewFile = Path.Combine(folder, filename);
 

@@ -57,8 +57,8 @@ namespace Infra.Common.Droid.Services
             {
                 var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url));
                 intent.SetFlags(ActivityFlags.ClearTop);
-                intent.SetFlags(ActivityFlags.NoHistory);
-                intent.SetFlags(ActivityFlags.NewTask);
+                intent.AddFlags(ActivityFlags.NoHistory);
+                intent.AddFlags(ActivityFlags.NewTask);
 
                 Android.App.Application.Context.StartActivity(intent);
             }

@@ -18,7 +18,7 @@ namespace Infra.Common.Droid.Services
         }
         public void PlaySound(bool isSuccess)
         {
-            MediaPlayer soundPlayer = new MediaPlayer();
+            MediaPlayer soundPlayer = null;
             try
             {
                 if (isSuccess)
@@ -30,6 +30,8 @@ namespace Infra.Common.Droid.Services
                     soundPlayer = MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.sound_wrong);
                 }
                 soundPlayer.SetVolume(100f, 100f);
+                // The player is released once the sound has played.
+                soundPlayer.Completion += (s, e) => ((MediaPlayer)s).Release();
                 soundPlayer.Start();
             }
             catch (Exception)

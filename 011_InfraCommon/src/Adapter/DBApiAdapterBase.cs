@@ -492,7 +492,7 @@ namespace Infra.Common.Adapter
                                 {
                                     // The login error body is read from the failed call. It is
                                     // expected to be JSON with an error_description field.
-                                    string stRes = await e.Call.Response.Content.ReadAsStringAsync();
+                                    string stRes = e.Call.Response != null ? await e.Call.Response.Content.ReadAsStringAsync() : null;
                                     // The status is detected by matching text in the exception
                                     // message, so a change in how the message is worded would stop
                                     // this match.
@@ -847,7 +847,7 @@ namespace Infra.Common.Adapter
                                 // up.
                                 if (!string.IsNullOrEmpty(end_point_url) && end_point_url.Contains("api/Account/Login"))
                                 {
-                                    string stRes = await e.Call.Response.Content.ReadAsStringAsync();
+                                    string stRes = e.Call.Response != null ? await e.Call.Response.Content.ReadAsStringAsync() : null;
                                     // Relies on the exception message containing the status text
                                     // and on the body being JSON with error_description.
                                     if (!string.IsNullOrEmpty(e.Message) && e.Message.Contains("400 (Bad Request)") && !string.IsNullOrEmpty(stRes))

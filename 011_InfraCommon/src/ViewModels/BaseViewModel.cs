@@ -107,7 +107,7 @@ namespace Infra.Common.ViewModels
                 _nav = _navigationService.NavigateAsync(name, param);
             }
 
-            await _navigationService.NavigateAsync(name, param);
+            await _nav;
             // Completes only when the opened page calls GoBackModal. If it never does, this await
             // and the GoBackAsync after it never run.
             object ret = await childtask.Task;

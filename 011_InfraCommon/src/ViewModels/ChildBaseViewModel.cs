@@ -78,8 +78,8 @@ namespace Infra.Common.ViewModels
                         else
                         {
                             IsShowStatusBar = false;
+                            RaisePropertyChanged(nameof(IsShowStatusBar));
                         }
-                        RaisePropertyChanged(nameof(IsShowStatusBar));
                     }
                 break;
             }

@@ -24,8 +24,8 @@ namespace Infra.PhotoCamera.Models
             if (!string.IsNullOrEmpty(Path))
             {
                 string _extension = System.IO.Path.GetExtension(Path);
-                // Match is case-sensitive, so ".heic" takes the plain file path.
-                if (_extension == ".HEIC")
+                // The extension is matched in any case, so ".heic" is converted too.
+                if (string.Equals(_extension, ".HEIC", System.StringComparison.OrdinalIgnoreCase))
                 {
                     IDependencyService _ds = new DependencyService();
                     var _IHEIC2JPEGConverter = _ds.Get<IHEIC2JPEGConverter>();
@@ -58,7 +58,7 @@ namespace Infra.PhotoCamera.Models
             {
                 str = null;
             }
-            _stream = null;
+            _stream?.Dispose();
             return str;
         }
     }

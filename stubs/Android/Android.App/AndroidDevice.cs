@@ -101,6 +101,12 @@ namespace Android.App
             lock (Receivers) Receivers.Add((filter.Actions, () => receiver, context));
         }
 
+        /// <summary>Every registration of a receiver registered at run time (those have a context).</summary>
+        internal static void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (Receivers) Receivers.RemoveAll(r => r.Context != null && r.Receiver() == receiver);
+        }
+
         /// <summary>Delivers a copy of the intent (as sent) to each receiver of its action, one after the other on the main thread.</summary>
         internal static void SendBroadcast(Intent intent)
         {

@@ -43,6 +43,8 @@ namespace Android.Content
             return null;
         }
 
+        public void UnregisterReceiver(BroadcastReceiver receiver) => AndroidDevice.UnregisterReceiver(receiver);
+
         public Java.Lang.Object GetSystemService(string name) => name switch
         {
             VibratorService => Vibrator,

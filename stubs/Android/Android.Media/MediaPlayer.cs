@@ -24,10 +24,16 @@ namespace Android.Media
         {
         }
 
+        /// <summary>Raised on the main thread once the sound has played.</summary>
+        public event EventHandler Completion;
+
         public void Start()
         {
             if (_file == null) throw new InvalidOperationException("MediaPlayer: start called with no data source");
             AndroidDevice.Print("sound " + Path.GetFileNameWithoutExtension(_file));
+            Xamarin.Forms.Platform.Android.UiThread.Instance.Post(_ => Completion?.Invoke(this, EventArgs.Empty), null);
         }
+
+        public void Release() => _file = null;
     }
 }

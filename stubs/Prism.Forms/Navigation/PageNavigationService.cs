@@ -105,7 +105,12 @@ namespace Prism.Navigation
                 List<object> leaving = Tree(modal ? top : page);
                 object fromViewModel = ViewModelOf(page);
                 if (modal) await App.NavigationProxy.PopModalAsync(animated);
-                else await nav.PopAsync(animated);
+                else
+                {
+                    _popping = true;
+                    try { await nav.PopAsync(animated); }
+                    finally { _popping = false; }
+                }
                 foreach (object o in new[] { page, fromViewModel }) (o as INavigationAware)?.OnNavigatedFrom(p);
                 Notify(modal ? Leaf(TopModal() ?? App.MainPage) : Leaf(nav.CurrentPage), o => (o as INavigationAware)?.OnNavigatedTo(p));
                 foreach (object o in leaving) (o as IDestructible)?.Destroy();
@@ -136,8 +141,23 @@ namespace Prism.Navigation
             // The container would pick the longest constructor (NavigationPage(Page root)): a parameterless one comes first.
             var page = (Page)(type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : _container.Resolve(type));
             if (ViewModelLocator.GetAutowireViewModel(page) == null) ViewModelLocator.SetAutowireViewModel(page, true);
+            if (page is NavigationPage navigationPage) navigationPage.Popped += (s, e) => SystemGoBack(navigationPage, e.Page);
             created.Add(page);
             return page;
+        }
+
+        private static bool _popping;
+
+        /// <summary>A page popped by the device's Back (not by GoBackAsync): as Prism does, it is left, the page
+        /// below is navigated to with mode Back, and the popped page is destroyed.</summary>
+        private static void SystemGoBack(NavigationPage nav, Page popped)
+        {
+            if (_popping) return;
+            var p = Copy(null, NavigationMode.Back);
+            List<object> leaving = Tree(popped);
+            Notify(popped, o => (o as INavigationAware)?.OnNavigatedFrom(p));
+            Notify(Leaf(nav.CurrentPage), o => (o as INavigationAware)?.OnNavigatedTo(p));
+            foreach (object o in leaving) (o as IDestructible)?.Destroy();
         }
 
         internal static INavigationParameters Copy(INavigationParameters parameters, NavigationMode mode)

@@ -107,9 +107,17 @@ namespace AppSoatVe.Droid
                     }
                     else
                     {
-                        Process.GetCurrentProcess().CloseMainWindow();
+                        base.OnBackPressed();
                     }
                 }
+                else
+                {
+                    base.OnBackPressed();
+                }
+            }
+            else
+            {
+                base.OnBackPressed();
             }
         }
 

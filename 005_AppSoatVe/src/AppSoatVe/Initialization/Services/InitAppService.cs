@@ -138,10 +138,9 @@ namespace AppSoatVe.Initialization.Services
                                 ThietBiID = CrossDeviceInfo.Current.Id + "@" + Settings.Current.AppName,
                                 FireBaseToken = token,
                             };
-                            var response = DatabaseApiAdapter.DangKyThietBiFireBase(request);
-                            // This checks the returned Task's status, not the HTTP result.
-                            // Currenttoken is updated only when the task is in Created state.
-                            if (response?.Status == TaskStatus.Created)
+                            var response = DatabaseApiAdapter.DangKyThietBiFireBase(request).Result;
+                            // Currenttoken is updated only when the server took the token.
+                            if (response?.StatusCode == 0)
                             {
                                 Currenttoken = token;
                             }

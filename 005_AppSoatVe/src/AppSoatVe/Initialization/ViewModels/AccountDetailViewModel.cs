@@ -187,9 +187,10 @@ namespace AppSoatVe.Initialization.ViewModels
                     "Camera","Thư viện","Thoát"
                 };
                 string results = await _pageDialogService.DisplayActionSheetAsync("Bạn chọn ảnh từ?","","",options.ToArray());
-                // The action-sheet text is passed through unchanged. The service treats anything
-                // other than "Camera", including "Thoát", as the gallery.
-                UpdateAvatarTask = _staffProfileService.UpdateAvata(UserProfile, results);
+                // The action-sheet text is passed through unchanged. "Thoát", or a sheet closed
+                // without a choice, changes nothing.
+                if (results == "Camera" || results == "Thư viện")
+                    UpdateAvatarTask = _staffProfileService.UpdateAvata(UserProfile, results);
             }
         }
     }

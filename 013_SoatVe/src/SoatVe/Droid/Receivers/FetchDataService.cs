@@ -25,7 +25,7 @@ namespace SoatVe.Droid.Receivers
         private static bool isCanceled;
         private Handler handler;
 
-        protected override async void OnHandleIntent(Intent intent)
+        protected override void OnHandleIntent(Intent intent)
         {
 
             var filter = new IntentFilter("vn.pelrovio.action.DATA_CANCEL_DATA_UPDATE");
@@ -33,7 +33,10 @@ namespace SoatVe.Droid.Receivers
             RegisterReceiver(receiver, filter);
             Broastcast(_commonDataService.GetConfigData().LastFetched, _commonDataService.GetConfigData().FetchingStatus, true);
 
-            await FetchData();
+            // The service stops when this returns, so the load is waited for here.
+            FetchData().Wait();
+            Broastcast(_commonDataService.GetConfigData().LastFetched, _commonDataService.GetConfigData().FetchingStatus, false);
+            UnregisterReceiver(receiver);
         }
 
         private async System.Threading.Tasks.Task FetchData()

@@ -17,7 +17,7 @@ namespace SoatVe.Droid.Receivers
                 Intent installIntent = new Intent(Android.Content.Intent.ActionView);
                 var downloadManager = (DownloadManager)context.GetSystemService(Context.DownloadService);
                 installIntent.SetDataAndType(downloadManager.GetUriForDownloadedFile(downloadReference), "application/vnd.android.package-archive");
-                installIntent.SetFlags(ActivityFlags.NewTask); // launch activity as new task
+                installIntent.SetFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission); // launch activity as new task, allowed to read the package
                 context.StartActivity(installIntent);
             }
         }

@@ -38,12 +38,13 @@ namespace SoatVe.Droid.Receivers
                     _commonService.LogLichSuSoatVeAsync(new UploadValidationLogsInput()
                     {
                         Data = data.ToList()
-                    }, true);
+                    }, true).Wait();
                 }
                Broastcast(UploadValidationLogsStatus.None);
             }
             catch (Exception)
             {
+                Broastcast(UploadValidationLogsStatus.None);
             }
         }
 
