@@ -311,17 +311,24 @@ namespace AppSoatVe.Tests
             Assert.Contains("Chỗ số: 3", phone.Until("Vé 71000140"));
         }
 
+        /// <summary>NA1's ticket 71000140 checked and confirmed while the server can't be reached; returns the
+        /// server's address, to be put back.</summary>
+        internal static string ConfirmedWhileTheServerIsDown(Phone phone)
+        {
+            phone.Menu("Soát vé");
+            phone.Run("scan " + CheckJobTests.Qr(71000140));
+            phone.Until("Vé 71000140");
+            string server = Infra.Common.Config.Configuration.Server;
+            Infra.Common.Config.Configuration.Server = "http://127.0.0.1:9/";
+            phone.Tap("Xác nhận soát vé");
+            return server;
+        }
+
         [Fact]
         public void History_SendsAPendingCheck()
         {
             using var phone = CheckJobTests.OnNA1();
-            phone.Menu("Soát vé");
-            phone.Run("scan " + CheckJobTests.Qr(71000140));
-            phone.Until("Vé 71000140");
-            // The server can't be reached while the check is confirmed.
-            string server = Infra.Common.Config.Configuration.Server;
-            Infra.Common.Config.Configuration.Server = "http://127.0.0.1:9/";
-            phone.Tap("Xác nhận soát vé");
+            string server = ConfirmedWhileTheServerIsDown(phone);
             phone.Menu("Lịch sử soát vé");
             var screen = phone.Until("Không kết nối được với máy chủ");
             // The app's own upload gives up after its retries.
@@ -588,13 +595,8 @@ namespace AppSoatVe.Tests
         public void UploadService_SendsAPendingCheckOnce()
         {
             using var phone = CheckJobTests.OnNA1();
-            phone.Menu("Soát vé");
-            phone.Run("scan " + CheckJobTests.Qr(71000140));
-            phone.Until("Vé 71000140");
-            // The server can't be reached while the check is confirmed: the app's own upload gives up.
-            string server = Infra.Common.Config.Configuration.Server;
-            Infra.Common.Config.Configuration.Server = "http://127.0.0.1:9/";
-            phone.Tap("Xác nhận soát vé");
+            // The app's own upload gives up.
+            string server = TrainJobTests.ConfirmedWhileTheServerIsDown(phone);
             var pending = phone.Resolve<ICommonDataService>().getListLichSuSoatVeChuaUpload();
             phone.UntilTrue(() => pending.Count == 1 && pending[0].Uploaded, "the upload");
             phone.UntilTrue(() => !pending[0].Uploaded, "the failed upload");
