@@ -156,8 +156,8 @@ namespace AndroidHost
                     HeadlessScreen.Answer(rest);
                     break;
                 case "back":
-                    // The camera or gallery on top finishes (Canceled), else the activity handles Back.
-                    if (!HeadlessScreen.BackInOtherApp()) Ui(Activity.OnBackPressed);
+                    // The camera or gallery on top finishes (Canceled), else an open dialog closes, else the activity handles Back.
+                    if (!HeadlessScreen.BackInOtherApp() && !HeadlessScreen.DismissDialog()) Ui(Activity.OnBackPressed);
                     break;
                 case "menu":
                     Ui(() =>

@@ -171,11 +171,16 @@ namespace AppSoatVe.Common.ViewModels
                     IsShowData = false;
                 }
             }
-            else if (!string.IsNullOrEmpty(msg.Message))
+            else
             {
-                // On error the previous result and description remain as they were, with
-                // IsShowData and IsShowMoTa possibly both false from the loading step.
-                await _pageDialogService.DisplayAlertAsync("Thông báo lỗi", msg.Message, "Đóng thông báo");
+                // On error the previous result and description remain as they were, and the one
+                // shown before the loading step hid it shows again.
+                IsShowMoTa = MoTa != null;
+                IsShowData = MoTa == null;
+                if (!string.IsNullOrEmpty(msg.Message))
+                {
+                    await _pageDialogService.DisplayAlertAsync("Thông báo lỗi", msg.Message, "Đóng thông báo");
+                }
             }
         }
         #endregion

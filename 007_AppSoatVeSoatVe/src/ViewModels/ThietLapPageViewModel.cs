@@ -144,7 +144,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                                     item.RaiseObjChange();
                                     break;
                             }
-                            item.GhiChu = res;
+                            item.GhiChu = _commonDataService.GetConfigData().FetchingInterval.ToString() + " phút";
                             break;
 
                         case ThietLapItemType.napdanhmucdoituong:

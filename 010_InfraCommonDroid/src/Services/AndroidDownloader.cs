@@ -40,6 +40,7 @@ namespace Infra.Common.Droid.Services
 
                 webClient.DownloadFileCompleted += (s, e) =>
                 {
+                    webClient.Dispose();
                     if (e.Error != null)
                     {
                         OnFileDownloaded?.Invoke(this, new FileDownloadEventArgs(false, null, null));
@@ -77,6 +78,7 @@ namespace Infra.Common.Droid.Services
 
                 webClient.DownloadFileCompleted += (s, e) =>
                 {
+                    webClient.Dispose();
                     if (e.Error != null)
                     {
                         OnFileDownloaded?.Invoke(this, new FileDownloadEventArgs(false, null, null));
@@ -154,12 +156,16 @@ namespace Infra.Common.Droid.Services
                 {
                     try
                     {
-                        OnFileDownloaded += (s, e) => FinishDownLoadFile(s, e, filename);
+                        // Each download installs its own file once: the handler leaves the event when it runs.
+                        EventHandler<FileDownloadEventArgs> finished = null;
+                        finished = (s, e) => { OnFileDownloaded -= finished; FinishDownLoadFile(s, e, filename); };
+                        OnFileDownloaded += finished;
                         var client = new WebClient();
                         client.Headers["User-Agent"] =
                             "Mozilla/5.0 (Windows; U; MSIE 9.0; Windows NT 9.0; en-US)";
                         client.DownloadFileCompleted += async (s, e) =>
                         {
+                            client.Dispose();
                             if (e.Error != null)
                             {
                                 OnFileDownloaded?.Invoke(this, new FileDownloadEventArgs(false, null, null));

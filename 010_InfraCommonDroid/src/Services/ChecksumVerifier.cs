@@ -11,9 +11,10 @@ namespace Infra.Common.Droid.Services
     {
         public bool Verify(string publicKeyAsPem, string data, string sign)
         {
-            var publicKey = CryptoKey.FromPublicKey(publicKeyAsPem, null).GetEC();
+            using var cryptoKey = CryptoKey.FromPublicKey(publicKeyAsPem, null);
+            using var publicKey = cryptoKey.GetEC();
             var messageBytes = Encoding.ASCII.GetBytes(data);
-            var hasher = SHA256.Create();
+            using var hasher = SHA256.Create();
             var result = hasher.ComputeHash(messageBytes);
 
             return publicKey.Verify(0, result, System.Convert.FromBase64String(sign));

@@ -94,7 +94,8 @@ namespace Infra.Common.Adapter
                         // Form post. It bypasses Flurl, so it has no request_id header, no token
                         // and no timeout. The result is always reported as StatusCode 0.
                         case ResfulApiMethod.URLEnclosePost:
-                            var http_client = new HttpClient();
+                        {
+                            using var http_client = new HttpClient();
 
                             // Turns the properties of data into form fields by going through JSON.
                             // Values that don't fit a string, such as nested objects or arrays,
@@ -104,10 +105,11 @@ namespace Infra.Common.Adapter
 
                             // PostAsync does not throw on a non-success status, so an error body
                             // is still deserialized into T.
-                            var response = await http_client.PostAsync(url, content);
+                            using var response = await http_client.PostAsync(url, content);
                             ret = new ResponseDetail<T>() { StatusCode = 0 };
                             ret.Data = JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
                             break;
+                        }
                         case ResfulApiMethod.PostJsonAsync:
                             // With no token, the call is sent without an Authorization header
                             // rather than with an empty bearer value.
@@ -317,13 +319,15 @@ namespace Infra.Common.Adapter
                     switch (method)
                     {
                         case ResfulApiMethod.URLEnclosePost:
-                            var http_client = new HttpClient();
+                        {
+                            using var http_client = new HttpClient();
                             var content = new FormUrlEncodedContent(JsonConvert.DeserializeObject<Dictionary<string, string>>(JsonConvert.SerializeObject(data)));
 
-                            var response1 = await http_client.PostAsync(url, content);
+                            using var response1 = await http_client.PostAsync(url, content);
                             ret = new ResponseDetail<T>() { StatusCode = 0 };
                             ret.Data = JsonConvert.DeserializeObject<T>(await response1.Content.ReadAsStringAsync());
                             break;
+                        }
                         case ResfulApiMethod.PostJsonAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
@@ -678,13 +682,15 @@ namespace Infra.Common.Adapter
                     switch (method)
                     {
                         case ResfulApiMethod.URLEnclosePost:
-                            var http_client = new HttpClient();
+                        {
+                            using var http_client = new HttpClient();
                             var content = new FormUrlEncodedContent(JsonConvert.DeserializeObject<Dictionary<string, string>>(JsonConvert.SerializeObject(data)));
 
-                            var response1 = await http_client.PostAsync(url, content);
+                            using var response1 = await http_client.PostAsync(url, content);
                             ret = new ResponseDetail<T>() { StatusCode = 0 };
                             ret.Data = JsonConvert.DeserializeObject<T>(await response1.Content.ReadAsStringAsync());
                             break;
+                        }
                         case ResfulApiMethod.PostJsonAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {

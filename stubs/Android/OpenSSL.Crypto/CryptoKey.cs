@@ -1,10 +1,11 @@
 // Stand-in for OpenSSL.NET (OpenSSL.Crypto.CryptoKey, OpenSSL.Crypto.EC.Key), written for this app from its callers:
 // PEM keys and ECDSA over a digest with DER-encoded signatures, done by .NET's ECDsa.
+using System;
 using System.Security.Cryptography;
 
 namespace OpenSSL.Crypto
 {
-    public class CryptoKey
+    public class CryptoKey : IDisposable
     {
         private readonly ECDsa _key;
 
@@ -28,12 +29,14 @@ namespace OpenSSL.Crypto
         }
 
         public EC.Key GetEC() => new EC.Key(_key);
+
+        public void Dispose() => _key.Dispose();
     }
 }
 
 namespace OpenSSL.Crypto.EC
 {
-    public class Key
+    public class Key : IDisposable
     {
         private readonly ECDsa _key;
 
@@ -51,6 +54,11 @@ namespace OpenSSL.Crypto.EC
             byte[] signature = _key.SignHash(digest, DSASignatureFormat.Rfc3279DerSequence);
             signature.CopyTo(sig, 0);
             return (uint)signature.Length;
+        }
+
+        /// <summary>The key's .NET object belongs to the CryptoKey that gave it, which frees it.</summary>
+        public void Dispose()
+        {
         }
     }
 }

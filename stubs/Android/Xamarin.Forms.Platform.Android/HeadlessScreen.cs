@@ -47,6 +47,13 @@ namespace Xamarin.Forms.Platform.Android
             HeadlessScreen.Close(this);
             UiThread.Instance.Post(_ => _answer(button), null);
         }
+
+        /// <summary>The Back key closes it with no button: an alert answers false, an action sheet null.</summary>
+        public void Dismiss()
+        {
+            HeadlessScreen.Close(this);
+            UiThread.Instance.Post(_ => _answer(null), null);
+        }
     }
 
     public static class HeadlessScreen
@@ -129,6 +136,14 @@ namespace Xamarin.Forms.Platform.Android
                 }
                 return page;
             }
+        }
+
+        /// <summary>Back on an open dialog: the newest one closes with no button. False when none is open.</summary>
+        public static bool DismissDialog()
+        {
+            HeadlessDialog dialog = Dialogs.LastOrDefault();
+            dialog?.Dismiss();
+            return dialog != null;
         }
 
         /// <summary>Answers the newest open dialog with the button of that text.</summary>
