@@ -15,7 +15,7 @@ using Xunit;
 namespace AppSoatVe.Tests
 {
     /// <summary>
-    /// The phone: the app (013's MainActivity) on the Android host against a fresh server replacement, used by the
+    /// The phone: the app (AppSoatVe.Droid's MainActivity) on the Android host against a fresh server replacement, used by the
     /// commands a user types. Run returns the screen as text (with its toasts and device lines); the screens seen are
     /// kept for a failure's message. One phone at a time.
     /// </summary>
