@@ -223,10 +223,10 @@ namespace AppSoatVe
                 // flag.
                 if (_taskGuiDuLieu == null || (_taskGuiDuLieu != null && _taskGuiDuLieu.IsCompleted && !Configuration.isStopServiceGuiDuLieu))
                 {
-                    // Records with Result -1 are never uploaded. Only the lowest-Id record is sent
+                    // Records with Result InValidated are never uploaded. Only the lowest-Id record is sent
                     // per event, so the queue drains one record each time a
                     // FinishLogLichSuSoatVeEvent arrives.
-                    var lichSus = _commonDataService.getListLichSuSoatVeChuaUpload().Where(x => (int)x.Result != -1);
+                    var lichSus = _commonDataService.getListLichSuSoatVeChuaUpload().Where(x => x.Result != ResultCode.InValidated);
                     if (lichSus != null && lichSus.Any())
                     {
                         //Object con cần gửi 
