@@ -104,7 +104,7 @@ namespace AppSoatVe
             _eventAggregator.GetEvent<FinishNapDuLieuEvent>().Subscribe(onFinishNapDuLieuEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<FinishLogLichSuSoatVeEvent>().Subscribe(onFinishLogLichSuSoatVeEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<FinishCheckHanhLyEvent>().Subscribe(onFinishCheckHanhLyEvent, ThreadOption.UIThread);
-            _eventAggregator.GetEvent<FinishGetPhanCongCongViecEvent>().Subscribe(onFinishGetQuyenPhanViecEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<FinishGetPhanCongCongViecEvent>().Subscribe(onFinishGetPhanCongCongViecEvent, ThreadOption.UIThread);
 
             _commonService = this.Container.Resolve<ICommonService>();
             // When login fails, no background timer or upload is started, and the method returns
@@ -269,7 +269,7 @@ namespace AppSoatVe
             }
         }
 
-        private void onFinishGetQuyenPhanViecEvent(BackGrndMsg msg)
+        private void onFinishGetPhanCongCongViecEvent(BackGrndMsg msg)
         {
             if (msg.Code != "ERROR")
             {
