@@ -274,8 +274,7 @@ namespace AppSoatVe
             if (msg.Code != "ERROR")
             {
                 // msg.Data is cast with "as", so data of another type stores null as CongViec.
-                PhanCongLamViecTrenTau chucDanh = msg.Data as PhanCongLamViecTrenTau;
-                _commonDataService.GetConfigData().CongViec = chucDanh;
+                _commonDataService.GetConfigData().CongViec = msg.Data as PhanCongLamViecTrenTau;
             }
         }
 
