@@ -29,7 +29,7 @@ namespace AppSoatVe.Common.Events
     public class StartNapDuLieuServiceEvent : PubSubEvent { }
     public class Start_InitApp : PubSubEvent { }
     public class UpdateSoYeuCauMoiTextEvent : PubSubEvent { }
-    public class UpdateTitteMasterPageEvent : PubSubEvent { }
+    public class UpdateTitleMasterPageEvent : PubSubEvent { }
 
     /// <summary>
     /// True when the installed version is the latest.

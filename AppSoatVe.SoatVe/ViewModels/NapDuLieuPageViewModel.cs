@@ -348,7 +348,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                 // The load task is kept in _task so further taps are ignored until it completes.
                 _task = _commonService.NapDuLieusAsync();
                 
-                _eventAggregator.GetEvent<UpdateTitteMasterPageEvent>().Publish();
+                _eventAggregator.GetEvent<UpdateTitleMasterPageEvent>().Publish();
             }
         }
 

@@ -276,7 +276,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                     _toaXeHienTai = DSToaXe[_selectedToaXeIndex];                   
                     // The coach number is saved so the next new navigation reopens this coach.
                     _commonDataService.GetConfigData().ToaXeHienTai= _toaXeHienTai.ToaSo;
-                    _eventAggregator.GetEvent<UpdateTitteMasterPageEvent>().Publish();
+                    _eventAggregator.GetEvent<UpdateTitleMasterPageEvent>().Publish();
                     isToaXeGiuongNam = _commonService.CheckToaXeGiuongNam(_toaXeHienTai.ToaXe);
                     // DataSource always holds exactly one item, the current coach.
                     _datasource.Clear();
@@ -387,7 +387,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                         // the seat list both use the new station.
                         _commonDataService.GetConfigData().MaGa = _gaHienTai.MaGa;
                         _eventAggregator.GetEvent<ScrollToHanhTrinhEvent>().Publish(_gaHienTai);
-                        _eventAggregator.GetEvent<UpdateTitteMasterPageEvent>().Publish();
+                        _eventAggregator.GetEvent<UpdateTitleMasterPageEvent>().Publish();
                         RefreshData();
                     });
 #pragma warning restore CS4014

@@ -13,7 +13,7 @@ namespace AppSoatVe.ViewModels
     /// <summary>
     /// Menu of the pages that only the menu opens. The header shows the train or station loaded
     /// and the number of new check requests; the pages that change them publish
-    /// UpdateTitteMasterPageEvent and UpdateSoYeuCauMoiTextEvent.
+    /// UpdateTitleMasterPageEvent and UpdateSoYeuCauMoiTextEvent.
     /// </summary>
     public class MenuMasterPageViewModel : BaseViewModel
     {
@@ -53,7 +53,7 @@ namespace AppSoatVe.ViewModels
             _commonDataService = commonDataService;
             _eventAggregator = eventAggregator;
             MenuItemTappedCommand = new DelegateCommand<MenuItem>(OnMenuItemTapped);
-            _eventAggregator.GetEvent<UpdateTitteMasterPageEvent>().Subscribe(OnUpdateTitte, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<UpdateTitleMasterPageEvent>().Subscribe(OnUpdateTitte, ThreadOption.UIThread);
             _eventAggregator.GetEvent<UpdateSoYeuCauMoiTextEvent>().Subscribe(OnUpdateSoYeuCauMoi, ThreadOption.UIThread);
         }
 
@@ -89,7 +89,7 @@ namespace AppSoatVe.ViewModels
 
         public override void Destroy()
         {
-            _eventAggregator.GetEvent<UpdateTitteMasterPageEvent>().Unsubscribe(OnUpdateTitte);
+            _eventAggregator.GetEvent<UpdateTitleMasterPageEvent>().Unsubscribe(OnUpdateTitte);
             _eventAggregator.GetEvent<UpdateSoYeuCauMoiTextEvent>().Unsubscribe(OnUpdateSoYeuCauMoi);
             base.Destroy();
         }
