@@ -16,7 +16,6 @@ using AppSoatVe.Common.Services;
 using Infra.Common.Events;
 using Plugin.Toast;
 using System.Collections.ObjectModel;
-using System.Threading.Tasks;
 using AppSoatVe.Common.Events;
 using Infra.Common.Config;
 using AppSoatVe.Common.Helpers;
@@ -355,8 +354,7 @@ namespace AppSoatVe.Common.ViewModels
                         // loop continues with the next file.
                         foreach (MediaFile file in files)
                         {
-                            Task<String> taskUpload = MediaHelper.UploadImageAsyncNewV2(Configuration.MaCT_UploadFile, Configuration.ApiKeyUploadFile, file);
-                            String pictureUrl = await taskUpload;
+                            String pictureUrl = await MediaHelper.UploadImageAsyncNewV2(Configuration.MaCT_UploadFile, Configuration.ApiKeyUploadFile, file);
                             if (!String.IsNullOrEmpty(pictureUrl))
                             {
                                 _dsPictureUrl.Add(pictureUrl);
