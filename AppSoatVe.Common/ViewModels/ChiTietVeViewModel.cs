@@ -472,14 +472,14 @@ namespace AppSoatVe.Common.ViewModels
             if (validationLogs != null && validationLogs.Count() > 0 && _dsAnh != null)
             {
                 _dsAnh.Clear();
-                foreach (ValidationLog x in validationLogs)
+                foreach (ValidationLog validationLog in validationLogs)
                 {
-                    String[] arr = x.PictureUrl.Split(';');
-                    if (arr.Count() > 0)
+                    String[] urls = validationLog.PictureUrl.Split(';');
+                    if (urls.Count() > 0)
                     {
-                        foreach (string z in arr)
+                        foreach (string url in urls)
                         {
-                            _dsAnh.Add(z);
+                            _dsAnh.Add(url);
                         }
                     }
                 }
