@@ -458,12 +458,12 @@ namespace AppSoatVe.Common.Services
                         // success is reported. The key for both is MacTau, then "@", then NgayXP
                         // formatted as yyyy-MM-dd. Station staff also run these with whatever
                         // MacTau the config holds.
-                        Task _task1 = GetCauHinhSuatAnByMacTauAsync(new GetCauHinhSuatAnInput
+                        Task cauHinhSuatAnTask = GetCauHinhSuatAnByMacTauAsync(new GetCauHinhSuatAnInput
                         {
                             trainKey_NgayXP = _commonDataService.GetConfigData().MacTau + "@" +
                             $"{_commonDataService.GetConfigData().NgayXP:yyyy-MM-dd}"
                         });
-                        Task _task2 = GetLichSuSoatVeAllAsync(new GetValidationLogsAllInput
+                        Task lichSuSoatVeAllTask = GetLichSuSoatVeAllAsync(new GetValidationLogsAllInput
                         {
                             ListTicketId = _commonDataService.GetConfigData().MacTau + "@" +
                             $"{_commonDataService.GetConfigData().NgayXP:yyyy-MM-dd}"
@@ -531,7 +531,7 @@ namespace AppSoatVe.Common.Services
                         // Both parallel loads must finish before LastFetched is stamped and
                         // success is published. An exception from either one is rethrown here and
                         // reported by the catch block as a failed update.
-                        await Task.WhenAll(_task1, _task2);
+                        await Task.WhenAll(cauHinhSuatAnTask, lichSuSoatVeAllTask);
                         _commonDataService.GetConfigData().LastFetched = DateTime.Now;
                         _eventAggregator.GetEvent<FinishNapDuLieuEvent>().Publish(new BackGrndMsg("SUCCESS", "Cập nhật dữ liệu thành công", null));
                         _eventAggregator.GetEvent<UpdateSoYeuCauMoiTextEvent>().Publish();
