@@ -16,7 +16,6 @@ using AppSoatVe.Common.Services;
 using Infra.Common.Events;
 using Plugin.Toast;
 using System.Collections.ObjectModel;
-using System.Threading.Tasks;
 using AppSoatVe.Common.Events;
 using Infra.Common.Config;
 using AppSoatVe.Common.Helpers;
@@ -355,8 +354,7 @@ namespace AppSoatVe.Common.ViewModels
                         // loop continues with the next file.
                         foreach (MediaFile file in files)
                         {
-                            Task<String> taskUpload = MediaHelper.UploadImageAsyncNewV2(Configuration.MaCT_UploadFile, Configuration.ApiKeyUploadFile, file);
-                            String pictureUrl = await taskUpload;
+                            String pictureUrl = await MediaHelper.UploadImageAsyncNewV2(Configuration.MaCT_UploadFile, Configuration.ApiKeyUploadFile, file);
                             if (!String.IsNullOrEmpty(pictureUrl))
                             {
                                 _dsPictureUrl.Add(pictureUrl);
@@ -474,14 +472,14 @@ namespace AppSoatVe.Common.ViewModels
             if (validationLogs != null && validationLogs.Count() > 0 && _dsAnh != null)
             {
                 _dsAnh.Clear();
-                foreach (ValidationLog x in validationLogs)
+                foreach (ValidationLog validationLog in validationLogs)
                 {
-                    String[] arr = x.PictureUrl.Split(';');
-                    if (arr.Count() > 0)
+                    String[] urls = validationLog.PictureUrl.Split(';');
+                    if (urls.Count() > 0)
                     {
-                        foreach (string z in arr)
+                        foreach (string url in urls)
                         {
-                            _dsAnh.Add(z);
+                            _dsAnh.Add(url);
                         }
                     }
                 }
