@@ -53,7 +53,7 @@ namespace AppSoatVe.ViewModels
             _commonDataService = commonDataService;
             _eventAggregator = eventAggregator;
             MenuItemTappedCommand = new DelegateCommand<MenuItem>(OnMenuItemTapped);
-            _eventAggregator.GetEvent<UpdateTitleMasterPageEvent>().Subscribe(OnUpdateTitte, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<UpdateTitleMasterPageEvent>().Subscribe(OnUpdateTitle, ThreadOption.UIThread);
             _eventAggregator.GetEvent<UpdateSoYeuCauMoiTextEvent>().Subscribe(OnUpdateSoYeuCauMoi, ThreadOption.UIThread);
         }
 
@@ -76,7 +76,7 @@ namespace AppSoatVe.ViewModels
 
         public string SoYeuCauMoiText => "Yêu cầu soát vé mới: " + _commonDataService.GetConfigData().Yeucaumoi;
 
-        private void OnUpdateTitte() => RaisePropertyChanged(nameof(TieuDe));
+        private void OnUpdateTitle() => RaisePropertyChanged(nameof(TieuDe));
 
         private void OnUpdateSoYeuCauMoi() => RaisePropertyChanged(nameof(SoYeuCauMoiText));
 
@@ -89,7 +89,7 @@ namespace AppSoatVe.ViewModels
 
         public override void Destroy()
         {
-            _eventAggregator.GetEvent<UpdateTitleMasterPageEvent>().Unsubscribe(OnUpdateTitte);
+            _eventAggregator.GetEvent<UpdateTitleMasterPageEvent>().Unsubscribe(OnUpdateTitle);
             _eventAggregator.GetEvent<UpdateSoYeuCauMoiTextEvent>().Unsubscribe(OnUpdateSoYeuCauMoi);
             base.Destroy();
         }
