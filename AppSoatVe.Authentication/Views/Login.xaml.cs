@@ -16,16 +16,16 @@ namespace AppSoatVe.Authentication.Views
 
         /// <summary>
         /// Each handler sets the other button to the opposite state, keeping the pair mutually
-        /// exclusive; only RdbNhanVienGa's state binds to IsCheckedNVTau.
+        /// exclusive; only RdbNhanVienTau's state binds to IsCheckedNVTau.
         /// </summary>
-        private void RdbNhanVienGa_Checked(object sender, System.EventArgs e)
-        {
-            RdbNhanVienTau.IsChecked = !RdbNhanVienGa.IsChecked;
-        }
-
         private void RdbNhanVienTau_Checked(object sender, System.EventArgs e)
         {
             RdbNhanVienGa.IsChecked = !RdbNhanVienTau.IsChecked;
+        }
+
+        private void RdbNhanVienGa_Checked(object sender, System.EventArgs e)
+        {
+            RdbNhanVienTau.IsChecked = !RdbNhanVienGa.IsChecked;
         }
 
         protected override void OnAppearing()
