@@ -92,11 +92,11 @@ namespace AppSoatVe.Authentication.ViewModels
             // still running are ignored without a dialog.
             if (ChangePassTask == null || (ChangePassTask != null && ChangePassTask.IsCompleted))
             {
-                string isThue = await _pageDialogService.DisplayActionSheetAsync("Thông báo", "Không", "Tiếp tục", "Bạn có chắc chắn muốn thay đổi mật khẩu không?");
+                string choice = await _pageDialogService.DisplayActionSheetAsync("Thông báo", "Không", "Tiếp tục", "Bạn có chắc chắn muốn thay đổi mật khẩu không?");
 
                 // Only "Tiếp tục" sends the request; "Không", the question's text or a sheet closed
                 // without a choice aborts before any request is sent.
-                if (isThue != "Tiếp tục")
+                if (choice != "Tiếp tục")
                 {
                     return;
                 }
