@@ -63,8 +63,7 @@ namespace AppSoatVe.Authentication.Services
         #region SETTING
         public SettingInfo GetSettings()
         {
-            var settings = TryGetCache<SettingInfo>(_keysettings);
-            return settings;
+            return TryGetCache<SettingInfo>(_keysettings);
         }
 
         public void SaveSettings()
