@@ -5,7 +5,7 @@ namespace AppSoatVe.Authentication.Services
     /// </summary>
     public class AuthServiceStatus
     {
-        public const int UnknowError = 1200;
+        public const int UnknownError = 1200;
         public const int ServerFail = 1201;
         public const int InternetFail = 1202;
 
