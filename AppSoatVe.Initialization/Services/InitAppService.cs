@@ -46,7 +46,7 @@ namespace AppSoatVe.Initialization.Services
             // A token message can arrive at any time. Registration runs off the UI thread.
             MessagingCenter.Subscribe<object, string>(this, "RegisterFirebaseTocken", async (sender, token) =>
             {
-                await DangKyFiraBase(token);
+                await DangKyFireBase(token);
             });
         }
 
@@ -120,7 +120,7 @@ namespace AppSoatVe.Initialization.Services
             _eventAggregator.GetEvent<MessageEvent>().Publish(message);
         }
 
-        private Task DangKyFiraBase(string token)
+        private Task DangKyFireBase(string token)
         {
             return Task.Run(() =>
             {
