@@ -38,8 +38,8 @@ namespace AppSoatVe.Initialization.Services
         {
             return Task.Run(async () =>
             {
-                var request = await DatabaseApiAdapter.CapNhatThongTinNhanVienAsync(input, Settings.Current.AccessToken);
-                if (request.StatusCode == 0)
+                var response = await DatabaseApiAdapter.CapNhatThongTinNhanVienAsync(input, Settings.Current.AccessToken);
+                if (response.StatusCode == 0)
                 {
                     // After a successful save, the edited model becomes the stored profile, and
                     // the user name and full name are mirrored from it.
@@ -53,7 +53,7 @@ namespace AppSoatVe.Initialization.Services
                 {
                     // The server message is passed through, but the screen shows its own fixed
                     // text instead.
-                    _eventAggregator.GetEvent<UpdateUserInfo>().Publish(new BackGrndMsg("ERROR", request.Message, null));
+                    _eventAggregator.GetEvent<UpdateUserInfo>().Publish(new BackGrndMsg("ERROR", response.Message, null));
                 }
             });
 
