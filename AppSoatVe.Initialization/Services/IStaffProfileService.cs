@@ -9,6 +9,6 @@ namespace AppSoatVe.Initialization.Services
         /// <summary>
         /// source equal to "Camera" uses the camera, and any other value uses the gallery.
         /// </summary>
-        Task UpdateAvata(NhanVienModel UserProfile, string source);
+        Task UpdateAvatar(NhanVienModel UserProfile, string source);
     }
 }

@@ -59,7 +59,7 @@ namespace AppSoatVe.Initialization.Services
 
         }
 
-        public Task UpdateAvata(NhanVienModel UserProfile, string source)
+        public Task UpdateAvatar(NhanVienModel UserProfile, string source)
         {
             return Task.Run(async () =>
             {

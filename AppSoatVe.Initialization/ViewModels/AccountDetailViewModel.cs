@@ -190,7 +190,7 @@ namespace AppSoatVe.Initialization.ViewModels
                 // The action-sheet text is passed through unchanged. "Thoát", or a sheet closed
                 // without a choice, changes nothing.
                 if (results == "Camera" || results == "Thư viện")
-                    UpdateAvatarTask = _staffProfileService.UpdateAvata(UserProfile, results);
+                    UpdateAvatarTask = _staffProfileService.UpdateAvatar(UserProfile, results);
             }
         }
     }
