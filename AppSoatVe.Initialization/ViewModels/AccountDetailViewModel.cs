@@ -82,7 +82,7 @@ namespace AppSoatVe.Initialization.ViewModels
             {
                 // The avatar path has already been written into UserProfile.Avarta by the service,
                 // so only the binding needs refreshing.
-                RaisePropertyChanged("Avartar");
+                RaisePropertyChanged("Avatar");
             }
             else
             {
@@ -92,9 +92,9 @@ namespace AppSoatVe.Initialization.ViewModels
 
         /// <summary>
         /// Built from UserProfile.Avarta, with "ic_no_image" as the fallback. It has no backing
-        /// field, so it only updates when "Avartar" is raised.
+        /// field, so it only updates when "Avatar" is raised.
         /// </summary>
-        public string Avartar
+        public string Avatar
         {
             get
             {
@@ -129,9 +129,9 @@ namespace AppSoatVe.Initialization.ViewModels
             // The view model edits the same settings object directly, so unsaved edits are visible
             // there until the screen is reloaded.
             UserProfile = Infra.Common.Helpers.Settings.Current.UserProfile;
-            // Avartar depends on UserProfile but is not raised by its setter, so it is raised
+            // Avatar depends on UserProfile but is not raised by its setter, so it is raised
             // here.
-            RaisePropertyChanged("Avartar");
+            RaisePropertyChanged("Avatar");
         }
 
         public DelegateCommand CancelCommand { get; }
