@@ -9,9 +9,6 @@ using Infra.Common.Droid.Services;
 using Infra.Common.Services;
 using Prism.Ioc;
 
-using Infra.Common.Services;
-using Infra.Common.Droid.Services;
-
 namespace Infra.Common.Droid
 {
     /// <summary>
