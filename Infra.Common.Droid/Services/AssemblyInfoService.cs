@@ -166,7 +166,7 @@ namespace Infra.Common.Droid.Services
                         Xamarin.Forms.MessagingCenter.Unsubscribe<object, Android.Content.PM.Permission[]>(this, "100002");
                     });
 
-                    Initializer.CurrentContext.RequestPermissions(new string[] { Manifest.Permission.ReadExternalStorage }, (int)100002);
+                    Initializer.CurrentContext.RequestPermissions(new string[] { Manifest.Permission.ReadExternalStorage }, 100002);
                     return await tsk.Task;
                 }
                 else
@@ -195,7 +195,7 @@ namespace Infra.Common.Droid.Services
                         Xamarin.Forms.MessagingCenter.Unsubscribe<object, Android.Content.PM.Permission[]>(this, "100003");
                     });
 
-                    Initializer.CurrentContext.RequestPermissions(new string[] { Manifest.Permission.Camera }, (int)100003);
+                    Initializer.CurrentContext.RequestPermissions(new string[] { Manifest.Permission.Camera }, 100003);
                     return await tsk.Task;
                 }
                 else
