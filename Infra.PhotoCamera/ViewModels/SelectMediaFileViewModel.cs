@@ -18,9 +18,9 @@ namespace Infra.PhotoCamera.ViewModels
         MediaFile _MediaFile1;
         MediaFile _MediaFile2;
         MediaFile _MediaFile3;
-        bool _MediFile1Selected;
-        bool _MediFile2Selected;
-        bool _MediFile3Selected;
+        bool _MediaFile1Selected;
+        bool _MediaFile2Selected;
+        bool _MediaFile3Selected;
         public MediaFile MediaFile1
         {
             get
@@ -94,41 +94,41 @@ namespace Infra.PhotoCamera.ViewModels
                 return string.Empty;
             }
         }
-        public bool MediFile1Selected
+        public bool MediaFile1Selected
         {
             get
             {
-                return _MediFile1Selected;
+                return _MediaFile1Selected;
             }
             set
             {
-                _MediFile1Selected = value;
-                RaisePropertyChanged(nameof(MediFile1Selected));
+                _MediaFile1Selected = value;
+                RaisePropertyChanged(nameof(MediaFile1Selected));
             }
         }
 
-        public bool MediFile2Selected
+        public bool MediaFile2Selected
         {
             get
             {
-                return _MediFile2Selected;
+                return _MediaFile2Selected;
             }
             set
             {
-                _MediFile2Selected = value;
-                RaisePropertyChanged(nameof(MediFile2Selected));
+                _MediaFile2Selected = value;
+                RaisePropertyChanged(nameof(MediaFile2Selected));
             }
         }
-        public bool MediFile3Selected
+        public bool MediaFile3Selected
         {
             get
             {
-                return _MediFile3Selected;
+                return _MediaFile3Selected;
             }
             set
             {
-                _MediFile3Selected = value;
-                RaisePropertyChanged(nameof(MediFile3Selected));
+                _MediaFile3Selected = value;
+                RaisePropertyChanged(nameof(MediaFile3Selected));
             }
         }
 
@@ -177,14 +177,14 @@ namespace Infra.PhotoCamera.ViewModels
             // selected photos.
             if (row.MediaFile1 != null)
             {
-                if (row.MediFile1Selected)
+                if (row.MediaFile1Selected)
                 {
-                    row.MediFile1Selected = false;
+                    row.MediaFile1Selected = false;
                     numImg--;
                 }
                 else 
                 {
-                    row.MediFile1Selected = true;
+                    row.MediaFile1Selected = true;
                     numImg++;
                 }
             }
@@ -202,14 +202,14 @@ namespace Infra.PhotoCamera.ViewModels
         {
             if (row.MediaFile2 != null)
             {
-                if (row.MediFile2Selected)
+                if (row.MediaFile2Selected)
                 {
-                    row.MediFile2Selected = false;
+                    row.MediaFile2Selected = false;
                     numImg--;
                 }
                 else 
                 {
-                    row.MediFile2Selected = true;
+                    row.MediaFile2Selected = true;
                     numImg++;
                 }
             }
@@ -224,14 +224,14 @@ namespace Infra.PhotoCamera.ViewModels
         {
             if (row.MediaFile3 != null)
             {
-                if (row.MediFile3Selected)
+                if (row.MediaFile3Selected)
                 {
-                    row.MediFile3Selected = false;
+                    row.MediaFile3Selected = false;
                     numImg--;
                 }
                 else 
                 {
-                    row.MediFile3Selected = true;
+                    row.MediaFile3Selected = true;
                     numImg++;
                 }
             }
@@ -268,15 +268,15 @@ namespace Infra.PhotoCamera.ViewModels
                 // original capture order.
                 foreach(RowOfMediaFiles _row in _ImageList)
                 {
-                    if(_row.MediFile1Selected)
+                    if(_row.MediaFile1Selected)
                     {
                         lstMediaFile.Add(_row.MediaFile1);
                     }
-                    if(_row.MediFile2Selected )
+                    if(_row.MediaFile2Selected )
                     {
                         lstMediaFile.Add(_row.MediaFile2);
                     }
-                    if(_row.MediFile3Selected)
+                    if(_row.MediaFile3Selected)
                     {
                         lstMediaFile.Add(_row.MediaFile3);
                     }
@@ -301,18 +301,18 @@ namespace Infra.PhotoCamera.ViewModels
             {
                 RowOfMediaFiles row = new RowOfMediaFiles();
                 row.MediaFile1 = _ListMediaFile[j];
-                row.MediFile1Selected = true;
+                row.MediaFile1Selected = true;
                 j += 1;
                 if (j< numImg)
                 {
                     row.MediaFile2 = _ListMediaFile[j];
-                    row.MediFile2Selected = true;
+                    row.MediaFile2Selected = true;
                 }
                 j += 1;
                 if (j < numImg)
                 {
                     row.MediaFile3 = _ListMediaFile[j];
-                    row.MediFile3Selected = true;
+                    row.MediaFile3Selected = true;
                 }
                 j += 1;
                 ImageList.Add(row);
