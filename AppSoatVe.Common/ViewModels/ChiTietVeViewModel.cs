@@ -320,7 +320,7 @@ namespace AppSoatVe.Common.ViewModels
                 if (result == "Chọn ảnh đã chụp")
                 {
                     // The picker and camera run on the main thread, as platform media UI requires.
-                    files = await Device.InvokeOnMainThreadAsync(() => { return this._mediaService.PickPhotoGaleryAsync(); });
+                    files = await Device.InvokeOnMainThreadAsync(() => { return this._mediaService.PickPhotoGalleryAsync(); });
                 }
                 else if (result == "Chụp ảnh mới")
                 {

@@ -71,7 +71,7 @@ namespace AppSoatVe.Initialization.Services
                     if (source == "Camera")
                         return _mediaService.TakePhotoCameraAsync(default(System.Threading.CancellationToken));
                     else
-                        return _mediaService.PickPhotoGaleryAsync(default(System.Threading.CancellationToken));
+                        return _mediaService.PickPhotoGalleryAsync(default(System.Threading.CancellationToken));
                 });
                 // A null result means the picker was cancelled, and nothing is published. An empty
                 // list is not checked before indexing.

@@ -11,6 +11,6 @@ namespace Infra.PhotoCamera.Services
     public interface IMediaService
     {
         Task<IList<MediaFile>> TakePhotoCameraAsync(CancellationToken token = default(CancellationToken)) ;
-        Task<IList<MediaFile>> PickPhotoGaleryAsync(CancellationToken token = default(CancellationToken));
+        Task<IList<MediaFile>> PickPhotoGalleryAsync(CancellationToken token = default(CancellationToken));
     }
 }

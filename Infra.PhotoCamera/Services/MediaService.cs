@@ -16,11 +16,11 @@ namespace Infra.PhotoCamera.Services
 {
     public class MediaService : IMediaService
     {
-        IMediaPickerService _galeryService;
+        IMediaPickerService _galleryService;
 
-        public MediaService(IMediaPickerService galeryService)
+        public MediaService(IMediaPickerService galleryService)
         {
-            _galeryService = galeryService;
+            _galleryService = galleryService;
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace Infra.PhotoCamera.Services
         /// <summary>
         /// Returns null when storage permission is refused; otherwise whatever the picker returns.
         /// </summary>
-        public async Task<IList<MediaFile>> PickPhotoGaleryAsync(CancellationToken token = default(CancellationToken))
+        public async Task<IList<MediaFile>> PickPhotoGalleryAsync(CancellationToken token = default(CancellationToken))
         {
             var storageStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
             if (storageStatus != PermissionStatus.Granted)
@@ -130,7 +130,7 @@ namespace Infra.PhotoCamera.Services
             }
             if (storageStatus == PermissionStatus.Granted)
             {
-                return await _galeryService.PickPhotosAsync();
+                return await _galleryService.PickPhotosAsync();
 
             }
             else
