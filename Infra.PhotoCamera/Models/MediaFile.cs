@@ -29,8 +29,7 @@ namespace Infra.PhotoCamera.Models
                 {
                     IDependencyService _ds = new DependencyService();
                     var _IHEIC2JPEGConverter = _ds.Get<IHEIC2JPEGConverter>();
-                    var _stream = _IHEIC2JPEGConverter?.getStream(Path);
-                    return _stream;
+                    return _IHEIC2JPEGConverter?.getStream(Path);
                 }
                 else
                 {

@@ -90,8 +90,7 @@ namespace Infra.PhotoCamera.Services
                         {
                             NavigationParameters navigationParameters = new NavigationParameters();
                             navigationParameters.Add("ListMediaFile", ret);
-                            var _res= await BaseViewModel.NavigationModalAsync("SelectMediaFile", navigationParameters, true);
-                            ret = (List<MediaFile>)_res;
+                            ret = (List<MediaFile>)await BaseViewModel.NavigationModalAsync("SelectMediaFile", navigationParameters, true);
                             // Short pause after the modal closes before navigating back.
                             await Task.Delay(250);
                             if (ret == null)
