@@ -31,11 +31,11 @@ namespace SoatVe.Droid.Receivers
             var filter = new IntentFilter("vn.pelrovio.action.DATA_CANCEL_DATA_UPDATE");
             receiver = new InternalReceiver(this);
             RegisterReceiver(receiver, filter);
-            Broastcast(_commonDataService.GetConfigData().LastFetched, _commonDataService.GetConfigData().FetchingStatus, true);
+            Broadcast(_commonDataService.GetConfigData().LastFetched, _commonDataService.GetConfigData().FetchingStatus, true);
 
             // The service stops when this returns, so the load is waited for here.
             FetchData().Wait();
-            Broastcast(_commonDataService.GetConfigData().LastFetched, _commonDataService.GetConfigData().FetchingStatus, false);
+            Broadcast(_commonDataService.GetConfigData().LastFetched, _commonDataService.GetConfigData().FetchingStatus, false);
             UnregisterReceiver(receiver);
         }
 
@@ -49,7 +49,7 @@ namespace SoatVe.Droid.Receivers
             isCanceled = true;
         }
 
-        private void Broastcast(DateTime? fetchDate, DataFetchingStatus status, bool isFetchingData)
+        private void Broadcast(DateTime? fetchDate, DataFetchingStatus status, bool isFetchingData)
         {
             var intent = new Intent("vn.pelrovio.action.DATA_UPDATED");
             _commonDataService.GetConfigData().FetchingStatus = status;
@@ -58,7 +58,7 @@ namespace SoatVe.Droid.Receivers
             SendBroadcast(intent);
         }
 
-        private void BroastcastYeuCau(int num)
+        private void BroadcastYeuCau(int num)
         {
             var intent = new Intent("vn.pelrovio.action.YEU_CAU_MOI");
             _commonDataService.GetConfigData().Yeucaumoi = num;

@@ -24,7 +24,7 @@ namespace SoatVe.Droid.Receivers
         {
             if (_commonDataService.GetConfigData().UploadingStatus  == UploadValidationLogsStatus.Fetching)
                 return;
-            Broastcast(UploadValidationLogsStatus.Fetching);
+            Broadcast(UploadValidationLogsStatus.Fetching);
             UploadData();
         }
 
@@ -40,15 +40,15 @@ namespace SoatVe.Droid.Receivers
                         Data = data.ToList()
                     }, true).Wait();
                 }
-               Broastcast(UploadValidationLogsStatus.None);
+               Broadcast(UploadValidationLogsStatus.None);
             }
             catch (Exception)
             {
-                Broastcast(UploadValidationLogsStatus.None);
+                Broadcast(UploadValidationLogsStatus.None);
             }
         }
 
-        private void Broastcast(UploadValidationLogsStatus status)
+        private void Broadcast(UploadValidationLogsStatus status)
         {
             _commonDataService.GetConfigData().UploadingStatus = status;
             var intent = new Intent("vn.pelrovio.action.UPLOAD_VALIDATION_LOGS_STATE_CHANGED");
