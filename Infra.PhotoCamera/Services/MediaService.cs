@@ -16,11 +16,11 @@ namespace Infra.PhotoCamera.Services
 {
     public class MediaService : IMediaService
     {
-        IMediaPickerService _galeryService;
+        IMediaPickerService _galleryService;
 
-        public MediaService(IMediaPickerService galeryService)
+        public MediaService(IMediaPickerService galleryService)
         {
-            _galeryService = galeryService;
+            _galleryService = galleryService;
         }
 
         /// <summary>
@@ -90,8 +90,7 @@ namespace Infra.PhotoCamera.Services
                         {
                             NavigationParameters navigationParameters = new NavigationParameters();
                             navigationParameters.Add("ListMediaFile", ret);
-                            var _res= await BaseViewModel.NavigationModalAsync("SelectMediaFile", navigationParameters, true);
-                            ret = (List<MediaFile>)_res;
+                            ret = (List<MediaFile>)await BaseViewModel.NavigationModalAsync("SelectMediaFile", navigationParameters, true);
                             // Short pause after the modal closes before navigating back.
                             await Task.Delay(250);
                             if (ret == null)
@@ -120,7 +119,7 @@ namespace Infra.PhotoCamera.Services
         /// <summary>
         /// Returns null when storage permission is refused; otherwise whatever the picker returns.
         /// </summary>
-        public async Task<IList<MediaFile>> PickPhotoGaleryAsync(CancellationToken token = default(CancellationToken))
+        public async Task<IList<MediaFile>> PickPhotoGalleryAsync(CancellationToken token = default(CancellationToken))
         {
             var storageStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
             if (storageStatus != PermissionStatus.Granted)
@@ -130,7 +129,7 @@ namespace Infra.PhotoCamera.Services
             }
             if (storageStatus == PermissionStatus.Granted)
             {
-                return await _galeryService.PickPhotosAsync();
+                return await _galleryService.PickPhotosAsync();
 
             }
             else
