@@ -6,7 +6,7 @@ namespace AppSoatVe.BaoCao.Events
     /// <summary>
     /// Published when the boarding and alighting report has finished loading.
     /// </summary>
-    public class FinishGetBaoCaoHnahKhachLenXuongTauEvent : PubSubEvent<BackGrndMsg>
+    public class FinishGetBaoCaoHanhKhachLenXuongTauEvent : PubSubEvent<BackGrndMsg>
     {
     }
 }
