@@ -105,21 +105,21 @@ namespace AppSoatVe.BaoCao.ViewModels
             var tickets = _commonDataService.getListTicket().Where(x => !x.Status.StartsWith("T")); 
             var baocao = new List<ChiTietVeTheoGaItem>();
 
-            var xuong = tickets.Where(t => t.MaGaDi == _ga.MaGa);
+            var len = tickets.Where(t => t.MaGaDi == _ga.MaGa);
             // Where() never returns null, so this section and its total row are always added, even
             // when no ticket matches.
-            if (xuong != null)
+            if (len != null)
             {
-                var tongXuong = new ChiTietVeTheoGaItem()
+                var tongLen = new ChiTietVeTheoGaItem()
                 {
-                    HKKM =xuong != null ? (xuong.Sum(f => f.GaDenKm - f.GaDiKm)).ToString() : "0" ,
-                    TienThu =xuong != null ? (xuong.Sum(f => f.TienThu)).ToString() : "0",
-                    ToaSo = xuong != null ? (xuong.Count()).ToString() : "0",
+                    HKKM =len != null ? (len.Sum(f => f.GaDenKm - f.GaDiKm)).ToString() : "0" ,
+                    TienThu =len != null ? (len.Sum(f => f.TienThu)).ToString() : "0",
+                    ToaSo = len != null ? (len.Count()).ToString() : "0",
                     MaGa = "Tổng",
                 };
                 // Rows for tickets boarding here are sorted by carriage and then seat, and each
                 // row shows the destination station.
-                foreach (var item in xuong.OrderBy(x => x.ToaSo).ThenBy(x => x.ChoSo))
+                foreach (var item in len.OrderBy(x => x.ToaSo).ThenBy(x => x.ChoSo))
                 {
                     baocao.Add(new ChiTietVeTheoGaItem()
                     {
@@ -130,7 +130,7 @@ namespace AppSoatVe.BaoCao.ViewModels
                         ChoSo = item.ChoSo.ToString(),
                     });
                 }
-                baocao.Add(tongXuong);
+                baocao.Add(tongLen);
             }
 
             // A blank row followed by header rows separates the second section. Its rows show the
@@ -139,16 +139,16 @@ namespace AppSoatVe.BaoCao.ViewModels
             baocao.Add(new ChiTietVeTheoGaItem() { MaGa = "HK xuống", HKKM = "", TienThu = "", ChoSo = "", ToaSo = "" });
             baocao.Add(new ChiTietVeTheoGaItem() { MaGa = "Ga đi", HKKM = "HKKM", TienThu = "Tiền thu", ChoSo = "Chỗ", ToaSo = "Toa " });
 
-            var len = tickets.Where(t => t.MaGaDen == _ga.MaGa);
-            if (len != null)
+            var xuong = tickets.Where(t => t.MaGaDen == _ga.MaGa);
+            if (xuong != null)
             {
-                var baocaolen = new ChiTietVeTheoGaItem();
-                baocaolen.HKKM = len != null ? (len.Sum(f => f.GaDenKm - f.GaDiKm)).ToString() : "0";
-                baocaolen.TienThu = len != null ? (len.Sum(f => f.TienThu)).ToString() : "0";
-                baocaolen.MaGa = "Tổng";
+                var baocaoxuong = new ChiTietVeTheoGaItem();
+                baocaoxuong.HKKM = xuong != null ? (xuong.Sum(f => f.GaDenKm - f.GaDiKm)).ToString() : "0";
+                baocaoxuong.TienThu = xuong != null ? (xuong.Sum(f => f.TienThu)).ToString() : "0";
+                baocaoxuong.MaGa = "Tổng";
                 // These rows keep the order of the ticket list. Unlike the first total, this total
                 // row leaves the ticket count out.
-                foreach (var item in len)
+                foreach (var item in xuong)
                 {
                     baocao.Add(new ChiTietVeTheoGaItem()
                     {
@@ -159,7 +159,7 @@ namespace AppSoatVe.BaoCao.ViewModels
                         ChoSo = item.ChoSo.ToString(),
                     });
                 }
-                baocao.Add(baocaolen);
+                baocao.Add(baocaoxuong);
             }
             Data = new ObservableCollection<ChiTietVeTheoGaItem>(baocao);
         }
