@@ -60,7 +60,7 @@ namespace AppSoatVe.BaoCao.ViewModels
             _eventAggregator.GetEvent<FinishGetBaoCaoDoanTauTongHopEvent>().Subscribe(onFinishGetBaoCaoTongHopEvent, ThreadOption.UIThread);
 
             SelectBaoCaoItemCommand = new DelegateCommand<BaoCaoSuatAnItem>(OnSelectBaoCaoItemCommandExecuted);
-            SelectHanhTrinhCommand = new DelegateCommand<MenuCauHinhSuatAn>(OnSelectHanhTrinhCommandExecuted);
+            SelectMenuSuatAnCommand = new DelegateCommand<MenuCauHinhSuatAn>(OnSelectMenuSuatAnCommandExecuted);
 
             _data = new ObservableCollection<BaoCaoSuatAnItem>();
             _dsMenuSuatAn = new ObservableCollection<MenuCauHinhSuatAn>();
@@ -172,9 +172,9 @@ namespace AppSoatVe.BaoCao.ViewModels
 
         #region Select Bao cao MainMenu Command
 
-        public DelegateCommand<MenuCauHinhSuatAn> SelectHanhTrinhCommand { get; }
+        public DelegateCommand<MenuCauHinhSuatAn> SelectMenuSuatAnCommand { get; }
 
-        public void OnSelectHanhTrinhCommandExecuted(MenuCauHinhSuatAn menu)
+        public void OnSelectMenuSuatAnCommandExecuted(MenuCauHinhSuatAn menu)
         {
             if (_task == null || _task.IsCompleted)
             {

@@ -246,8 +246,8 @@ namespace AppSoatVe.Tests
 
             // Back on the edited slot after another one, the report is that of the window the pickers show.
             var edited = vm.DSMenuSuatAn[0];
-            Tap(vm.SelectHanhTrinhCommand, vm.DSMenuSuatAn[1]);
-            Tap(vm.SelectHanhTrinhCommand, edited);
+            Tap(vm.SelectMenuSuatAnCommand, vm.DSMenuSuatAn[1]);
+            Tap(vm.SelectMenuSuatAnCommand, edited);
             Assert.Equal(new TimeSpan(23, 0, 0), vm.GioDen);
             Assert.Equal(Expected(DateTime.Today.AddHours(23)), vm.Data.Select(x => (x.ToaSo, x.SoLuong, x.ListChos)));
 
