@@ -225,12 +225,12 @@ namespace AppSoatVe.BaoCao.ViewModels
                             };
                         }));
 
-                        var navPrams = new NavigationParameters
+                        var navParams = new NavigationParameters
                         {
                             { "mota", mota },
                             { "list", ldata }
                         };
-                        await (_task = _navigationService.NavigateAsync("danhsachvetheotoa", navPrams));
+                        await (_task = _navigationService.NavigateAsync("danhsachvetheotoa", navParams));
                     }
                 }
             }
