@@ -336,12 +336,12 @@ namespace AppSoatVe.BaoCao.ViewModels
 
             if(listdata.Count>0)
             {
-                var ga = new BaoCaoDoiTuongHanhKhachTrenTauItem
+                var tong = new BaoCaoDoiTuongHanhKhachTrenTauItem
                 {
                     ToaSo = "Tổng",
                     SoLuong = listdata.Sum(f => f.SoLuong)
                 };
-                listdata.Add(ga);
+                listdata.Add(tong);
             }    
 
             // Replaces the instance instead of refilling it, so the explicit notification is

@@ -415,9 +415,9 @@ namespace AppSoatVe.BaoCao.ViewModels
 				}
 				// The total row is added last, after the carriage rows have been sorted. Sorting
 				// is by ToaSo as a string, so "10" comes before "2".
-				var tem = new BaoCaoSuatAnItem() { ThoiGian = "", MaGa = "", ToaSo = "Tổng", SoLuong = baocao.Sum(f => f.SoLuong) };
+				var tong = new BaoCaoSuatAnItem() { ThoiGian = "", MaGa = "", ToaSo = "Tổng", SoLuong = baocao.Sum(f => f.SoLuong) };
 				_data = new ObservableCollection<BaoCaoSuatAnItem>(baocao.OrderBy(x => x.ToaSo));
-				_data.Add(tem);
+				_data.Add(tong);
 				RaisePropertyChanged("Data");
 			}
 		}
