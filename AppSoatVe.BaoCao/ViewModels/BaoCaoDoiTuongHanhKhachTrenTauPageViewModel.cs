@@ -225,12 +225,12 @@ namespace AppSoatVe.BaoCao.ViewModels
                             };
                         }));
 
-                        var navPrams = new NavigationParameters
+                        var navParams = new NavigationParameters
                         {
                             { "mota", mota },
                             { "list", ldata }
                         };
-                        await (_task = _navigationService.NavigateAsync("danhsachvetheotoa", navPrams));
+                        await (_task = _navigationService.NavigateAsync("danhsachvetheotoa", navParams));
                     }
                 }
             }
@@ -336,12 +336,12 @@ namespace AppSoatVe.BaoCao.ViewModels
 
             if(listdata.Count>0)
             {
-                var ga = new BaoCaoDoiTuongHanhKhachTrenTauItem
+                var tong = new BaoCaoDoiTuongHanhKhachTrenTauItem
                 {
                     ToaSo = "Tổng",
                     SoLuong = listdata.Sum(f => f.SoLuong)
                 };
-                listdata.Add(ga);
+                listdata.Add(tong);
             }    
 
             // Replaces the instance instead of refilling it, so the explicit notification is

@@ -60,7 +60,7 @@ namespace AppSoatVe.BaoCao.ViewModels
             _eventAggregator.GetEvent<FinishGetBaoCaoDoanTauTongHopEvent>().Subscribe(onFinishGetBaoCaoTongHopEvent, ThreadOption.UIThread);
 
             SelectBaoCaoItemCommand = new DelegateCommand<BaoCaoSuatAnItem>(OnSelectBaoCaoItemCommandExecuted);
-            SelectHanhTrinhCommand = new DelegateCommand<MenuCauHinhSuatAn>(OnSelectHanhTrinhCommandExecuted);
+            SelectMenuSuatAnCommand = new DelegateCommand<MenuCauHinhSuatAn>(OnSelectMenuSuatAnCommandExecuted);
 
             _data = new ObservableCollection<BaoCaoSuatAnItem>();
             _dsMenuSuatAn = new ObservableCollection<MenuCauHinhSuatAn>();
@@ -172,9 +172,9 @@ namespace AppSoatVe.BaoCao.ViewModels
 
         #region Select Bao cao MainMenu Command
 
-        public DelegateCommand<MenuCauHinhSuatAn> SelectHanhTrinhCommand { get; }
+        public DelegateCommand<MenuCauHinhSuatAn> SelectMenuSuatAnCommand { get; }
 
-        public void OnSelectHanhTrinhCommandExecuted(MenuCauHinhSuatAn menu)
+        public void OnSelectMenuSuatAnCommandExecuted(MenuCauHinhSuatAn menu)
         {
             if (_task == null || _task.IsCompleted)
             {
@@ -415,9 +415,9 @@ namespace AppSoatVe.BaoCao.ViewModels
 				}
 				// The total row is added last, after the carriage rows have been sorted. Sorting
 				// is by ToaSo as a string, so "10" comes before "2".
-				var tem = new BaoCaoSuatAnItem() { ThoiGian = "", MaGa = "", ToaSo = "Tổng", SoLuong = baocao.Sum(f => f.SoLuong) };
+				var tong = new BaoCaoSuatAnItem() { ThoiGian = "", MaGa = "", ToaSo = "Tổng", SoLuong = baocao.Sum(f => f.SoLuong) };
 				_data = new ObservableCollection<BaoCaoSuatAnItem>(baocao.OrderBy(x => x.ToaSo));
-				_data.Add(tem);
+				_data.Add(tong);
 				RaisePropertyChanged("Data");
 			}
 		}
