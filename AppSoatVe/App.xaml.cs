@@ -82,7 +82,7 @@ namespace AppSoatVe
                 });
             }
 
-            eventAggregator.GetEvent<RenewTockenEvent>().Subscribe(async (mes) =>
+            eventAggregator.GetEvent<RenewTokenEvent>().Subscribe(async (mes) =>
             {
                 NavigationParameters param = new NavigationParameters();
                 param.Add("IsRenewSession", true);

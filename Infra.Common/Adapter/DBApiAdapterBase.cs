@@ -36,7 +36,7 @@ namespace Infra.Common.Adapter
         /// </summary>
         public static IEventAggregator eventAggregator;
         /// <summary>
-        /// Makes creating RenewTokenTask and publishing RenewTockenEvent happen once, even when
+        /// Makes creating RenewTokenTask and publishing RenewTokenEvent happen once, even when
         /// several requests get 5030 at the same time.
         /// </summary>
         private static object _lock = new object();
@@ -245,7 +245,7 @@ namespace Infra.Common.Adapter
                                 if (RenewTokenTask == null)
                                 {
                                     RenewTokenTask = new TaskCompletionSource<string>();
-                                    eventAggregator.GetEvent<RenewTockenEvent>().Publish(ret.Message);
+                                    eventAggregator.GetEvent<RenewTokenEvent>().Publish(ret.Message);
                                 }
                             }
 
@@ -617,7 +617,7 @@ namespace Infra.Common.Adapter
                                 if (RenewTokenTask == null)
                                 {
                                     RenewTokenTask = new TaskCompletionSource<string>();
-                                    eventAggregator.GetEvent<RenewTockenEvent>().Publish(ret.Message);
+                                    eventAggregator.GetEvent<RenewTokenEvent>().Publish(ret.Message);
                                 }
                             }
 
@@ -967,7 +967,7 @@ namespace Infra.Common.Adapter
                                 if (RenewTokenTask == null)
                                 {
                                     RenewTokenTask = new TaskCompletionSource<string>();
-                                    eventAggregator.GetEvent<RenewTockenEvent>().Publish(ret.Message);
+                                    eventAggregator.GetEvent<RenewTokenEvent>().Publish(ret.Message);
                                 }
                             }
 

@@ -16,5 +16,5 @@ namespace Infra.Common.Events
     /// <summary>
     /// Published once when the server refuses the token; the payload is the server's message.
     /// </summary>
-    public class RenewTockenEvent : PubSubEvent<string> { }
+    public class RenewTokenEvent : PubSubEvent<string> { }
 }

@@ -40,7 +40,7 @@ namespace AppSoatVe.Tests
         public async Task MakeRequest1_On401_AsksForANewTokenAndRetriesWithIt()
         {
             string renewedBy = null;
-            DBApiAdapterBase.eventAggregator.GetEvent<RenewTockenEvent>().Subscribe(m => renewedBy = m, ThreadOption.PublisherThread, true);
+            DBApiAdapterBase.eventAggregator.GetEvent<RenewTokenEvent>().Subscribe(m => renewedBy = m, ThreadOption.PublisherThread, true);
             using var server = new LoopbackServer(r => r.Headers["Authorization"] == "new-token" ? (200, "{\"X\":7}") : (401, ""));
 
             var call = DBApiAdapterBase.MakeRequest1<Item>(ResfulApiMethod.Post, server.Root, "api/x", new { }, "old-token", "nv1", "1");
