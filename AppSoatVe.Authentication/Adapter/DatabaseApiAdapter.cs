@@ -18,13 +18,13 @@ namespace AppSoatVe.Authentication.Adapter
         public static Task<ResponseDetail<bool>> ChangePasswordAsync(string UserID, string MatKhauMoi, string MaCT, string access_token = "")
         {
             // Posts to Mobile_api, unlike the other account calls, which use SoatVe_api.
-            return DBApiAdapterBase.MakeRequest<bool>(ResfulApiMethod.POST, Configuration.Mobile_api, $"api/NhanVien/ThayDoiMatKhau", new { NewPassword = MatKhauMoi, Password=UserID, MaCT=MaCT }, access_token, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest<bool>(RestfulApiMethod.POST, Configuration.Mobile_api, $"api/NhanVien/ThayDoiMatKhau", new { NewPassword = MatKhauMoi, Password=UserID, MaCT=MaCT }, access_token, Guid.NewGuid().ToString("N"));
         }
 
         public static Task<ResponseDetail<TokenInfo>> Login(LoginInfo input, string access_token = "")
         {
             // The token endpoint takes form-encoded fields, hence FORM.
-            return DBApiAdapterBase.MakeRequest<TokenInfo>(ResfulApiMethod.FORM, Configuration.KeyCloak_Root, $"protocol/openid-connect/token", input, access_token, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest<TokenInfo>(RestfulApiMethod.FORM, Configuration.KeyCloak_Root, $"protocol/openid-connect/token", input, access_token, Guid.NewGuid().ToString("N"));
         }
 
         /// <summary>
@@ -32,18 +32,18 @@ namespace AppSoatVe.Authentication.Adapter
         /// </summary>
         public static Task<ResponseDetail<TokenInfo>> RequestToken(TokenRequest input, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest<TokenInfo>(ResfulApiMethod.FORM, Configuration.KeyCloak_Root, $"protocol/openid-connect/token", input, access_token, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest<TokenInfo>(RestfulApiMethod.FORM, Configuration.KeyCloak_Root, $"protocol/openid-connect/token", input, access_token, Guid.NewGuid().ToString("N"));
         }
 
         public static Task<ResponseDetail<TokenInfo>> Logout(LogoutInfo input, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest<TokenInfo>(ResfulApiMethod.FORM, Configuration.KeyCloak_Root, $"protocol/openid-connect/logout", input, access_token, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest<TokenInfo>(RestfulApiMethod.FORM, Configuration.KeyCloak_Root, $"protocol/openid-connect/logout", input, access_token, Guid.NewGuid().ToString("N"));
         }
 
         public static Task<ResponseDetail<DeviceInfo>> CheckDeviceAsync(CheckDeviceInput input, string userName, string access_token = "")
         {
             // The MakeRequest1 calls also pass the user name.
-            return DBApiAdapterBase.MakeRequest1<DeviceInfo>(ResfulApiMethod.POST, Configuration.SoatVe_api, $"api/Device/CheckDevice", input, access_token, userName, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest1<DeviceInfo>(RestfulApiMethod.POST, Configuration.SoatVe_api, $"api/Device/CheckDevice", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
         /// <summary>
@@ -54,30 +54,30 @@ namespace AppSoatVe.Authentication.Adapter
         /// <returns></returns>
         public static Task<ResponseDetail<DeviceInfoNew>> InformNewDeviceAsync(DeviceInfoInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<DeviceInfoNew>(ResfulApiMethod.POST, Configuration.SoatVe_api, $"api/Device/InformNewDevice", input, access_token, userName, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest1<DeviceInfoNew>(RestfulApiMethod.POST, Configuration.SoatVe_api, $"api/Device/InformNewDevice", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
         // kiểm tra phiên bản ứng dụng
         public static Task<ResponseDetail<DeviceInfo>> CheckVersionAsync(CheckUpdateInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<DeviceInfo>(ResfulApiMethod.POST, Configuration.SoatVe_api, $"api/CheckTicket/CheckVersion", input, access_token, userName, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest1<DeviceInfo>(RestfulApiMethod.POST, Configuration.SoatVe_api, $"api/CheckTicket/CheckVersion", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
         public static Task<ResponseDetail<LoginData>> LoginOld(LoginInput input, string userName, string access_token = "")
         {
             // Uses MakeRequest2, unlike the other account API calls.
-            return DBApiAdapterBase.MakeRequest2<LoginData>(ResfulApiMethod.POST, Configuration.SoatVe_api, $"api/Account/Login", input, access_token, userName, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest2<LoginData>(RestfulApiMethod.POST, Configuration.SoatVe_api, $"api/Account/Login", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
         public static Task<ResponseDetail<ChangePasswordData>> ChangePasswordOldAsync(ChangePasswordInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<ChangePasswordData>(ResfulApiMethod.POST, Configuration.SoatVe_api, $"api/Account/ChangePassword", input, access_token, userName, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest1<ChangePasswordData>(RestfulApiMethod.POST, Configuration.SoatVe_api, $"api/Account/ChangePassword", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
          public static Task<ResponseDetail<LogoutOutput>> LogoutOld(string userName, string access_token = "")
         {
             // Sends no body. The user name and token identify the session.
-            return DBApiAdapterBase.MakeRequest1<LogoutOutput>(ResfulApiMethod.POST, Configuration.SoatVe_api, $"api/Account/Logout", null, access_token, userName, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest1<LogoutOutput>(RestfulApiMethod.POST, Configuration.SoatVe_api, $"api/Account/Logout", null, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
     }

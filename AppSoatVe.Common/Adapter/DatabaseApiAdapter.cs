@@ -20,7 +20,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<IEnumerable<DMDoiTuong>>> GetListDMDoiTuongAsync(string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<DMDoiTuong>>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<DMDoiTuong>>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetListDMDoiTuong", null, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -29,7 +29,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<IEnumerable<DMLoaiCho>>> GetListDMLoaiChoAsync(string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<DMLoaiCho>>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<DMLoaiCho>>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetListDMLoaiCho", null, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -38,7 +38,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<IEnumerable<DMCongViec>>> GetListDMCongViecAsync(string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<DMCongViec>>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<DMCongViec>>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetListDMCongViec", null, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -47,7 +47,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<ListGaXuongTheoTauOutput>> LoadHanhLy_ListAllGaAsync(KienHangTheoTauInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<ListGaXuongTheoTauOutput>(ResfulApiMethod.Post, Configuration.Soat_HanhLy_api,
+            return DBApiAdapterBase.MakeRequest1<ListGaXuongTheoTauOutput>(RestfulApiMethod.Post, Configuration.Soat_HanhLy_api,
                 "service/api/HanhLy/HanhLy_ListAllGa", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -56,7 +56,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<CheckVersionOutput>> CheckVersionAsync(CheckUpdateInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<CheckVersionOutput>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<CheckVersionOutput>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/CheckVersion", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -65,7 +65,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<IEnumerable<DMTicket>>> TraTimVeAsync(SearchTicketsInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<DMTicket>>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<DMTicket>>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/TraTimVe", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -74,7 +74,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<UploadValidationLog>> LogLichSuSoatVeAsync(UploadValidationLogsInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<UploadValidationLog>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<UploadValidationLog>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/LogLichSuSoatVe", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -83,7 +83,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<object>> GetSettingsAsync(string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<object>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<object>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetSettings", null, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -92,7 +92,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<IEnumerable<CauHinhSuatAn>>> GetCauHinhSuatAnByMacTauAsync(GetCauHinhSuatAnInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<CauHinhSuatAn>>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<CauHinhSuatAn>>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetCauHinhSuatAnByMacTau", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -101,7 +101,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<IEnumerable<DMTau>>> GetMacTausByGaAsync(LoadDMMacTauByGaInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<DMTau>>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<DMTau>>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/LoadDMMacTauByGa", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -110,7 +110,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<IEnumerable<ValidationLog>>> GetLichSuSoatVeAsync(GetValidationLogsInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<ValidationLog>>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<ValidationLog>>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetLichSuSoatVe", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -119,7 +119,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<IEnumerable<ValidationLog>>> GetLichSuSoatVeAllAsync(GetValidationLogsAllInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<ValidationLog>>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<ValidationLog>>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetLichSuSoatVeAll", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -128,7 +128,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<GetTicketCheckOutput>> GetDSYeuCauSoatVeAsync(GetTicketCheckInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<GetTicketCheckOutput>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<GetTicketCheckOutput>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetDSYeuCauSoatVe", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -137,7 +137,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<TicketData2>> GetTicketsByStationAsync(GetTicketsByStationInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<TicketData2>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<TicketData2>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetTicketsByStation", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -146,7 +146,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<TicketData2>> GetTicketsByTrainAsync(GetTicketsByTrainInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<TicketData2>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<TicketData2>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetTicketsByTrain", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -155,7 +155,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<GetListPhanCongViecByMacTauNgayXPOutput>> GetDSNhanVienPhanViecByMacTauNgayXPAsync(GetDSNhanVienPhanViecByMacTauNgayXPInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<GetListPhanCongViecByMacTauNgayXPOutput>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<GetListPhanCongViecByMacTauNgayXPOutput>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetDSNhanVienPhanViecByMacTauNgayXP", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -164,7 +164,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<PhanCongLamViecTrenTau>> GetPhanCongLamViecAsync(GetDSNhanVienPhanViecByMacTauNgayXPInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<PhanCongLamViecTrenTau>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<PhanCongLamViecTrenTau>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetPhanCongLamViec", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -173,7 +173,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<int>> PhanCongViecTuTruongTauAsync(PhanCongViecTuTruongTauInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<int>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<int>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/PhanCongViecTuTruongTau", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -182,7 +182,7 @@ namespace AppSoatVe.Common.Adapter
         /// </summary>
         public static Task<ResponseDetail<GetVeBSByIDOutput>> GetVeBSByIDAsync(GetVeBSByIDInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<GetVeBSByIDOutput>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<GetVeBSByIDOutput>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/GetVeBSByID", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
     }

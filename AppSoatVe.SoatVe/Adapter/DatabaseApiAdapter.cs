@@ -22,7 +22,7 @@ namespace AppSoatVe.SoatVe.Adapter
         {
             // Every request gets a fresh GUID in "N" form (32 hex digits, no dashes), so two scans
             // of the same ticket still carry distinct request ids.
-            return DBApiAdapterBase.MakeRequest1<ValidateTicketOutput>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<ValidateTicketOutput>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/SoatVe", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
         /// <summary>
@@ -33,7 +33,7 @@ namespace AppSoatVe.SoatVe.Adapter
         {
             // Trip loading goes to the same SoatVe_api base as ticket checking, so both follow the
             // same configured host.
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<HanhTrinh>>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<HanhTrinh>>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/LoadHanhTrinh", input,access_token, userName, Guid.NewGuid().ToString("N"));
         }
         /// <summary>
@@ -44,7 +44,7 @@ namespace AppSoatVe.SoatVe.Adapter
         {
             // The result is a single LoadToaXeByTrain object rather than a list, unlike the trip
             // call.
-            return DBApiAdapterBase.MakeRequest1<LoadToaXeByTrain>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<LoadToaXeByTrain>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/LoadToaXeByTrain", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
         /// <summary>
@@ -55,7 +55,7 @@ namespace AppSoatVe.SoatVe.Adapter
         {
             // The input is the crew work assignment itself; check-in posts it unchanged with a new
             // request id.
-            return DBApiAdapterBase.MakeRequest1<CheckInSoatVeOutput>(ResfulApiMethod.Post, Configuration.SoatVe_api,
+            return DBApiAdapterBase.MakeRequest1<CheckInSoatVeOutput>(RestfulApiMethod.Post, Configuration.SoatVe_api,
                 "api/CheckTicket/CheckInSoatVe", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
         /// <summary>
@@ -67,7 +67,7 @@ namespace AppSoatVe.SoatVe.Adapter
         {
             // Luggage calls switch to Soat_HanhLy_api, and their routes carry a "service/" prefix
             // that the ticket routes lack.
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<ThongTinTauItem>>(ResfulApiMethod.Post, Configuration.Soat_HanhLy_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<ThongTinTauItem>>(RestfulApiMethod.Post, Configuration.Soat_HanhLy_api,
                 "service/api/HanhLy/ListDanhSachTau", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -80,7 +80,7 @@ namespace AppSoatVe.SoatVe.Adapter
         {
             // The parcel, car and station lookups all take the same KienHangTheoTauInput, so one
             // filter object can drive all three screens.
-            return DBApiAdapterBase.MakeRequest1<KienHangTheoTauOutput>(ResfulApiMethod.Post, Configuration.Soat_HanhLy_api,
+            return DBApiAdapterBase.MakeRequest1<KienHangTheoTauOutput>(RestfulApiMethod.Post, Configuration.Soat_HanhLy_api,
                 "service/api/HanhLy/HanhLy_KienHangTheoTauMobile", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
         /// <summary>
@@ -90,7 +90,7 @@ namespace AppSoatVe.SoatVe.Adapter
         /// <param name="input">Input.</param>
         public static Task<ResponseDetail<ListXeTheoTauOutput>> LoadHanhLy_ListXeTheoTauAsync(KienHangTheoTauInput input, string userName, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest1<ListXeTheoTauOutput>(ResfulApiMethod.Post, Configuration.Soat_HanhLy_api,
+            return DBApiAdapterBase.MakeRequest1<ListXeTheoTauOutput>(RestfulApiMethod.Post, Configuration.Soat_HanhLy_api,
                 "service/api/HanhLy/HanhLy_ListXeByTau", input, access_token , userName, Guid.NewGuid().ToString("N"));
         }
         /// <summary>
@@ -102,7 +102,7 @@ namespace AppSoatVe.SoatVe.Adapter
         {
             // Only the station list is requested here; the mobile station item type used by
             // GetAllGaMobile is a different shape.
-            return DBApiAdapterBase.MakeRequest1<ListGaXuongTheoTauOutput>(ResfulApiMethod.Post, Configuration.Soat_HanhLy_api,
+            return DBApiAdapterBase.MakeRequest1<ListGaXuongTheoTauOutput>(RestfulApiMethod.Post, Configuration.Soat_HanhLy_api,
                 "service/api/HanhLy/HanhLy_ListGaByTau", input, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -115,7 +115,7 @@ namespace AppSoatVe.SoatVe.Adapter
             // Submitting a scanned code and refusing a parcel share the input type and the
             // SoHangDiResult output; only the route differs, so swapping routes would still
             // compile.
-            return DBApiAdapterBase.MakeRequest1<SoHangDiResult>(ResfulApiMethod.Post, Configuration.Soat_HanhLy_api,
+            return DBApiAdapterBase.MakeRequest1<SoHangDiResult>(RestfulApiMethod.Post, Configuration.Soat_HanhLy_api,
                 "service/api/HanhLy/HanhLy_CheckHangMobile", data, access_token, userName, Guid.NewGuid().ToString("N"));
 
         }
@@ -128,7 +128,7 @@ namespace AppSoatVe.SoatVe.Adapter
         {
             // The refuse route is a separate POST, so a refused item is not checked in by this
             // call.
-            return DBApiAdapterBase.MakeRequest1<SoHangDiResult>(ResfulApiMethod.Post, Configuration.Soat_HanhLy_api,
+            return DBApiAdapterBase.MakeRequest1<SoHangDiResult>(RestfulApiMethod.Post, Configuration.Soat_HanhLy_api,
                 "service/api/HanhLy/HanhLy_RefuseKienHangMobile", data, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -143,7 +143,7 @@ namespace AppSoatVe.SoatVe.Adapter
         {
             // Order calls use a third base, Soat_HangLe_api, under the Partner route rather than
             // HanhLy.
-            return DBApiAdapterBase.MakeRequest1<DonHangTheoTauOutput>(ResfulApiMethod.Post, Configuration.Soat_HangLe_api,
+            return DBApiAdapterBase.MakeRequest1<DonHangTheoTauOutput>(RestfulApiMethod.Post, Configuration.Soat_HangLe_api,
                 "service/api/Partner/HanhLy_DonHangTheoTau", input, access_token , userName, Guid.NewGuid().ToString("N"));
         }
         /// <summary>
@@ -154,7 +154,7 @@ namespace AppSoatVe.SoatVe.Adapter
         public static Task<ResponseDetail<DonHangTheoTauResult>> HangLe_RefuseDonHangMobile(RefuseDonHangTheoTauInput data, string userName, string access_token = "")
         {
             // Refusal takes its own RefuseDonHangTheoTauInput, not the order query input.
-            return DBApiAdapterBase.MakeRequest1<DonHangTheoTauResult>(ResfulApiMethod.Post, Configuration.Soat_HangLe_api,
+            return DBApiAdapterBase.MakeRequest1<DonHangTheoTauResult>(RestfulApiMethod.Post, Configuration.Soat_HangLe_api,
                 "service/api/Partner/HanhLy_RefuseDonHang", data, access_token, userName, Guid.NewGuid().ToString("N"));
         }
 
@@ -166,7 +166,7 @@ namespace AppSoatVe.SoatVe.Adapter
         {
             // This call sends a null body; the server-side list is not filtered by train. The user
             // name and token still identify the caller.
-            return DBApiAdapterBase.MakeRequest1<IEnumerable<ListGaXuongByTauMobileItem>>(ResfulApiMethod.Post, Configuration.Soat_HangLe_api,
+            return DBApiAdapterBase.MakeRequest1<IEnumerable<ListGaXuongByTauMobileItem>>(RestfulApiMethod.Post, Configuration.Soat_HangLe_api,
                 "service/api/Partner/GetAllGaMobile", null, access_token, userName, Guid.NewGuid().ToString("N"));
         }
         #endregion

@@ -61,7 +61,7 @@ namespace Infra.Common.Adapter
         /// body is read as ResponseDetail&lt;T&gt;, so the server's own StatusCode drives the
         /// switch at the end.
         /// </summary>
-        public static async Task<ResponseDetail<T>> MakeRequest<T>(ResfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string request_id)
+        public static async Task<ResponseDetail<T>> MakeRequest<T>(RestfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string request_id)
         {
             // Path.Combine joins the parts with the platform separator. If end_point_url is
             // rooted, for example it starts with '/', root_url is dropped, so pass it without a
@@ -93,7 +93,7 @@ namespace Infra.Common.Adapter
                     {
                         // Form post. It bypasses Flurl, so it has no request_id header, no token
                         // and no timeout. The result is always reported as StatusCode 0.
-                        case ResfulApiMethod.URLEnclosePost:
+                        case RestfulApiMethod.URLEnclosePost:
                         {
                             using var http_client = new HttpClient();
 
@@ -110,7 +110,7 @@ namespace Infra.Common.Adapter
                             ret.Data = JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
                             break;
                         }
-                        case ResfulApiMethod.PostJsonAsync:
+                        case RestfulApiMethod.PostJsonAsync:
                             // With no token, the call is sent without an Authorization header
                             // rather than with an empty bearer value.
                             if (string.IsNullOrEmpty(access_token))
@@ -131,7 +131,7 @@ namespace Infra.Common.Adapter
                             }
 
                             break;
-                        case ResfulApiMethod.GetAsync:
+                        case RestfulApiMethod.GetAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
                                 ret = await url.WithHeader("request_id", "req:mobi:" + request_id)
@@ -284,7 +284,7 @@ namespace Infra.Common.Adapter
         /// also sends userId, a login-specific path and message mapping, and 401-driven token
         /// renewal.
         /// </summary>
-        public static async Task<ResponseDetail<T>> MakeRequest1<T>(ResfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string userName, string request_id)
+        public static async Task<ResponseDetail<T>> MakeRequest1<T>(RestfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string userName, string request_id)
         {
             Exception error = null;
 
@@ -318,7 +318,7 @@ namespace Infra.Common.Adapter
 
                     switch (method)
                     {
-                        case ResfulApiMethod.URLEnclosePost:
+                        case RestfulApiMethod.URLEnclosePost:
                         {
                             using var http_client = new HttpClient();
                             var content = new FormUrlEncodedContent(JsonConvert.DeserializeObject<Dictionary<string, string>>(JsonConvert.SerializeObject(data)));
@@ -328,7 +328,7 @@ namespace Infra.Common.Adapter
                             ret.Data = JsonConvert.DeserializeObject<T>(await response1.Content.ReadAsStringAsync());
                             break;
                         }
-                        case ResfulApiMethod.PostJsonAsync:
+                        case RestfulApiMethod.PostJsonAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
                                 // WithHeaders with true turns underscores into hyphens, so the
@@ -371,7 +371,7 @@ namespace Infra.Common.Adapter
                             }
 
                             break;
-                        case ResfulApiMethod.GetAsync:
+                        case RestfulApiMethod.GetAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
                                 using (response = url
@@ -647,7 +647,7 @@ namespace Infra.Common.Adapter
         /// and status handling. A change made to one of them needs to be made in the other too, to
         /// keep them alike.
         /// </summary>
-        public static async Task<ResponseDetail<T>> MakeRequest2<T>(ResfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string userName, string request_id)
+        public static async Task<ResponseDetail<T>> MakeRequest2<T>(RestfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string userName, string request_id)
         {
             Exception error = null;
 
@@ -681,7 +681,7 @@ namespace Infra.Common.Adapter
 
                     switch (method)
                     {
-                        case ResfulApiMethod.URLEnclosePost:
+                        case RestfulApiMethod.URLEnclosePost:
                         {
                             using var http_client = new HttpClient();
                             var content = new FormUrlEncodedContent(JsonConvert.DeserializeObject<Dictionary<string, string>>(JsonConvert.SerializeObject(data)));
@@ -691,7 +691,7 @@ namespace Infra.Common.Adapter
                             ret.Data = JsonConvert.DeserializeObject<T>(await response1.Content.ReadAsStringAsync());
                             break;
                         }
-                        case ResfulApiMethod.PostJsonAsync:
+                        case RestfulApiMethod.PostJsonAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
                                 // WithHeaders with true sends the names as request-id, user-agent
@@ -734,7 +734,7 @@ namespace Infra.Common.Adapter
                             }
 
                             break;
-                        case ResfulApiMethod.GetAsync:
+                        case RestfulApiMethod.GetAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
                                 using (response = url

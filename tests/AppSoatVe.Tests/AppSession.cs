@@ -69,7 +69,7 @@ namespace AppSoatVe.Tests
             DBApiAdapterBase.eventAggregator = Events;
             DBApiAdapterBase.RenewTokenTask = null;
 
-            var login = DBApiAdapterBase.MakeRequest2<LoginData>(ResfulApiMethod.POST, Configuration.SoatVe_api, "api/Account/Login",
+            var login = DBApiAdapterBase.MakeRequest2<LoginData>(RestfulApiMethod.POST, Configuration.SoatVe_api, "api/Account/Login",
                 new { UserName = userName, Password = password, DeviceKey = CrossDeviceInfo.Current.Id, DeviceSecret = (string)null }, "", userName, "t").Result;
             Settings.Current.UserName = login.Data.userName;
             Settings.Current.AccessToken = "Bearer " + login.Data.userClientId + login.Data.access_token;

@@ -26,8 +26,8 @@ namespace AppSoatVe.Tests
                 ? (200, "{\"StatusCode\":0,\"Data\":{\"X\":5}}")
                 : (200, "{\"StatusCode\":4001,\"Message\":\"refused\"}"));
 
-            var ok = await DBApiAdapterBase.MakeRequest<Item>(ResfulApiMethod.POST, server.Root, "api/ok", new { A = 1 }, "tok", "1");
-            var refused = await DBApiAdapterBase.MakeRequest<Item>(ResfulApiMethod.POST, server.Root, "api/no", new { A = 1 }, "tok", "2");
+            var ok = await DBApiAdapterBase.MakeRequest<Item>(RestfulApiMethod.POST, server.Root, "api/ok", new { A = 1 }, "tok", "1");
+            var refused = await DBApiAdapterBase.MakeRequest<Item>(RestfulApiMethod.POST, server.Root, "api/no", new { A = 1 }, "tok", "2");
 
             Assert.Equal(0, ok.StatusCode);
             Assert.Equal(5, ok.Data.X);
@@ -43,7 +43,7 @@ namespace AppSoatVe.Tests
             DBApiAdapterBase.eventAggregator.GetEvent<RenewTokenEvent>().Subscribe(m => renewedBy = m, ThreadOption.PublisherThread, true);
             using var server = new LoopbackServer(r => r.Headers["Authorization"] == "new-token" ? (200, "{\"X\":7}") : (401, ""));
 
-            var call = DBApiAdapterBase.MakeRequest1<Item>(ResfulApiMethod.Post, server.Root, "api/x", new { }, "old-token", "nv1", "1");
+            var call = DBApiAdapterBase.MakeRequest1<Item>(RestfulApiMethod.Post, server.Root, "api/x", new { }, "old-token", "nv1", "1");
             while (DBApiAdapterBase.RenewTokenTask == null) await Task.Delay(50);
             Assert.False(call.IsCompleted);
             DBApiAdapterBase.RenewTokenTask.SetResult("new-token");
@@ -63,7 +63,7 @@ namespace AppSoatVe.Tests
         {
             using var server = new LoopbackServer(r => (400, "{\"error\":\"invalid_grant\",\"error_description\":\"" + description + "\"}"));
 
-            var ret = await DBApiAdapterBase.MakeRequest2<Item>(ResfulApiMethod.POST, server.Root, "api/Account/Login", new { }, null, "nv1", "1");
+            var ret = await DBApiAdapterBase.MakeRequest2<Item>(RestfulApiMethod.POST, server.Root, "api/Account/Login", new { }, null, "nv1", "1");
 
             Assert.Equal(code, ret.StatusCode);
             Assert.Equal(4, server.Requests.Count);
@@ -75,8 +75,8 @@ namespace AppSoatVe.Tests
             string root;
             using (var closed = new LoopbackServer(r => (200, ""))) root = closed.Root;
 
-            var ret1 = await DBApiAdapterBase.MakeRequest1<Item>(ResfulApiMethod.POST, root, "api/Account/Login", new { }, null, "nv1", "1");
-            var ret2 = await DBApiAdapterBase.MakeRequest2<Item>(ResfulApiMethod.POST, root, "api/Account/Login", new { }, null, "nv1", "1");
+            var ret1 = await DBApiAdapterBase.MakeRequest1<Item>(RestfulApiMethod.POST, root, "api/Account/Login", new { }, null, "nv1", "1");
+            var ret2 = await DBApiAdapterBase.MakeRequest2<Item>(RestfulApiMethod.POST, root, "api/Account/Login", new { }, null, "nv1", "1");
 
             Assert.Equal((1100, 1100), (ret1.StatusCode, ret2.StatusCode));
         }
@@ -86,7 +86,7 @@ namespace AppSoatVe.Tests
         {
             using var server = new LoopbackServer(r => (500, ""));
 
-            var ret = await DBApiAdapterBase.MakeRequest1<Item>(ResfulApiMethod.Post, server.Root, "api/x", new { }, "tok", "nv1", "1");
+            var ret = await DBApiAdapterBase.MakeRequest1<Item>(RestfulApiMethod.Post, server.Root, "api/x", new { }, "tok", "nv1", "1");
 
             Assert.Equal(1100, ret.StatusCode);
             Assert.Equal(4, server.Requests.Count);

@@ -23,7 +23,7 @@ namespace Modules.Authentication.Adapter
                 Code = userName
             };
 
-            return DBApiAdapterBase.MakeRequest<NhanVienModel>(ResfulApiMethod.GET, Configuration.DanhMuc_api, "api/NhanVien/GetNhanVienByUserName", request, access_token, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest<NhanVienModel>(RestfulApiMethod.GET, Configuration.DanhMuc_api, "api/NhanVien/GetNhanVienByUserName", request, access_token, Guid.NewGuid().ToString("N"));
         }
 
         /// <summary>
@@ -31,12 +31,12 @@ namespace Modules.Authentication.Adapter
         /// </summary>
         public static Task<ResponseDetail<int>> CapNhatThongTinNhanVienAsync(NhanVienModel input, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest<int>(ResfulApiMethod.POST, Configuration.Mobile_api, "api/NhanVien/CapNhatThongTinNhanVien", input, access_token, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest<int>(RestfulApiMethod.POST, Configuration.Mobile_api, "api/NhanVien/CapNhatThongTinNhanVien", input, access_token, Guid.NewGuid().ToString("N"));
         }
 
         public static Task<ResponseDetail<int>> CapNhatThietBiDangNhapAsync(ThemMoiDangKyThietBiModel input,  string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest<int>(ResfulApiMethod.POST, Configuration.Mobile_api, "api/NhanVien/DangKyThietBiDangNhap", input, access_token, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest<int>(RestfulApiMethod.POST, Configuration.Mobile_api, "api/NhanVien/DangKyThietBiDangNhap", input, access_token, Guid.NewGuid().ToString("N"));
         }
 
         /// <summary>
@@ -44,12 +44,12 @@ namespace Modules.Authentication.Adapter
         /// </summary>
         public static Task<ResponseDetail<int>> DangKyThietBiFireBase(ThietBiFireBaseModel input, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest<int>(ResfulApiMethod.POST, Configuration.Mobile_api, "api/NhanVien/DangKyThietBiFireBase", input, access_token, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest<int>(RestfulApiMethod.POST, Configuration.Mobile_api, "api/NhanVien/DangKyThietBiFireBase", input, access_token, Guid.NewGuid().ToString("N"));
         }
 
         public static Task<ResponseDetail<int>> XoaThietBiDangNhapAsync(XoaDangKyThietBiModel input, string access_token = "")
         {
-            return DBApiAdapterBase.MakeRequest<int>(ResfulApiMethod.POST, Configuration.Mobile_api, "api/NhanVien/XoaDangKyThietBiDangNhap", input, access_token, Guid.NewGuid().ToString("N"));
+            return DBApiAdapterBase.MakeRequest<int>(RestfulApiMethod.POST, Configuration.Mobile_api, "api/NhanVien/XoaDangKyThietBiDangNhap", input, access_token, Guid.NewGuid().ToString("N"));
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Infra.Common.Adapter
     /// <summary>
     /// Backed by short, so values cast to and from short stay within its range.
     /// </summary>
-    public enum ResfulApiMethod : short
+    public enum RestfulApiMethod : short
     {
         PostJsonAsync, GetAsync, URLEnclosePost,
         // Names the adapters call the same methods by.
