@@ -504,8 +504,8 @@ namespace Infra.Common.Adapter
                                     {
                                         try
                                         {
-                                            Respone respone = JsonConvert.DeserializeObject<Respone>(stRes);
-                                            if (respone != null && !string.IsNullOrEmpty(respone.error_description))
+                                            Response response = JsonConvert.DeserializeObject<Response>(stRes);
+                                            if (response != null && !string.IsNullOrEmpty(response.error_description))
                                             {
 
                                                 // The server's description is matched by substring,
@@ -513,15 +513,15 @@ namespace Infra.Common.Adapter
                                                 // the user. 5066 is the device-info case and 5068
                                                 // the account and credential cases. Any text that
                                                 // isn't recognized becomes 1100.
-                                                if (respone.error_description.Contains("Thông tin thiết bị không chính xác"))
+                                                if (response.error_description.Contains("Thông tin thiết bị không chính xác"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5066, "Thông tin thiết bị không chính xác");
                                                 }
-                                                else if (respone.error_description.Contains("Tài khoản của bạn đã đăng nhập sai quá 5 lần"))
+                                                else if (response.error_description.Contains("Tài khoản của bạn đã đăng nhập sai quá 5 lần"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5068, "Tài khoản của bạn đã đăng nhập sai quá 5 lần, vui lòng liên lạc với quản trị để được hỗ trợ!");
                                                 }
-                                                else if (respone.error_description.Contains("Thông tin đăng nhập không chính xác"))
+                                                else if (response.error_description.Contains("Thông tin đăng nhập không chính xác"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5068, "Thông tin đăng nhập không chính xác, vui lòng kiểm tra lại tài khoản và mật khẩu!");
                                                 }
@@ -860,22 +860,22 @@ namespace Infra.Common.Adapter
                                     {
                                         try
                                         {
-                                            Respone respone = JsonConvert.DeserializeObject<Respone>(stRes);
-                                            if (respone != null && !string.IsNullOrEmpty(respone.error_description))
+                                            Response response = JsonConvert.DeserializeObject<Response>(stRes);
+                                            if (response != null && !string.IsNullOrEmpty(response.error_description))
                                             {
 
                                                 // Each known server text becomes a fixed user-facing
                                                 // message: 5066 for device info, 5068 for the
                                                 // others. Anything else becomes 1100.
-                                                if (respone.error_description.Contains("Thông tin thiết bị không chính xác"))
+                                                if (response.error_description.Contains("Thông tin thiết bị không chính xác"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5066, "Thông tin thiết bị không chính xác");
                                                 }
-                                                else if (respone.error_description.Contains("Tài khoản của bạn đã đăng nhập sai quá 5 lần"))
+                                                else if (response.error_description.Contains("Tài khoản của bạn đã đăng nhập sai quá 5 lần"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5068, "Tài khoản của bạn đã đăng nhập sai quá 5 lần, vui lòng liên lạc với quản trị để được hỗ trợ!");
                                                 }
-                                                else if (respone.error_description.Contains("Thông tin đăng nhập không chính xác"))
+                                                else if (response.error_description.Contains("Thông tin đăng nhập không chính xác"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5068, "Thông tin đăng nhập không chính xác, vui lòng kiểm tra lại tài khoản và mật khẩu!");
                                                 }
