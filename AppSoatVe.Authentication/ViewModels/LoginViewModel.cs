@@ -205,7 +205,7 @@ namespace AppSoatVe.Authentication.ViewModels
         public DelegateCommand LoginCommand { get; }
         private async void LoginCommandExecuted()
         {
-            HidenKeyboard();
+            HideKeyboard();
             bool isValid = true;
             if (string.IsNullOrEmpty(_UserName))
             {
@@ -236,7 +236,7 @@ namespace AppSoatVe.Authentication.ViewModels
             {
                 return;
             }
-            HidenKeyboard();
+            HideKeyboard();
             // During a session renewal only the user already signed in may log in again; switching
             // accounts first requires a full logout.
             if (IsRenewSession && _UserName != Settings.Current.UserName)

@@ -76,7 +76,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                 RaisePropertyChanged("IsLoaded");
                 RaisePropertyChanged("IsLoading");
                 RaisePropertyChanged("NapDuLieuText");
-                HidenKeyboard();
+                HideKeyboard();
             });
         }
 

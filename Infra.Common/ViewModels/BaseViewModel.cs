@@ -78,12 +78,12 @@ namespace Infra.Common.ViewModels
         {
             if (_nav==null)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.NavigateAsync(name);
             }
             else if (_nav.IsCompleted)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.NavigateAsync(name);
             }
 
@@ -98,12 +98,12 @@ namespace Infra.Common.ViewModels
 
             if (_nav == null)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.NavigateAsync(name, param);
             }
             else if (_nav.IsCompleted)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.NavigateAsync(name, param);
             }
 
@@ -125,12 +125,12 @@ namespace Infra.Common.ViewModels
         {
             if (_nav == null)
             {
-                if (hidden_keyboard) HidenKeyboard();
+                if (hidden_keyboard) HideKeyboard();
                 _nav = _navigationService.NavigateAsync(name, param);
             }
             else if (_nav.IsCompleted)
             {
-                if (hidden_keyboard) HidenKeyboard();
+                if (hidden_keyboard) HideKeyboard();
                 _nav = _navigationService.NavigateAsync(name, param);
             }
 
@@ -141,13 +141,13 @@ namespace Infra.Common.ViewModels
         {
             if (_nav == null)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 // Always sends "result" = true, goes back modally and animates.
                 _nav = _navigationService.GoBackAsync(new NavigationParameters { { "result", true } }, true, true);
             }
             else if (_nav.IsCompleted)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.GoBackAsync(new NavigationParameters { { "result", true } }, true, true);
             }
 
@@ -169,12 +169,12 @@ namespace Infra.Common.ViewModels
         {
             if (_nav == null)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.GoBackAsync(param, useModalNavigation, true);
             }
             else if (_nav.IsCompleted)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.GoBackAsync(param, useModalNavigation, true);
             }
 
@@ -186,12 +186,12 @@ namespace Infra.Common.ViewModels
         {
             if (_nav == null)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.SelectTabAsync(name);
             }
             else if (_nav.IsCompleted)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.SelectTabAsync(name);
             }
 
@@ -202,12 +202,12 @@ namespace Infra.Common.ViewModels
         {
             if (_nav == null)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.SelectTabAsync(name, param);
             }
             else if (_nav.IsCompleted)
             {
-                HidenKeyboard();
+                HideKeyboard();
                 _nav = _navigationService.SelectTabAsync(name, param);
             }
 
@@ -218,7 +218,7 @@ namespace Infra.Common.ViewModels
         /// Sets the flag only for the duration of the call, so afterwards AutoHiddenKeyboard is
         /// always false. Without a registered IForceKeyboardDismissalService nothing is dismissed.
         /// </summary>
-        public void HidenKeyboard()
+        public void HideKeyboard()
         {
             _AutoHiddenKeyboard = true;
             new DependencyService().Get<IForceKeyboardDismissalService>()?.DismissKeyboard();
