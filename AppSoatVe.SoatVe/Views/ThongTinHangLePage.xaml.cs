@@ -114,7 +114,7 @@ namespace AppSoatVe.SoatVe.Views
             statusFrame.SetBinding(VisualElement.BackgroundColorProperty, "StatusBarColor");
             statusFrame.SetBinding(VisualElement.IsVisibleProperty, "IsShowStatusBar");
             var statusTap = new TapGestureRecognizer();
-            statusTap.SetBinding(TapGestureRecognizer.CommandProperty, "ShowErorDetail");
+            statusTap.SetBinding(TapGestureRecognizer.CommandProperty, "ShowErrorDetail");
             statusFrame.GestureRecognizers.Add(statusTap);
             var statusLabel = new Label
             {

@@ -90,7 +90,7 @@ namespace Infra.Common.ViewModels
 
         private void onSystemErrorEvent(string msg)
         {
-            // Kept for the ShowErorDetail dialog. Recovery handlers never clear it.
+            // Kept for the ShowErrorDetail dialog. Recovery handlers never clear it.
             DetailErrorMsg = msg;
 
             StatusBarColor = "red";
@@ -196,7 +196,7 @@ namespace Infra.Common.ViewModels
         private int LastAction;
         private int status_counter;
 
-        public DelegateCommand ShowErorDetail { get; private set; }
+        public DelegateCommand ShowErrorDetail { get; private set; }
         private async void OnShowErrorCommandExecuted()
         {
             await _pageDialogService.DisplayAlertAsync("Thông tin lỗi", "Đã có lỗi xảy ra. Vui lòng liên hệ với trung tâm hỗ trợ để khắc phục\n" + DetailErrorMsg, "Đóng thông báo");
@@ -216,7 +216,7 @@ namespace Infra.Common.ViewModels
 
             _pageDialogService = pageDialogService;
             _eventAggregator = eventAggregator;
-            ShowErorDetail = new DelegateCommand(OnShowErrorCommandExecuted);
+            ShowErrorDetail = new DelegateCommand(OnShowErrorCommandExecuted);
             // Handlers run on the UI thread, so they can raise binding notifications directly.
             _eventAggregator.GetEvent<AppEvent>().Subscribe(onAppEvent, ThreadOption.UIThread);
         }
