@@ -232,7 +232,7 @@ namespace Infra.Common.ViewModels
 
         private int? _BadgeCounter;
         /// <summary>
-        /// Null clears the badge. Values below BadgeThreadhold show as is (3 → "3"). Anything else
+        /// Null clears the badge. Values below BadgeThreshold show as is (3 → "3"). Anything else
         /// shows "5+" (5 → "5+", 12 → "5+"), and that label stays "5+" whatever the threshold is.
         /// </summary>
         public int? BadgeCounter {
@@ -241,7 +241,7 @@ namespace Infra.Common.ViewModels
             {
                 _BadgeCounter = value;
                 if (!_BadgeCounter.HasValue) BadgeText = null;
-                else BadgeText = _BadgeCounter < BadgeThreadhold ? _BadgeCounter.ToString() : "5+";
+                else BadgeText = _BadgeCounter < BadgeThreshold ? _BadgeCounter.ToString() : "5+";
                 RaisePropertyChanged(nameof(BadgeText));
             }
         }
@@ -249,7 +249,7 @@ namespace Infra.Common.ViewModels
         /// <summary>
         /// Changing this does not refresh BadgeText until BadgeCounter is set again.
         /// </summary>
-        public int BadgeThreadhold = 5;
+        public int BadgeThreshold = 5;
 
         public BadgePosition BadgePosition { get; set; }
         public Thickness BadgeMargin { get; set; }
