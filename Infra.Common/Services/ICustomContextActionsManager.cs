@@ -9,6 +9,6 @@ namespace Infra.Common.Services
         /// The optional flag targets destructive actions; it defaults to false when omitted.
         /// </summary>
         void SetCustomBackgroundColor(Color color, bool isForDestructive = false);
-        void SetCustomView(View color, bool isForDestructive = false);
+        void SetCustomView(View view, bool isForDestructive = false);
     }
 }
