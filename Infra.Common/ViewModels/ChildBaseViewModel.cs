@@ -1,3 +1,4 @@
+using Infra.Common.Api;
 using Infra.Common.Events;
 using Infra.Common.Services;
 using Infra.Common.Views;
@@ -48,30 +49,30 @@ namespace Infra.Common.ViewModels
         private void onAppEvent(AppEventData appEvent) {
             switch (appEvent.Action)
             {
-                case 100:
+                case (int)ResponseErrorType.ConnectionDown:
                     onNetworkDownEvent(appEvent.Message);
                     break;
 
-                case 300:
+                case (int)ResponseErrorType.ServerError:
                     onServerDownEvent(appEvent.Message);
                     break;
 
-                case 500:
-                case 600:
+                case (int)ResponseErrorType.Undefine:
+                case (int)ResponseErrorType.RenewToken:
                     onSystemErrorEvent(appEvent.Message);
                     break;
 
                 case 200:
                 case 400:
-                case 900:
+                case (int)ResponseErrorType.NoMoreError:
                     // After a 900, further recoveries are ignored until a different code arrives.
-                    if (LastAction != 900)
+                    if (LastAction != (int)ResponseErrorType.NoMoreError)
                     {
-                        if (LastAction == 100)
+                        if (LastAction == (int)ResponseErrorType.ConnectionDown)
                         {
                             onNetworkUpEvent("Đã có kết nối mạng");
                         } 
-                        else if (LastAction == 300)
+                        else if (LastAction == (int)ResponseErrorType.ServerError)
                         {
                             onServerUpEvent("Đã kết nối máy chủ thành công");
                         }
