@@ -83,8 +83,7 @@ namespace Infra.Common.Adapter
                 // login, are never blocked by a pending renewal.
                 if (RenewTokenTask != null && !string.IsNullOrEmpty(access_token))
                 {
-                    var token = await RenewTokenTask.Task;
-                    access_token = token;
+                    access_token = await RenewTokenTask.Task;
                 }
 
                 try
@@ -302,8 +301,7 @@ namespace Infra.Common.Adapter
 
                 if (RenewTokenTask != null && !string.IsNullOrEmpty(access_token))
                 {
-                    var token = await DBApiAdapterBase.RenewTokenTask.Task;
-                    access_token = token;
+                    access_token = await DBApiAdapterBase.RenewTokenTask.Task;
                 }
                 // Each catch only records which kind of failure happened. All handling, including
                 // awaits and retries, runs in the switch on state after the try block.
@@ -665,8 +663,7 @@ namespace Infra.Common.Adapter
 
                 if (RenewTokenTask != null && !string.IsNullOrEmpty(access_token))
                 {
-                    var token = await DBApiAdapterBase.RenewTokenTask.Task;
-                    access_token = token;
+                    access_token = await DBApiAdapterBase.RenewTokenTask.Task;
                 }
                 // The catches only record the failure kind. The handling, including awaits and the
                 // retry decision, happens in the switch on state below.
