@@ -559,7 +559,7 @@ namespace Infra.Common.Adapter
                         break;
 
                     case THROWABLE:
-                        var supperError = (Exception)error;
+                        var supperError = error;
                         sw.Stop();
                         if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                         {
@@ -912,7 +912,7 @@ namespace Infra.Common.Adapter
                         break;
 
                     case THROWABLE:
-                        var supperError = (Exception)error;
+                        var supperError = error;
                         sw.Stop();
                         if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                         {
