@@ -153,7 +153,7 @@ namespace Infra.Common.Adapter
                 }
                 catch (FlurlHttpTimeoutException err_timeout)
                 {
-                    eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" }); ;
+                    eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" });
                     if (retry_counter > 0)
                     {
                         retry_counter--;
@@ -437,7 +437,7 @@ namespace Infra.Common.Adapter
                     case TIMEOUT:
                         var err_timeout = (FlurlHttpTimeoutException)error;
                         sw.Stop();
-                        eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" }); ;
+                        eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" });
                         if (retry_counter > 0)
                         {
                             retry_counter--;
@@ -797,7 +797,7 @@ namespace Infra.Common.Adapter
                     case TIMEOUT:
                         var err_timeout = (FlurlHttpTimeoutException)error;
                         sw.Stop();
-                        eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" }); ;
+                        eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" });
                         if (retry_counter > 0)
                         {
                             retry_counter--;
