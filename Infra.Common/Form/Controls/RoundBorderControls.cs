@@ -10,7 +10,7 @@ namespace Infra.Common.Form.Controls
     {
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
-        public double ConerRadius { get; set; }
+        public double CornerRadius { get; set; }
         public double PadingLeft { get; set; }
         public double PadingRight { get; set; }
         public double PadingTop { get; set; }
@@ -45,7 +45,7 @@ namespace Infra.Common.Form.Controls
     {
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
-        public double ConerRadius { get; set; }
+        public double CornerRadius { get; set; }
         public double PadingLeft { get; set; }
         public double PadingRight { get; set; }
         public string RightIcon { get; set; }
@@ -57,7 +57,7 @@ namespace Infra.Common.Form.Controls
     {
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
-        public double ConerRadius { get; set; }
+        public double CornerRadius { get; set; }
         public double PadingLeft { get; set; }
         public double PadingRight { get; set; }
         public double PadingTop { get; set; }
@@ -68,7 +68,7 @@ namespace Infra.Common.Form.Controls
     {
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
-        public double ConerRadius { get; set; }
+        public double CornerRadius { get; set; }
         public double PadingLeft { get; set; }
         public double PadingRight { get; set; }
     }
@@ -79,7 +79,7 @@ namespace Infra.Common.Form.Controls
     public class RoundBorderLabel : Label
     {
         public Color BgrColor { get; set; }
-        public double ConerRadius { get; set; }
+        public double CornerRadius { get; set; }
         public double PadingLeft { get; set; }
         public double PadingRight { get; set; }
         public double PadingTop { get; set; }
