@@ -11,14 +11,14 @@ namespace Infra.Common.Form.Controls
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
         public double CornerRadius { get; set; }
-        public double PadingLeft { get; set; }
-        public double PadingRight { get; set; }
-        public double PadingTop { get; set; }
-        public double PadingBottom { get; set; }
+        public double PaddingLeft { get; set; }
+        public double PaddingRight { get; set; }
+        public double PaddingTop { get; set; }
+        public double PaddingBottom { get; set; }
         public string LeftIcon { get; set; }
         public double LeftIconHeight { get; set; }
         public double LeftIconWidth { get; set; }
-        public double LeftIconPading { get; set; }
+        public double LeftIconPadding { get; set; }
         public double RightIconHeight { get; set; }
         public double RightIconWidth { get; set; }
         public bool KeepKeyboardShow { get; set; }
@@ -46,8 +46,8 @@ namespace Infra.Common.Form.Controls
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
         public double CornerRadius { get; set; }
-        public double PadingLeft { get; set; }
-        public double PadingRight { get; set; }
+        public double PaddingLeft { get; set; }
+        public double PaddingRight { get; set; }
         public string RightIcon { get; set; }
         public double RightIconHeight { get; set; }
         public double RightIconWidth { get; set; }
@@ -58,10 +58,10 @@ namespace Infra.Common.Form.Controls
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
         public double CornerRadius { get; set; }
-        public double PadingLeft { get; set; }
-        public double PadingRight { get; set; }
-        public double PadingTop { get; set; }
-        public double PadingBottom { get; set; }
+        public double PaddingLeft { get; set; }
+        public double PaddingRight { get; set; }
+        public double PaddingTop { get; set; }
+        public double PaddingBottom { get; set; }
     }
 
     public class RoundBorderTimePicker : TimePicker
@@ -69,8 +69,8 @@ namespace Infra.Common.Form.Controls
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
         public double CornerRadius { get; set; }
-        public double PadingLeft { get; set; }
-        public double PadingRight { get; set; }
+        public double PaddingLeft { get; set; }
+        public double PaddingRight { get; set; }
     }
 
     /// <summary>
@@ -80,10 +80,10 @@ namespace Infra.Common.Form.Controls
     {
         public Color BgrColor { get; set; }
         public double CornerRadius { get; set; }
-        public double PadingLeft { get; set; }
-        public double PadingRight { get; set; }
-        public double PadingTop { get; set; }
-        public double PadingBottom { get; set; }
+        public double PaddingLeft { get; set; }
+        public double PaddingRight { get; set; }
+        public double PaddingTop { get; set; }
+        public double PaddingBottom { get; set; }
     }
 
     /// <summary>
