@@ -114,7 +114,7 @@ namespace AppSoatVe.SoatVe.Views
             statusFrame.SetBinding(VisualElement.BackgroundColorProperty, "StatusBarColor");
             statusFrame.SetBinding(VisualElement.IsVisibleProperty, "IsShowStatusBar");
             var statusTap = new TapGestureRecognizer();
-            statusTap.SetBinding(TapGestureRecognizer.CommandProperty, "ShowErorDetail");
+            statusTap.SetBinding(TapGestureRecognizer.CommandProperty, "ShowErrorDetail");
             statusFrame.GestureRecognizers.Add(statusTap);
             var statusLabel = new Label
             {
@@ -150,9 +150,9 @@ namespace AppSoatVe.SoatVe.Views
                 RightIconHeight = 15,
                 RightIconWidth = 15,
                 HeightRequest = 35,
-                ConerRadius = 10,
-                PadingLeft = 10,
-                PadingRight = 10,
+                CornerRadius = 10,
+                PaddingLeft = 10,
+                PaddingRight = 10,
                 KeyboardType = KeyboardTypes.Text,
                 BorderColor = borderColor,
                 BorderWidth = 1,
@@ -174,9 +174,9 @@ namespace AppSoatVe.SoatVe.Views
                 RightIconHeight = 15,
                 RightIconWidth = 15,
                 HeightRequest = 35,
-                ConerRadius = 10,
-                PadingLeft = 10,
-                PadingRight = 10,
+                CornerRadius = 10,
+                PaddingLeft = 10,
+                PaddingRight = 10,
                 BorderColor = borderColor,
                 BorderWidth = 1,
                 VerticalOptions = LayoutOptions.Center,
@@ -198,9 +198,9 @@ namespace AppSoatVe.SoatVe.Views
                 RightIconHeight = 15,
                 RightIconWidth = 15,
                 HeightRequest = 35,
-                ConerRadius = 10,
-                PadingLeft = 10,
-                PadingRight = 10,
+                CornerRadius = 10,
+                PaddingLeft = 10,
+                PaddingRight = 10,
                 BorderColor = borderColor,
                 BorderWidth = 1,
                 VerticalOptions = LayoutOptions.Center,

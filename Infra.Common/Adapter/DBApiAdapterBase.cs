@@ -36,7 +36,7 @@ namespace Infra.Common.Adapter
         /// </summary>
         public static IEventAggregator eventAggregator;
         /// <summary>
-        /// Makes creating RenewTokenTask and publishing RenewTockenEvent happen once, even when
+        /// Makes creating RenewTokenTask and publishing RenewTokenEvent happen once, even when
         /// several requests get 5030 at the same time.
         /// </summary>
         private static object _lock = new object();
@@ -61,7 +61,7 @@ namespace Infra.Common.Adapter
         /// body is read as ResponseDetail&lt;T&gt;, so the server's own StatusCode drives the
         /// switch at the end.
         /// </summary>
-        public static async Task<ResponseDetail<T>> MakeRequest<T>(ResfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string request_id)
+        public static async Task<ResponseDetail<T>> MakeRequest<T>(RestfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string request_id)
         {
             // Path.Combine joins the parts with the platform separator. If end_point_url is
             // rooted, for example it starts with '/', root_url is dropped, so pass it without a
@@ -83,8 +83,7 @@ namespace Infra.Common.Adapter
                 // login, are never blocked by a pending renewal.
                 if (RenewTokenTask != null && !string.IsNullOrEmpty(access_token))
                 {
-                    var token = await RenewTokenTask.Task;
-                    access_token = token;
+                    access_token = await RenewTokenTask.Task;
                 }
 
                 try
@@ -93,7 +92,7 @@ namespace Infra.Common.Adapter
                     {
                         // Form post. It bypasses Flurl, so it has no request_id header, no token
                         // and no timeout. The result is always reported as StatusCode 0.
-                        case ResfulApiMethod.URLEnclosePost:
+                        case RestfulApiMethod.URLEnclosePost:
                         {
                             using var http_client = new HttpClient();
 
@@ -110,7 +109,7 @@ namespace Infra.Common.Adapter
                             ret.Data = JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
                             break;
                         }
-                        case ResfulApiMethod.PostJsonAsync:
+                        case RestfulApiMethod.PostJsonAsync:
                             // With no token, the call is sent without an Authorization header
                             // rather than with an empty bearer value.
                             if (string.IsNullOrEmpty(access_token))
@@ -131,7 +130,7 @@ namespace Infra.Common.Adapter
                             }
 
                             break;
-                        case ResfulApiMethod.GetAsync:
+                        case RestfulApiMethod.GetAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
                                 ret = await url.WithHeader("request_id", "req:mobi:" + request_id)
@@ -154,7 +153,7 @@ namespace Infra.Common.Adapter
                 }
                 catch (FlurlHttpTimeoutException err_timeout)
                 {
-                    eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" }); ;
+                    eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" });
                     if (retry_counter > 0)
                     {
                         retry_counter--;
@@ -245,7 +244,7 @@ namespace Infra.Common.Adapter
                                 if (RenewTokenTask == null)
                                 {
                                     RenewTokenTask = new TaskCompletionSource<string>();
-                                    eventAggregator.GetEvent<RenewTockenEvent>().Publish(ret.Message);
+                                    eventAggregator.GetEvent<RenewTokenEvent>().Publish(ret.Message);
                                 }
                             }
 
@@ -284,7 +283,7 @@ namespace Infra.Common.Adapter
         /// also sends userId, a login-specific path and message mapping, and 401-driven token
         /// renewal.
         /// </summary>
-        public static async Task<ResponseDetail<T>> MakeRequest1<T>(ResfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string userName, string request_id)
+        public static async Task<ResponseDetail<T>> MakeRequest1<T>(RestfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string userName, string request_id)
         {
             Exception error = null;
 
@@ -302,8 +301,7 @@ namespace Infra.Common.Adapter
 
                 if (RenewTokenTask != null && !string.IsNullOrEmpty(access_token))
                 {
-                    var token = await DBApiAdapterBase.RenewTokenTask.Task;
-                    access_token = token;
+                    access_token = await DBApiAdapterBase.RenewTokenTask.Task;
                 }
                 // Each catch only records which kind of failure happened. All handling, including
                 // awaits and retries, runs in the switch on state after the try block.
@@ -318,7 +316,7 @@ namespace Infra.Common.Adapter
 
                     switch (method)
                     {
-                        case ResfulApiMethod.URLEnclosePost:
+                        case RestfulApiMethod.URLEnclosePost:
                         {
                             using var http_client = new HttpClient();
                             var content = new FormUrlEncodedContent(JsonConvert.DeserializeObject<Dictionary<string, string>>(JsonConvert.SerializeObject(data)));
@@ -328,7 +326,7 @@ namespace Infra.Common.Adapter
                             ret.Data = JsonConvert.DeserializeObject<T>(await response1.Content.ReadAsStringAsync());
                             break;
                         }
-                        case ResfulApiMethod.PostJsonAsync:
+                        case RestfulApiMethod.PostJsonAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
                                 // WithHeaders with true turns underscores into hyphens, so the
@@ -371,7 +369,7 @@ namespace Infra.Common.Adapter
                             }
 
                             break;
-                        case ResfulApiMethod.GetAsync:
+                        case RestfulApiMethod.GetAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
                                 using (response = url
@@ -439,7 +437,7 @@ namespace Infra.Common.Adapter
                     case TIMEOUT:
                         var err_timeout = (FlurlHttpTimeoutException)error;
                         sw.Stop();
-                        eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" }); ;
+                        eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" });
                         if (retry_counter > 0)
                         {
                             retry_counter--;
@@ -504,8 +502,8 @@ namespace Infra.Common.Adapter
                                     {
                                         try
                                         {
-                                            Respone respone = JsonConvert.DeserializeObject<Respone>(stRes);
-                                            if (respone != null && !string.IsNullOrEmpty(respone.error_description))
+                                            Response response = JsonConvert.DeserializeObject<Response>(stRes);
+                                            if (response != null && !string.IsNullOrEmpty(response.error_description))
                                             {
 
                                                 // The server's description is matched by substring,
@@ -513,15 +511,15 @@ namespace Infra.Common.Adapter
                                                 // the user. 5066 is the device-info case and 5068
                                                 // the account and credential cases. Any text that
                                                 // isn't recognized becomes 1100.
-                                                if (respone.error_description.Contains("Thông tin thiết bị không chính xác"))
+                                                if (response.error_description.Contains("Thông tin thiết bị không chính xác"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5066, "Thông tin thiết bị không chính xác");
                                                 }
-                                                else if (respone.error_description.Contains("Tài khoản của bạn đã đăng nhập sai quá 5 lần"))
+                                                else if (response.error_description.Contains("Tài khoản của bạn đã đăng nhập sai quá 5 lần"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5068, "Tài khoản của bạn đã đăng nhập sai quá 5 lần, vui lòng liên lạc với quản trị để được hỗ trợ!");
                                                 }
-                                                else if (respone.error_description.Contains("Thông tin đăng nhập không chính xác"))
+                                                else if (response.error_description.Contains("Thông tin đăng nhập không chính xác"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5068, "Thông tin đăng nhập không chính xác, vui lòng kiểm tra lại tài khoản và mật khẩu!");
                                                 }
@@ -561,7 +559,7 @@ namespace Infra.Common.Adapter
                         break;
 
                     case THROWABLE:
-                        var supperError = (Exception)error;
+                        var supperError = error;
                         sw.Stop();
                         if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                         {
@@ -617,7 +615,7 @@ namespace Infra.Common.Adapter
                                 if (RenewTokenTask == null)
                                 {
                                     RenewTokenTask = new TaskCompletionSource<string>();
-                                    eventAggregator.GetEvent<RenewTockenEvent>().Publish(ret.Message);
+                                    eventAggregator.GetEvent<RenewTokenEvent>().Publish(ret.Message);
                                 }
                             }
 
@@ -647,7 +645,7 @@ namespace Infra.Common.Adapter
         /// and status handling. A change made to one of them needs to be made in the other too, to
         /// keep them alike.
         /// </summary>
-        public static async Task<ResponseDetail<T>> MakeRequest2<T>(ResfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string userName, string request_id)
+        public static async Task<ResponseDetail<T>> MakeRequest2<T>(RestfulApiMethod method, string root_url, string end_point_url, object data, string access_token, string userName, string request_id)
         {
             Exception error = null;
 
@@ -665,8 +663,7 @@ namespace Infra.Common.Adapter
 
                 if (RenewTokenTask != null && !string.IsNullOrEmpty(access_token))
                 {
-                    var token = await DBApiAdapterBase.RenewTokenTask.Task;
-                    access_token = token;
+                    access_token = await DBApiAdapterBase.RenewTokenTask.Task;
                 }
                 // The catches only record the failure kind. The handling, including awaits and the
                 // retry decision, happens in the switch on state below.
@@ -681,7 +678,7 @@ namespace Infra.Common.Adapter
 
                     switch (method)
                     {
-                        case ResfulApiMethod.URLEnclosePost:
+                        case RestfulApiMethod.URLEnclosePost:
                         {
                             using var http_client = new HttpClient();
                             var content = new FormUrlEncodedContent(JsonConvert.DeserializeObject<Dictionary<string, string>>(JsonConvert.SerializeObject(data)));
@@ -691,7 +688,7 @@ namespace Infra.Common.Adapter
                             ret.Data = JsonConvert.DeserializeObject<T>(await response1.Content.ReadAsStringAsync());
                             break;
                         }
-                        case ResfulApiMethod.PostJsonAsync:
+                        case RestfulApiMethod.PostJsonAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
                                 // WithHeaders with true sends the names as request-id, user-agent
@@ -734,7 +731,7 @@ namespace Infra.Common.Adapter
                             }
 
                             break;
-                        case ResfulApiMethod.GetAsync:
+                        case RestfulApiMethod.GetAsync:
                             if (string.IsNullOrEmpty(access_token))
                             {
                                 using (response = url
@@ -800,7 +797,7 @@ namespace Infra.Common.Adapter
                     case TIMEOUT:
                         var err_timeout = (FlurlHttpTimeoutException)error;
                         sw.Stop();
-                        eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" }); ;
+                        eventAggregator?.GetEvent<AppEvent>().Publish(new AppEventData() { Action = (int)ResponseErrorType.ConnectionTimeout, Message = "Connection timeout" });
                         if (retry_counter > 0)
                         {
                             retry_counter--;
@@ -860,22 +857,22 @@ namespace Infra.Common.Adapter
                                     {
                                         try
                                         {
-                                            Respone respone = JsonConvert.DeserializeObject<Respone>(stRes);
-                                            if (respone != null && !string.IsNullOrEmpty(respone.error_description))
+                                            Response response = JsonConvert.DeserializeObject<Response>(stRes);
+                                            if (response != null && !string.IsNullOrEmpty(response.error_description))
                                             {
 
                                                 // Each known server text becomes a fixed user-facing
                                                 // message: 5066 for device info, 5068 for the
                                                 // others. Anything else becomes 1100.
-                                                if (respone.error_description.Contains("Thông tin thiết bị không chính xác"))
+                                                if (response.error_description.Contains("Thông tin thiết bị không chính xác"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5066, "Thông tin thiết bị không chính xác");
                                                 }
-                                                else if (respone.error_description.Contains("Tài khoản của bạn đã đăng nhập sai quá 5 lần"))
+                                                else if (response.error_description.Contains("Tài khoản của bạn đã đăng nhập sai quá 5 lần"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5068, "Tài khoản của bạn đã đăng nhập sai quá 5 lần, vui lòng liên lạc với quản trị để được hỗ trợ!");
                                                 }
-                                                else if (respone.error_description.Contains("Thông tin đăng nhập không chính xác"))
+                                                else if (response.error_description.Contains("Thông tin đăng nhập không chính xác"))
                                                 {
                                                     ret = CreateErrorMessage<T>(5068, "Thông tin đăng nhập không chính xác, vui lòng kiểm tra lại tài khoản và mật khẩu!");
                                                 }
@@ -915,7 +912,7 @@ namespace Infra.Common.Adapter
                         break;
 
                     case THROWABLE:
-                        var supperError = (Exception)error;
+                        var supperError = error;
                         sw.Stop();
                         if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                         {
@@ -967,7 +964,7 @@ namespace Infra.Common.Adapter
                                 if (RenewTokenTask == null)
                                 {
                                     RenewTokenTask = new TaskCompletionSource<string>();
-                                    eventAggregator.GetEvent<RenewTockenEvent>().Publish(ret.Message);
+                                    eventAggregator.GetEvent<RenewTokenEvent>().Publish(ret.Message);
                                 }
                             }
 

@@ -1,3 +1,4 @@
+using Infra.Common.Api;
 using Infra.Common.Events;
 using Infra.Common.Services;
 using Infra.Common.Views;
@@ -48,30 +49,30 @@ namespace Infra.Common.ViewModels
         private void onAppEvent(AppEventData appEvent) {
             switch (appEvent.Action)
             {
-                case 100:
+                case (int)ResponseErrorType.ConnectionDown:
                     onNetworkDownEvent(appEvent.Message);
                     break;
 
-                case 300:
+                case (int)ResponseErrorType.ServerError:
                     onServerDownEvent(appEvent.Message);
                     break;
 
-                case 500:
-                case 600:
+                case (int)ResponseErrorType.Undefine:
+                case (int)ResponseErrorType.RenewToken:
                     onSystemErrorEvent(appEvent.Message);
                     break;
 
                 case 200:
                 case 400:
-                case 900:
+                case (int)ResponseErrorType.NoMoreError:
                     // After a 900, further recoveries are ignored until a different code arrives.
-                    if (LastAction != 900)
+                    if (LastAction != (int)ResponseErrorType.NoMoreError)
                     {
-                        if (LastAction == 100)
+                        if (LastAction == (int)ResponseErrorType.ConnectionDown)
                         {
                             onNetworkUpEvent("Đã có kết nối mạng");
                         } 
-                        else if (LastAction == 300)
+                        else if (LastAction == (int)ResponseErrorType.ServerError)
                         {
                             onServerUpEvent("Đã kết nối máy chủ thành công");
                         }
@@ -90,7 +91,7 @@ namespace Infra.Common.ViewModels
 
         private void onSystemErrorEvent(string msg)
         {
-            // Kept for the ShowErorDetail dialog. Recovery handlers never clear it.
+            // Kept for the ShowErrorDetail dialog. Recovery handlers never clear it.
             DetailErrorMsg = msg;
 
             StatusBarColor = "red";
@@ -196,7 +197,7 @@ namespace Infra.Common.ViewModels
         private int LastAction;
         private int status_counter;
 
-        public DelegateCommand ShowErorDetail { get; private set; }
+        public DelegateCommand ShowErrorDetail { get; private set; }
         private async void OnShowErrorCommandExecuted()
         {
             await _pageDialogService.DisplayAlertAsync("Thông tin lỗi", "Đã có lỗi xảy ra. Vui lòng liên hệ với trung tâm hỗ trợ để khắc phục\n" + DetailErrorMsg, "Đóng thông báo");
@@ -216,7 +217,7 @@ namespace Infra.Common.ViewModels
 
             _pageDialogService = pageDialogService;
             _eventAggregator = eventAggregator;
-            ShowErorDetail = new DelegateCommand(OnShowErrorCommandExecuted);
+            ShowErrorDetail = new DelegateCommand(OnShowErrorCommandExecuted);
             // Handlers run on the UI thread, so they can raise binding notifications directly.
             _eventAggregator.GetEvent<AppEvent>().Subscribe(onAppEvent, ThreadOption.UIThread);
         }
@@ -232,7 +233,7 @@ namespace Infra.Common.ViewModels
 
         private int? _BadgeCounter;
         /// <summary>
-        /// Null clears the badge. Values below BadgeThreadhold show as is (3 → "3"). Anything else
+        /// Null clears the badge. Values below BadgeThreshold show as is (3 → "3"). Anything else
         /// shows "5+" (5 → "5+", 12 → "5+"), and that label stays "5+" whatever the threshold is.
         /// </summary>
         public int? BadgeCounter {
@@ -241,7 +242,7 @@ namespace Infra.Common.ViewModels
             {
                 _BadgeCounter = value;
                 if (!_BadgeCounter.HasValue) BadgeText = null;
-                else BadgeText = _BadgeCounter < BadgeThreadhold ? _BadgeCounter.ToString() : "5+";
+                else BadgeText = _BadgeCounter < BadgeThreshold ? _BadgeCounter.ToString() : "5+";
                 RaisePropertyChanged(nameof(BadgeText));
             }
         }
@@ -249,7 +250,7 @@ namespace Infra.Common.ViewModels
         /// <summary>
         /// Changing this does not refresh BadgeText until BadgeCounter is set again.
         /// </summary>
-        public int BadgeThreadhold = 5;
+        public int BadgeThreshold = 5;
 
         public BadgePosition BadgePosition { get; set; }
         public Thickness BadgeMargin { get; set; }

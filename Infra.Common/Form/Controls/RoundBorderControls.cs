@@ -10,15 +10,15 @@ namespace Infra.Common.Form.Controls
     {
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
-        public double ConerRadius { get; set; }
-        public double PadingLeft { get; set; }
-        public double PadingRight { get; set; }
-        public double PadingTop { get; set; }
-        public double PadingBottom { get; set; }
+        public double CornerRadius { get; set; }
+        public double PaddingLeft { get; set; }
+        public double PaddingRight { get; set; }
+        public double PaddingTop { get; set; }
+        public double PaddingBottom { get; set; }
         public string LeftIcon { get; set; }
         public double LeftIconHeight { get; set; }
         public double LeftIconWidth { get; set; }
-        public double LeftIconPading { get; set; }
+        public double LeftIconPadding { get; set; }
         public double RightIconHeight { get; set; }
         public double RightIconWidth { get; set; }
         public bool KeepKeyboardShow { get; set; }
@@ -45,9 +45,9 @@ namespace Infra.Common.Form.Controls
     {
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
-        public double ConerRadius { get; set; }
-        public double PadingLeft { get; set; }
-        public double PadingRight { get; set; }
+        public double CornerRadius { get; set; }
+        public double PaddingLeft { get; set; }
+        public double PaddingRight { get; set; }
         public string RightIcon { get; set; }
         public double RightIconHeight { get; set; }
         public double RightIconWidth { get; set; }
@@ -57,20 +57,20 @@ namespace Infra.Common.Form.Controls
     {
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
-        public double ConerRadius { get; set; }
-        public double PadingLeft { get; set; }
-        public double PadingRight { get; set; }
-        public double PadingTop { get; set; }
-        public double PadingBottom { get; set; }
+        public double CornerRadius { get; set; }
+        public double PaddingLeft { get; set; }
+        public double PaddingRight { get; set; }
+        public double PaddingTop { get; set; }
+        public double PaddingBottom { get; set; }
     }
 
     public class RoundBorderTimePicker : TimePicker
     {
         public Color BorderColor { get; set; }
         public double BorderWidth { get; set; }
-        public double ConerRadius { get; set; }
-        public double PadingLeft { get; set; }
-        public double PadingRight { get; set; }
+        public double CornerRadius { get; set; }
+        public double PaddingLeft { get; set; }
+        public double PaddingRight { get; set; }
     }
 
     /// <summary>
@@ -79,11 +79,11 @@ namespace Infra.Common.Form.Controls
     public class RoundBorderLabel : Label
     {
         public Color BgrColor { get; set; }
-        public double ConerRadius { get; set; }
-        public double PadingLeft { get; set; }
-        public double PadingRight { get; set; }
-        public double PadingTop { get; set; }
-        public double PadingBottom { get; set; }
+        public double CornerRadius { get; set; }
+        public double PaddingLeft { get; set; }
+        public double PaddingRight { get; set; }
+        public double PaddingTop { get; set; }
+        public double PaddingBottom { get; set; }
     }
 
     /// <summary>
