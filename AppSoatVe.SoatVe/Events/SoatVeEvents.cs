@@ -14,7 +14,7 @@ namespace AppSoatVe.SoatVe.Events
     public class FinishHanhLy_RefuseKienHangEvent : PubSubEvent<BackGrndMsg> { }
     public class FinishLoadHangLe_ListGaAllEvent : PubSubEvent<BackGrndMsg> { }
     public class FinishHangLe_RefuseDonHangEvent : PubSubEvent<BackGrndMsg> { }
-    public class FinishLoadHangeLe_DonHangTheoTauEvent : PubSubEvent<BackGrndMsg> { }
+    public class FinishLoadHangLe_DonHangTheoTauEvent : PubSubEvent<BackGrndMsg> { }
 
     /// <summary>
     /// Asks the seat map's station strip to bring the station into view.

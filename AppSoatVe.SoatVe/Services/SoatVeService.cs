@@ -171,7 +171,7 @@ namespace AppSoatVe.SoatVe.Services
             return Task.Run(async () =>
             {
                 var response = await DatabaseApiAdapter.LoadHangLe_DonHangTheoTauAsync(input, Settings.Current.UserName, Settings.Current.AccessToken).ConfigureAwait(false);
-                Publish<FinishLoadHangeLe_DonHangTheoTauEvent>(response.StatusCode, response.Message, response.Data);
+                Publish<FinishLoadHangLe_DonHangTheoTauEvent>(response.StatusCode, response.Message, response.Data);
             });
         }
 

@@ -71,7 +71,7 @@ namespace AppSoatVe.SoatVe.ViewModels
             // Handlers run on the UI thread because they set bound properties and collections.
             _eventAggregator.GetEvent<FinishLoadHangLe_ListGaAllEvent>().Subscribe(onFinishLoadDSGaAllTacNghiepEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<FinishHangLe_RefuseDonHangEvent>().Subscribe(onFinishRefuseDonHangEvent, ThreadOption.UIThread);
-            _eventAggregator.GetEvent<FinishLoadHangeLe_DonHangTheoTauEvent>().Subscribe(onFinishLoadHangLe_DonHangTheoTauEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<FinishLoadHangLe_DonHangTheoTauEvent>().Subscribe(onFinishLoadHangLe_DonHangTheoTauEvent, ThreadOption.UIThread);
         }
 
         public override async void OnNavigatedTo(INavigationParameters parameters)
@@ -123,7 +123,7 @@ namespace AppSoatVe.SoatVe.ViewModels
         {
             _eventAggregator.GetEvent<FinishLoadHangLe_ListGaAllEvent>().Unsubscribe(onFinishLoadDSGaAllTacNghiepEvent);
             _eventAggregator.GetEvent<FinishHangLe_RefuseDonHangEvent>().Unsubscribe(onFinishRefuseDonHangEvent);
-            _eventAggregator.GetEvent<FinishLoadHangeLe_DonHangTheoTauEvent>().Unsubscribe(onFinishLoadHangLe_DonHangTheoTauEvent);
+            _eventAggregator.GetEvent<FinishLoadHangLe_DonHangTheoTauEvent>().Unsubscribe(onFinishLoadHangLe_DonHangTheoTauEvent);
         }
 
         public DonHangTheoTauItem _DonHangTuChoi { get; set; }
