@@ -241,21 +241,21 @@ namespace AppSoatVe.SoatVe.ViewModels
             IsBusy = true;
             try
             {
-                var gi_err = await _soatVeService.ValidateTicket(qrCode);
-                if (gi_err.StatusCode == 0)
+                var response = await _soatVeService.ValidateTicket(qrCode);
+                if (response.StatusCode == 0)
                 {
-                    if (gi_err.Data.Ticket == null)
+                    if (response.Data.Ticket == null)
                     {
                         OnTicketValidationAction(TicketErrorCode.InvalidQRCode, null, null);
                         return;
                     }
                     else
                     {
-                        //chuyen gi_err.Data.Ticket sang model VerifiedTicket
-                        var ticket = new VerifiedTicket(gi_err.Data.Ticket);
+                        //chuyen response.Data.Ticket sang model VerifiedTicket
+                        var ticket = new VerifiedTicket(response.Data.Ticket);
                         // ResultCode.OTHER marks a repeat check of this ticket. The validation log
                         // is rewritten only in that case.
-                        var isSoatLai = gi_err.Data.ResultCode == ResultCode.OTHER;
+                        var isSoatLai = response.Data.ResultCode == ResultCode.OTHER;
                         //Nếu là vé trả lại
                         if (ticket != null && ticket.Status != null && ticket.Status.StartsWith("T", StringComparison.OrdinalIgnoreCase))
                         {
@@ -358,7 +358,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                         }
                         // The local checks matter only when the server passed the ticket. A server
                         // rejection always ends as invalid.
-                        if (gi_err.Data.Passed)
+                        if (response.Data.Passed)
                         {
                             if (isValid)
                             {
@@ -382,7 +382,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                         {
                             // WRONG and ViDaIn are reported like an unreadable QR code, and the
                             // log is not updated.
-                            if(gi_err.Data.ResultCode == ResultCode.WRONG || gi_err.Data.ResultCode == ResultCode.ViDaIn)
+                            if(response.Data.ResultCode == ResultCode.WRONG || response.Data.ResultCode == ResultCode.ViDaIn)
                             {
                                 OnTicketValidationAction(TicketErrorCode.InvalidQRCode, null, null);
                             }
