@@ -173,24 +173,24 @@ namespace AppSoatVe.SoatVe.ViewModels
                 // The action sheet returns the tapped title. The match below is by name, so cancel
                 // finds no entry and the row is left unchanged. If two tasks share a name, the
                 // first one wins.
-                var isAccepted = await _pageDialogService.DisplayActionSheetAsync("Chọn công việc cần phân công cho " + item.TenNV, "Thoát", "", list.ToArray());
+                var tenCongViecChon = await _pageDialogService.DisplayActionSheetAsync("Chọn công việc cần phân công cho " + item.TenNV, "Thoát", "", list.ToArray());
                 //sau khi action sheet này đóng
-                var countryChose = _dsCongViec.Where(x => x.TenCongViec == isAccepted).FirstOrDefault();
+                var congViecChon = _dsCongViec.Where(x => x.TenCongViec == tenCongViecChon).FirstOrDefault();
 
-                if (countryChose != null)
+                if (congViecChon != null)
                 {
                     // A non-positive ID, such as the "no assignment" entry, clears the task.
                     // Positive IDs are narrowed to short.
-                    if (countryChose.ID > 0)
+                    if (congViecChon.ID > 0)
                     {
-                        item.DMCongViecID = (short)countryChose.ID;
+                        item.DMCongViecID = (short)congViecChon.ID;
                     }
                     else
                     {
                         item.DMCongViecID = null;
                     }
                     
-                    item.CongViecText = countryChose.TenCongViec;
+                    item.CongViecText = congViecChon.TenCongViec;
                     item.NguoiPhanCong = Settings.Current.UserName;
                     // Only the row raises a change; the collection itself is not replaced.
                     item.RaiseObjChange();
