@@ -15,7 +15,7 @@ namespace AppSoatVe.SoatVe.Views
 
         #region Event
 
-        private void countryListView_ItemTapped(object sender, ItemTappedEventArgs e)
+        private void gaListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             // Assumes every tapped item is a HanhTrinh; any other item type makes item null and
             // throws on TenGa.
@@ -23,18 +23,18 @@ namespace AppSoatVe.SoatVe.Views
             txtGa.Text = item.TenGa;
             // Hides and empties the suggestion list after a pick; setting txtGa.Text above raises
             // TextChanged, which makes the list visible again, so this must come after it.
-            countryListView.IsVisible = false;
-            countryListView.ItemsSource = null;
+            gaListView.IsVisible = false;
+            gaListView.ItemsSource = null;
             (sender as ListView).SelectedItem = null;
         }
 
         private void searchBar_TextChanged(object sender, TextChangedEventArgs e)
         {
-            countryListView.IsVisible = true;
+            gaListView.IsVisible = true;
             // Begin/EndRefresh forces the list to redraw against the filtered DSGa from
             // TextChangedGaCommand.
-            countryListView.BeginRefresh();
-            countryListView.EndRefresh();
+            gaListView.BeginRefresh();
+            gaListView.EndRefresh();
         }
 
         #endregion

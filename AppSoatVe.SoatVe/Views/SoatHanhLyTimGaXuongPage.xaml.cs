@@ -18,20 +18,20 @@ namespace AppSoatVe.SoatVe.Views
         /// SelectItemCommand. Setting the entry text here raises TextChanged, so the list is shown
         /// again.
         /// </summary>
-        void countryListView_ItemTapped(System.Object sender, Xamarin.Forms.ItemTappedEventArgs e)
+        void gaXuongListView_ItemTapped(System.Object sender, Xamarin.Forms.ItemTappedEventArgs e)
         {
             var item = e.Item as Common.Dto.ListGaXuongByTauMobileItem;
             this.txtGaXuong.Text = item.TenGa;
-            countryListView.IsVisible = false;
+            gaXuongListView.IsVisible = false;
             ((Xamarin.Forms.ListView)sender).SelectedItem = null;
         }
 
         void searchBar_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)
         {
             // Every keystroke, including text set by a tap, reopens the list.
-            countryListView.IsVisible = true;
-            this.countryListView.BeginRefresh();
-            this.countryListView.EndRefresh();
+            gaXuongListView.IsVisible = true;
+            this.gaXuongListView.BeginRefresh();
+            this.gaXuongListView.EndRefresh();
         }
 
         protected override void OnAppearing()
