@@ -29,7 +29,7 @@ namespace AppSoatVe.SoatVe.ViewModels
             _gaXuong = new AppSoatVe.Common.Dto.ListGaXuongByTauMobileItem();
             _dsGaXuongBak = new ObservableCollection<ListGaXuongByTauMobileItem>();
             _dsGaXuong = new ObservableCollection<ListGaXuongByTauMobileItem>();
-            TextChangedMacTauCommand = new DelegateCommand<string>(OnTextChangedMacTauCommandExecuted);
+            TextChangedGaCommand = new DelegateCommand<string>(OnTextChangedGaCommandExecuted);
             SelectItemCommand = new DelegateCommand<ListGaXuongByTauMobileItem>(OnSelectItemCommandExecuted);
         }
 
@@ -88,8 +88,8 @@ namespace AppSoatVe.SoatVe.ViewModels
             }
         }
 
-        public DelegateCommand<string> TextChangedMacTauCommand { get; }
-        public void OnTextChangedMacTauCommandExecuted(string key)
+        public DelegateCommand<string> TextChangedGaCommand { get; }
+        public void OnTextChangedGaCommandExecuted(string key)
         {
             if(!string.IsNullOrEmpty(_ga) && _dsGaXuongBak != null)
             {
