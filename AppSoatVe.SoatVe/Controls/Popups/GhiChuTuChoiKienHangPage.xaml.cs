@@ -38,7 +38,7 @@ namespace AppSoatVe.SoatVe.Controls.Popups
         private async void btnOk_Clicked(object sender, EventArgs e)
         {
             // Null, empty and whitespace-only notes are all rejected; the popup stays open.
-            if (string.IsNullOrEmpty(txtxGhiChu.Text) || (!string.IsNullOrEmpty(txtxGhiChu.Text) && txtxGhiChu.Text.Trim() == string.Empty))
+            if (string.IsNullOrEmpty(txtGhiChu.Text) || (!string.IsNullOrEmpty(txtGhiChu.Text) && txtGhiChu.Text.Trim() == string.Empty))
             {
                 await _pageDialogService.DisplayAlertAsync("Thông báo", "Quý khách cần nhập thông tin ghi chú khi từ chối kiện hàng lên tàu. Kiểm tra lại!", "Đóng");
                 return;
@@ -46,7 +46,7 @@ namespace AppSoatVe.SoatVe.Controls.Popups
             if (_task == null || (_task != null && _task.IsCompleted))
             {
                 // The untrimmed text is returned; the Entry caps it at 200 characters.
-                GhiChuTask?.TrySetResult(txtxGhiChu.Text);
+                GhiChuTask?.TrySetResult(txtGhiChu.Text);
                 await Rg.Plugins.Popup.Services.PopupNavigation.PopAsync();
             }
 
