@@ -35,7 +35,7 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
 		private readonly DataTemplate soDoToaKhoang4An20DataTemplate;
 		private readonly DataTemplate soDoToaKhoang4An22LDataTemplate;
 		private readonly DataTemplate soDoToaKhoang4An22LGDataTemplate;
-		private readonly DataTemplate soDoToaKhoang4An24L2VDataTemplate;
+		private readonly DataTemplate soDoToaKhoang4An24LV2DataTemplate;
 		private readonly DataTemplate soDoToaKhoang6DataTemplate;
 		private readonly DataTemplate soDoToaKhoang6BDDataTemplate;
 		
@@ -69,10 +69,7 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
 			soDoToaKhoang4An20DataTemplate = new DataTemplate(typeof(sodotoa_namkhoang4_An20));
 			soDoToaKhoang4An22LDataTemplate = new DataTemplate(typeof(sodotoa_namkhoang4_An22L));
 			soDoToaKhoang4An22LGDataTemplate = new DataTemplate(typeof(sodotoa_namkhoang4_An22LG));
-			// The field name ends in L2V while the view type ends in LV2. The NamKhoang4An24LV2
-			// case below pairs them, so the field name alone is not a reliable guide to the view
-			// type.
-			soDoToaKhoang4An24L2VDataTemplate = new DataTemplate(typeof(sodotoa_namkhoang4_An24LV2));
+			soDoToaKhoang4An24LV2DataTemplate = new DataTemplate(typeof(sodotoa_namkhoang4_An24LV2));
 			soDoToaKhoang6DataTemplate = new DataTemplate(typeof(sodotoa_namkhoang6));
 			soDoToaKhoang6BDDataTemplate = new DataTemplate(typeof(sodotoa_namkhoang6_BD));
 
@@ -158,8 +155,8 @@ namespace AppSoatVe.SoatVe.Cells.SoDoToa
 							soDoToaKhoang4An22LGDataTemplate.SetBinding(sodotoa_namkhoang4_An22LG.ParentContextProperty, new Binding { Source = container.BindingContext, Path = "." });
 							return soDoToaKhoang4An22LGDataTemplate;
 						case ToaXeExtensions.CoachCategory.NamKhoang4An24LV2:
-							soDoToaKhoang4An24L2VDataTemplate.SetBinding(sodotoa_namkhoang4_An24LV2.ParentContextProperty, new Binding { Source = container.BindingContext, Path = "." });
-							return soDoToaKhoang4An24L2VDataTemplate;
+							soDoToaKhoang4An24LV2DataTemplate.SetBinding(sodotoa_namkhoang4_An24LV2.ParentContextProperty, new Binding { Source = container.BindingContext, Path = "." });
+							return soDoToaKhoang4An24LV2DataTemplate;
 						case ToaXeExtensions.CoachCategory.NamKhoang6:
 							soDoToaKhoang6DataTemplate.SetBinding(sodotoa_namkhoang6.ParentContextProperty, new Binding { Source = container.BindingContext, Path = "." });
 							return soDoToaKhoang6DataTemplate;
