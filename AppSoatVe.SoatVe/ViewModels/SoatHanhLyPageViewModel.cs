@@ -35,7 +35,7 @@ namespace AppSoatVe.SoatVe.ViewModels
 
         public KienHangTheoTauItem _kienHangTuChoi { get; set; }
 
-        private bool _isShowFillter;
+        private bool _isShowFilter;
 
         private ObservableCollection<ListXeByTauMobileItem> _dsXe;
         private int _indexXe;
@@ -68,7 +68,7 @@ namespace AppSoatVe.SoatVe.ViewModels
             TimKiemGaXuongCommand = new DelegateCommand(OnTimKiemGaXuongCommandExecuted);
             TuChoiKienHangCommand = new DelegateCommand<KienHangTheoTauItem>(OnTuChoiKienHangCommandExecuted);
             _loai = (int)LoaiLayDs.LenTau;
-            _isShowFillter = false;
+            _isShowFilter = false;
             _dsXe = new ObservableCollection<ListXeByTauMobileItem>();
             _data = new ObservableCollection<KienHangTheoTauItem>();
             _dsGaXuong = new ObservableCollection<ListGaXuongByTauMobileItem>();
@@ -132,15 +132,15 @@ namespace AppSoatVe.SoatVe.ViewModels
                     _tau = it;
                     if (_loai != (int)LoaiLayDs.LenTau)
                     {
-                        _isShowFillter = true;
+                        _isShowFilter = true;
                     }
                     else
                     {
-                        _isShowFillter = false;
+                        _isShowFilter = false;
                     }
 
                     this.RaisePropertyChanged(nameof(GaXuongText));
-                    this.RaisePropertyChanged(nameof(IsShowFillter));
+                    this.RaisePropertyChanged(nameof(IsShowFilter));
 
                     TimKiem();
                 }
@@ -179,13 +179,13 @@ namespace AppSoatVe.SoatVe.ViewModels
             }, nameof(Data));
         }
 
-        public bool IsShowFillter
+        public bool IsShowFilter
         {
-            get => _isShowFillter;
-            set => SetProperty(ref _isShowFillter, value, () =>
+            get => _isShowFilter;
+            set => SetProperty(ref _isShowFilter, value, () =>
             {
-                RaisePropertyChanged("IsShowFillter");
-            }, nameof(IsShowFillter));
+                RaisePropertyChanged("IsShowFilter");
+            }, nameof(IsShowFilter));
         }
 
         public ObservableCollection<ListXeByTauMobileItem> DSXe
@@ -271,19 +271,19 @@ namespace AppSoatVe.SoatVe.ViewModels
                 {
                     if (_loai != (int)LoaiLayDs.LenTau)
                     {
-                        _isShowFillter = true;
+                        _isShowFilter = true;
                     }
                     else
                     {
-                        _isShowFillter = false;
+                        _isShowFilter = false;
                     }
                 }
                 else
                 {
-                    _isShowFillter = false;
+                    _isShowFilter = false;
                 }
                 this.RaisePropertyChanged(nameof(ColumnText));
-                this.RaisePropertyChanged(nameof(IsShowFillter));
+                this.RaisePropertyChanged(nameof(IsShowFilter));
 
                 TimKiem();
             }
@@ -642,7 +642,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                     _data.Clear();
                     RaisePropertyChanged("Data");
 
-                    if (this.IsShowFillter)
+                    if (this.IsShowFilter)
                     {
                         if (_xe == null || (_xe != null && !string.IsNullOrEmpty(_xe.SoHieuXe) && _xe.SoHieuXe == "Tất cả"))
                         {

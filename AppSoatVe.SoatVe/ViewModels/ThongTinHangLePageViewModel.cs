@@ -38,7 +38,7 @@ namespace AppSoatVe.SoatVe.ViewModels
         public Task _task;
         private ObservableCollection<DonHangTheoTauItem> _data;
         public ObservableCollection<ListGaXuongByTauMobileItem> _dsGaXuong;
-        private bool _isShowFillter;
+        private bool _isShowFilter;
         private string _macTau;
         private DateTime _ngayXP;
         private int _loai;
@@ -64,7 +64,7 @@ namespace AppSoatVe.SoatVe.ViewModels
             _dsGaXuong = new ObservableCollection<ListGaXuongByTauMobileItem>();
             DataBak = new ObservableCollection<DonHangTheoTauItem>();
             _isLoading = false;
-            _isShowFillter = true;
+            _isShowFilter = true;
             // Station staff get a null train code, so the order query is not limited to one train.
             _macTau = _commonDataService.GetConfigData().ChucDanh == ChucDanh.NV_ga ? null : _commonDataService.GetConfigData().MacTau;
             _ngayXP = _commonDataService.GetConfigData().NgayXP;
@@ -133,7 +133,7 @@ namespace AppSoatVe.SoatVe.ViewModels
 
         public ListGaXuongByTauMobileItem _gaXuong { get; set; }
 
-        public bool IsShowFillter { get => _isShowFillter; set => SetProperty(ref _isShowFillter, value, () => RaisePropertyChanged(nameof(IsShowFillter))); }
+        public bool IsShowFilter { get => _isShowFilter; set => SetProperty(ref _isShowFilter, value, () => RaisePropertyChanged(nameof(IsShowFilter))); }
 
         public string MacTau { get => _macTau; set => SetProperty(ref _macTau, value, () => RaisePropertyChanged(nameof(MacTau))); }
 
@@ -154,7 +154,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                 SetProperty(ref _loai, value);
                 // Any change of kind reruns the search. The search is skipped if an earlier call
                 // in _task is still running; that call's reply then starts it.
-                RaisePropertyChanged(nameof(IsShowFillter));
+                RaisePropertyChanged(nameof(IsShowFilter));
                 TimKiem();
             }
             get => _loai;
@@ -401,7 +401,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                 RaisePropertyChanged(nameof(IsShowDanhSach));
                 RaisePropertyChanged(nameof(Data));
 
-                if (IsShowFillter)
+                if (IsShowFilter)
                 {
                     // The "all stations" pick, or no pick, is replaced by an empty item. The same
                     // happens when the filter is hidden.

@@ -223,7 +223,7 @@ namespace AppSoatVe.SoatVe.Views
                 CornerRadius = 10,
                 Padding = new Thickness(1, 0)
             };
-            gaXuongFrame.SetBinding(VisualElement.IsVisibleProperty, "IsShowFillter");
+            gaXuongFrame.SetBinding(VisualElement.IsVisibleProperty, "IsShowFilter");
             var gaXuongFrameTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
             gaXuongFrameTap.SetBinding(TapGestureRecognizer.CommandProperty, "TimKiemGaXuongCommand");
             gaXuongFrame.GestureRecognizers.Add(gaXuongFrameTap);
