@@ -59,7 +59,7 @@ namespace AppSoatVe.SoatVe.ViewModels
             TimKiemGaXuongCommand = new DelegateCommand(OnTimKiemGaXuongCommandExecuted);
             TuChoiDonHangCommand = new DelegateCommand<DonHangTheoTauItem>(OnTuChoiDonHangCommandExecuted);
             // Starts on kind 2, the only kind for which the refuse button can show.
-            _loai = 2;
+            _loai = (int)LoaiLayDs.LenTau;
             _data = new ObservableCollection<DonHangTheoTauItem>();
             _dsGaXuong = new ObservableCollection<ListGaXuongByTauMobileItem>();
             DataBak = new ObservableCollection<DonHangTheoTauItem>();
@@ -287,7 +287,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                 {
                     // TauDaXN 2 is the refused state. The load handler uses the same value to hide
                     // the refuse button.
-                    _DonHangTuChoi.TauDaXN = 2;
+                    _DonHangTuChoi.TauDaXN = (int)HangHoaTauDaXN.TuChoi;
                     _DonHangTuChoi.IsShowTuChoi = false;
                     _DonHangTuChoi.RaiseObjChange();
                     _DonHangTuChoi = null;
@@ -326,22 +326,22 @@ namespace AppSoatVe.SoatVe.ViewModels
                             {
                                 // Kind 2 shows refuse only for rows not yet refused. Kind 1 never
                                 // shows it. Any other kind swaps the two icon indexes.
-                                if (_loai == 2)
+                                if (_loai == (int)LoaiLayDs.LenTau)
                                 {
-                                    v.IndexIconKhoDaXN = 0;        
-                                    v.IndexIconTauDaXN = 1;
-                                    v.IsShowTuChoi = v.TauDaXN == 2 ? false : true;
+                                    v.IndexIconKhoDaXN = (int)TrangThaiXacNhanHangHoa.DaXN;        
+                                    v.IndexIconTauDaXN = (int)TrangThaiXacNhanHangHoa.ChuaXN;
+                                    v.IsShowTuChoi = v.TauDaXN == (int)HangHoaTauDaXN.TuChoi ? false : true;
                                 }
-                                else if (_loai == 1)
+                                else if (_loai == (int)LoaiLayDs.TrenTau)
                                 {
-                                    v.IndexIconKhoDaXN = 0;
-                                    v.IndexIconTauDaXN = 1;
+                                    v.IndexIconKhoDaXN = (int)TrangThaiXacNhanHangHoa.DaXN;
+                                    v.IndexIconTauDaXN = (int)TrangThaiXacNhanHangHoa.ChuaXN;
                                     v.IsShowTuChoi = false;
                                 }
                                 else
                                 {
-                                    v.IndexIconKhoDaXN = 1;
-                                    v.IndexIconTauDaXN = 0;
+                                    v.IndexIconKhoDaXN = (int)TrangThaiXacNhanHangHoa.ChuaXN;
+                                    v.IndexIconTauDaXN = (int)TrangThaiXacNhanHangHoa.DaXN;
                                     v.IsShowTuChoi = false;
                                 }
 
