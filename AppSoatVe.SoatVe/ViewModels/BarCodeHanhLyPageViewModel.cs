@@ -157,7 +157,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                         NavigationParameters para = new NavigationParameters();
                         // loaitn picks which history the scan page shows and tags new scans with:
                         // 2 and 3 for the train branch, 0 and 1 for the station branch.
-                        para.Add("loaitn", (int)2);
+                        para.Add("loaitn", 2);
                         para.Add("title", "Checkin hàng lên tàu");
                         para.Add("maga", null);
                         // A train that passes the MacTau check must also carry TauID, because
@@ -175,7 +175,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                     if (!string.IsNullOrEmpty(_commonDataService.GetConfigData().MaGa))
                     {
                         NavigationParameters para = new NavigationParameters();
-                        para.Add("loaitn", (int)0);
+                        para.Add("loaitn", 0);
                         para.Add("title", "Checkin hàng vào kho");
                         para.Add("maga", _commonDataService.GetConfigData().MaGa);
                         // Passes null when Ga is missing; the scan page then records GaID 0.
@@ -197,7 +197,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                     if (_tau != null && !string.IsNullOrEmpty(_tau.MacTau))
                     {
                         NavigationParameters para = new NavigationParameters();
-                        para.Add("loaitn", (int)3);
+                        para.Add("loaitn", 3);
                         para.Add("title", "CheckOut hàng ra khỏi tàu");
                         para.Add("maga", null);
                         para.Add("tauid", _tau.TauID.Value);
@@ -213,7 +213,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                     if (!string.IsNullOrEmpty(_commonDataService.GetConfigData().MaGa))
                     {
                         NavigationParameters para = new NavigationParameters();
-                        para.Add("loaitn", (int)1);
+                        para.Add("loaitn", 1);
                         para.Add("title", "CheckOut hàng ra khỏi kho");
                         para.Add("maga", _commonDataService.GetConfigData().MaGa);
                         para.Add("tauid", null); 
