@@ -67,7 +67,7 @@ namespace AppSoatVe.SoatVe.Views
 
         }
 
-        private ThongTinHangLePage soathanhly;
+        private ThongTinHangLePage thongtinhangle;
         private StackLayout stackDS;
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace AppSoatVe.SoatVe.Views
         /// </summary>
         private void InitializeComponent()
         {
-            soathanhly = this;
+            thongtinhangle = this;
             Title = "Thông tin hàng lẻ Lannetix";
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
 
