@@ -115,13 +115,13 @@ namespace AppSoatVe.SoatVe.ViewModels
                     }
                 }
                 // Station staff send no train code so the server lists trains by station instead.
-                string _mactau = null;
+                string macTau = null;
                 if (_commonDataService.GetConfigData().ChucDanh != ChucDanh.NhanVienGa)
                 {
-                    _mactau = _commonDataService.GetConfigData().MacTau;
+                    macTau = _commonDataService.GetConfigData().MacTau;
                 }
 
-                await _soatVeService.LoadDSTauHanhLyAsync(new KienHangInput { MacTau = _mactau, GaID = 0, ApiAuthKey = InitMD5Converter.CreateMD5(Configuration.ApiKeySoatHanhLy) });
+                await _soatVeService.LoadDSTauHanhLyAsync(new KienHangInput { MacTau = macTau, GaID = 0, ApiAuthKey = InitMD5Converter.CreateMD5(Configuration.ApiKeySoatHanhLy) });
             }
             else if (parameters.GetNavigationMode() == NavigationMode.Back)
             {
@@ -405,10 +405,10 @@ namespace AppSoatVe.SoatVe.ViewModels
 
                     // The popup completes this shared TaskCompletionSource with the typed note. A
                     // fresh one is set for every refusal so an earlier result cannot be reused.
-                    var _ret = await (GhiChuTuChoiKienHangPage.GhiChuTask = new TaskCompletionSource<string>()).Task;
+                    var ghiChu = await (GhiChuTuChoiKienHangPage.GhiChuTask = new TaskCompletionSource<string>()).Task;
 
                     // A note is required; an empty or null result stops here, and nothing is sent.
-                    if (!string.IsNullOrEmpty(_ret))
+                    if (!string.IsNullOrEmpty(ghiChu))
                     {
                         if (await _pageDialogService.DisplayAlertAsync("Thông báo", "Bạn có chắc chắn muốn từ chối kiện hàng này không?", "Có", "Không"))
                         {
@@ -417,7 +417,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                             _kienHangTuChoi = item;
                             // KienHangID and GaLenTauID must have values here, because .Value is
                             // read from both. The call is kept in _task so searches wait for it.
-                            _task = _soatVeService.HanhLy_RefuseKienHangMobileAsync(new KienHangMobileInput { LoaiTN = 4, Username = Settings.Current.UserName, KienHangID = item.KienHangID.Value, ApiAuthKey = InitMD5Converter.CreateMD5(Configuration.ApiKeySoatHanhLy), MaCT = item.MaCTSoHuuTau, TauID = item.TauID, GaID = item.GaLenTauID.Value, GhiChu = _ret });
+                            _task = _soatVeService.HanhLy_RefuseKienHangMobileAsync(new KienHangMobileInput { LoaiTN = 4, Username = Settings.Current.UserName, KienHangID = item.KienHangID.Value, ApiAuthKey = InitMD5Converter.CreateMD5(Configuration.ApiKeySoatHanhLy), MaCT = item.MaCTSoHuuTau, TauID = item.TauID, GaID = item.GaLenTauID.Value, GhiChu = ghiChu });
                         }
                     }
                     else
@@ -433,10 +433,10 @@ namespace AppSoatVe.SoatVe.ViewModels
             if (msg.Code != "ERROR")
             {
                 // An empty or missing car list leaves the current list and selection unchanged.
-                if (msg.Data is ListXeTheoTauOutput _data && _data.data != null && _data.data.Count() > 0 && _dsXe != null)
+                if (msg.Data is ListXeTheoTauOutput output && output.data != null && output.data.Count() > 0 && _dsXe != null)
                 {
                     _dsXe.Clear();
-                    foreach (var item in _data.data)
+                    foreach (var item in output.data)
                     {
                         _dsXe.Add(item);
                     }
@@ -444,7 +444,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                     // The "Tất cả" entry is added only when there are two or more cars. For
                     // example, 3 cars give 4 entries with "Tất cả" at index 0, while a single car
                     // gives just that car.
-                    if (_data.data.Count() > 1)
+                    if (output.data.Count() > 1)
                     {
                         _dsXe.Insert(0, new ListXeByTauMobileItem { PhanLoaiXe = null, SoHieuXe = "Tất cả" });
                     }
@@ -466,9 +466,9 @@ namespace AppSoatVe.SoatVe.ViewModels
         {
             if (msg.Code != "ERROR")
             {
-                if (msg.Data is ListGaXuongTheoTauOutput _data && _data.data != null && _data.data.Count() > 0)
+                if (msg.Data is ListGaXuongTheoTauOutput output && output.data != null && output.data.Count() > 0)
                 {
-                    _dsGaXuong = new ObservableCollection<ListGaXuongByTauMobileItem>(_data.data.ToList());
+                    _dsGaXuong = new ObservableCollection<ListGaXuongByTauMobileItem>(output.data.ToList());
 
                     // "Tất cả ga" is always placed first and selected by default after each load.
                     _dsGaXuong.Insert(0, new ListGaXuongByTauMobileItem { TenGa = "Tất cả ga", KeyWord = "tat ca ga", GaID = -1 });
@@ -487,11 +487,11 @@ namespace AppSoatVe.SoatVe.ViewModels
         {
             if (msg.Code != "ERROR")
             {
-                if (msg.Data is IEnumerable<ThongTinTauItem> _data && _data != null)
+                if (msg.Data is IEnumerable<ThongTinTauItem> listdata && listdata != null)
                 {
-                    if (_data.Count() > 0)
+                    if (listdata.Count() > 0)
                     {
-                        _dsTau = new ObservableCollection<ThongTinTauItem>(_data.ToList());
+                        _dsTau = new ObservableCollection<ThongTinTauItem>(listdata.ToList());
 
                         // As with cars, the field is set directly, so the IndexTau setter's
                         // station and car loads and search are not run from here.
