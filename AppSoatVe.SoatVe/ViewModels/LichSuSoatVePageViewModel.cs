@@ -186,8 +186,8 @@ namespace AppSoatVe.SoatVe.ViewModels
             {
                 if (msg.Data != null)
                 {
-                    UploadValidationLog _result = msg.Data as UploadValidationLog;
-                    if (_result != null && _result.Result == ResultCode.Success)
+                    UploadValidationLog result = msg.Data as UploadValidationLog;
+                    if (result != null && result.Result == ResultCode.Success)
                     {
                         _dsLichSuSoatVe = new ObservableCollection<ValidationLog>(_commonDataService.getListLichSuSoatVeChuaUpload().Where(x => !x.Uploaded == true));
                         RaisePropertyChanged(nameof(SoLuongLichSuSoatVe));
