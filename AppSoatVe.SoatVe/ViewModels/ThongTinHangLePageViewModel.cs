@@ -38,7 +38,7 @@ namespace AppSoatVe.SoatVe.ViewModels
         public Task _task;
         private ObservableCollection<DonHangTheoTauItem> _data;
         public ObservableCollection<ListGaXuongByTauMobileItem> _dsGaXuong;
-        private bool _isShowFillter;
+        private bool _isShowFilter;
         private string _macTau;
         private DateTime _ngayXP;
         private int _loai;
@@ -59,19 +59,19 @@ namespace AppSoatVe.SoatVe.ViewModels
             TimKiemGaXuongCommand = new DelegateCommand(OnTimKiemGaXuongCommandExecuted);
             TuChoiDonHangCommand = new DelegateCommand<DonHangTheoTauItem>(OnTuChoiDonHangCommandExecuted);
             // Starts on kind 2, the only kind for which the refuse button can show.
-            _loai = 2;
+            _loai = (int)LoaiLayDs.LenTau;
             _data = new ObservableCollection<DonHangTheoTauItem>();
             _dsGaXuong = new ObservableCollection<ListGaXuongByTauMobileItem>();
             DataBak = new ObservableCollection<DonHangTheoTauItem>();
             _isLoading = false;
-            _isShowFillter = true;
+            _isShowFilter = true;
             // Station staff get a null train code, so the order query is not limited to one train.
             _macTau = _commonDataService.GetConfigData().ChucDanh == ChucDanh.NV_ga ? null : _commonDataService.GetConfigData().MacTau;
             _ngayXP = _commonDataService.GetConfigData().NgayXP;
             // Handlers run on the UI thread because they set bound properties and collections.
             _eventAggregator.GetEvent<FinishLoadHangLe_ListGaAllEvent>().Subscribe(onFinishLoadDSGaAllTacNghiepEvent, ThreadOption.UIThread);
             _eventAggregator.GetEvent<FinishHangLe_RefuseDonHangEvent>().Subscribe(onFinishRefuseDonHangEvent, ThreadOption.UIThread);
-            _eventAggregator.GetEvent<FinishLoadHangeLe_DonHangTheoTauEvent>().Subscribe(onFinishLoadHangLe_DonHangTheoTauEvent, ThreadOption.UIThread);
+            _eventAggregator.GetEvent<FinishLoadHangLe_DonHangTheoTauEvent>().Subscribe(onFinishLoadHangLe_DonHangTheoTauEvent, ThreadOption.UIThread);
         }
 
         public override async void OnNavigatedTo(INavigationParameters parameters)
@@ -123,7 +123,7 @@ namespace AppSoatVe.SoatVe.ViewModels
         {
             _eventAggregator.GetEvent<FinishLoadHangLe_ListGaAllEvent>().Unsubscribe(onFinishLoadDSGaAllTacNghiepEvent);
             _eventAggregator.GetEvent<FinishHangLe_RefuseDonHangEvent>().Unsubscribe(onFinishRefuseDonHangEvent);
-            _eventAggregator.GetEvent<FinishLoadHangeLe_DonHangTheoTauEvent>().Unsubscribe(onFinishLoadHangLe_DonHangTheoTauEvent);
+            _eventAggregator.GetEvent<FinishLoadHangLe_DonHangTheoTauEvent>().Unsubscribe(onFinishLoadHangLe_DonHangTheoTauEvent);
         }
 
         public DonHangTheoTauItem _DonHangTuChoi { get; set; }
@@ -133,7 +133,7 @@ namespace AppSoatVe.SoatVe.ViewModels
 
         public ListGaXuongByTauMobileItem _gaXuong { get; set; }
 
-        public bool IsShowFillter { get => _isShowFillter; set => SetProperty(ref _isShowFillter, value, () => RaisePropertyChanged(nameof(IsShowFillter))); }
+        public bool IsShowFilter { get => _isShowFilter; set => SetProperty(ref _isShowFilter, value, () => RaisePropertyChanged(nameof(IsShowFilter))); }
 
         public string MacTau { get => _macTau; set => SetProperty(ref _macTau, value, () => RaisePropertyChanged(nameof(MacTau))); }
 
@@ -154,7 +154,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                 SetProperty(ref _loai, value);
                 // Any change of kind reruns the search. The search is skipped if an earlier call
                 // in _task is still running; that call's reply then starts it.
-                RaisePropertyChanged(nameof(IsShowFillter));
+                RaisePropertyChanged(nameof(IsShowFilter));
                 TimKiem();
             }
             get => _loai;
@@ -287,7 +287,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                 {
                     // TauDaXN 2 is the refused state. The load handler uses the same value to hide
                     // the refuse button.
-                    _DonHangTuChoi.TauDaXN = 2;
+                    _DonHangTuChoi.TauDaXN = (int)HangHoaTauDaXN.TuChoi;
                     _DonHangTuChoi.IsShowTuChoi = false;
                     _DonHangTuChoi.RaiseObjChange();
                     _DonHangTuChoi = null;
@@ -326,22 +326,22 @@ namespace AppSoatVe.SoatVe.ViewModels
                             {
                                 // Kind 2 shows refuse only for rows not yet refused. Kind 1 never
                                 // shows it. Any other kind swaps the two icon indexes.
-                                if (_loai == 2)
+                                if (_loai == (int)LoaiLayDs.LenTau)
                                 {
-                                    v.IndexIconKhoDaXN = 0;        
-                                    v.IndexIconTauDaXN = 1;
-                                    v.IsShowTuChoi = v.TauDaXN == 2 ? false : true;
+                                    v.IndexIconKhoDaXN = (int)TrangThaiXacNhanHangHoa.DaXN;        
+                                    v.IndexIconTauDaXN = (int)TrangThaiXacNhanHangHoa.ChuaXN;
+                                    v.IsShowTuChoi = v.TauDaXN == (int)HangHoaTauDaXN.TuChoi ? false : true;
                                 }
-                                else if (_loai == 1)
+                                else if (_loai == (int)LoaiLayDs.TrenTau)
                                 {
-                                    v.IndexIconKhoDaXN = 0;
-                                    v.IndexIconTauDaXN = 1;
+                                    v.IndexIconKhoDaXN = (int)TrangThaiXacNhanHangHoa.DaXN;
+                                    v.IndexIconTauDaXN = (int)TrangThaiXacNhanHangHoa.ChuaXN;
                                     v.IsShowTuChoi = false;
                                 }
                                 else
                                 {
-                                    v.IndexIconKhoDaXN = 1;
-                                    v.IndexIconTauDaXN = 0;
+                                    v.IndexIconKhoDaXN = (int)TrangThaiXacNhanHangHoa.ChuaXN;
+                                    v.IndexIconTauDaXN = (int)TrangThaiXacNhanHangHoa.DaXN;
                                     v.IsShowTuChoi = false;
                                 }
 
@@ -401,7 +401,7 @@ namespace AppSoatVe.SoatVe.ViewModels
                 RaisePropertyChanged(nameof(IsShowDanhSach));
                 RaisePropertyChanged(nameof(Data));
 
-                if (IsShowFillter)
+                if (IsShowFilter)
                 {
                     // The "all stations" pick, or no pick, is replaced by an empty item. The same
                     // happens when the filter is hidden.

@@ -67,7 +67,7 @@ namespace AppSoatVe.SoatVe.Views
 
         }
 
-        private ThongTinHangLePage soathanhly;
+        private ThongTinHangLePage thongtinhangle;
         private StackLayout stackDS;
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace AppSoatVe.SoatVe.Views
         /// </summary>
         private void InitializeComponent()
         {
-            soathanhly = this;
+            thongtinhangle = this;
             Title = "Thông tin hàng lẻ Lannetix";
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
 
@@ -223,7 +223,7 @@ namespace AppSoatVe.SoatVe.Views
                 CornerRadius = 10,
                 Padding = new Thickness(1, 0)
             };
-            gaXuongFrame.SetBinding(VisualElement.IsVisibleProperty, "IsShowFillter");
+            gaXuongFrame.SetBinding(VisualElement.IsVisibleProperty, "IsShowFilter");
             var gaXuongFrameTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
             gaXuongFrameTap.SetBinding(TapGestureRecognizer.CommandProperty, "TimKiemGaXuongCommand");
             gaXuongFrame.GestureRecognizers.Add(gaXuongFrameTap);
